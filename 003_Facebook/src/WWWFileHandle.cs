@@ -1,0 +1,115 @@
+using UnityEngine;
+using System.Collections;
+
+public class WWWFileHandle : MonoBehaviour
+{
+	/// <summary>
+	/// Set before each download. Every download coroutine invokes it once and then clears it, so
+	/// downloads in flight at the same time share one callback.
+	/// </summary>
+	public ResponseMessage ResponseMessage;
+
+	void Start ()
+	{
+	
+	}
+
+		// Update is called once per frame
+		void Update ()
+		{
+	
+		}
+
+		/// <summary>
+		/// The upload response is only logged; no callback is made.
+		/// </summary>
+		IEnumerator UploadFileCo (string url, WWWForm postForm)
+		{
+				WWW upload = new WWW (url, postForm);
+
+				yield return upload;
+				
+				Debug.Log (upload.text);
+		}
+
+		IEnumerator DownloadFileCo (string value)
+		{
+				string downloadURL = (string)GameApp.InvokeFunction ("GetDownloadUrl");
+				Debug.Log (downloadURL + value);
+				WWW upload = new WWW (downloadURL + value);
+				
+				yield return upload;
+				// yield return on the WWW already waits for completion; this loop only polls every
+				// 0.1 s in case it has not finished.
+				while (!upload.isDone) {
+						yield return new WaitForSeconds (0.1f);
+				}
+
+				// A body of "-1" signals failure: the callback gets "-1" and null. Success passes
+				// an empty string and the parsed table.
+				if (upload.text.Equals ("-1")) {
+						ResponseMessage.Invoke ("-1", null);
+				} else {
+						Debug.Log ("下载录像" + XDataExchange.Lua.GetTable (upload.text));
+						ResponseMessage.Invoke (string.Empty, XDataExchange.Lua.GetTable (upload.text));
+				}
+				ResponseMessage = null;
+		}
+
+		public void UploadReplay (string nickName, string id, XTable message)
+		{
+				Debug.Log ("上传录像" + XDataExchange.Lua.GetString (message));
+				WWWForm postForm = new WWWForm ();
+				postForm.AddField ("Id", id);
+				postForm.AddField ("Name", nickName);
+				postForm.AddField ("Video", XDataExchange.Lua.GetString (message));
+				string uploadUrl = (string)GameApp.InvokeFunction ("GetUploadUrl");
+				StartCoroutine (UploadFileCo (uploadUrl, postForm));
+		}
+
+		public void UploadFeedback (string nickName, string id, string content)
+		{
+				WWWForm postForm = new WWWForm ();
+				postForm.AddField ("Id", id);
+				postForm.AddField ("Name", nickName);
+				postForm.AddField ("Content", content);
+				StartCoroutine (UploadFileCo ((string)GameApp.InvokeFunction ("GetFeedBackUrl"), postForm));
+		}
+
+		public void DownloadReplay (string id)
+		{
+				StartCoroutine (DownloadFileCo ("?Id=" + id));
+		}
+
+		public void LoadPrivacyPolicy ()
+		{
+				StartCoroutine (DownloadFile ((string)GameApp.InvokeFunction ("GetProvisionUrl")));
+		}
+
+		public void LoadNotice ()
+		{
+				StartCoroutine (DownloadFile ((string)GameApp.InvokeFunction ("GetNoticeUrl")));
+		}
+
+		IEnumerator DownloadFile (string url)
+		{
+				Debug.Log ("URL : "+url);
+				WWW upload = new WWW (url);
+				
+				yield return upload;
+				while (!upload.isDone) {
+						yield return new WaitForSeconds (0.1f);
+				}
+				
+				if (upload.text.Equals ("-1")) {
+						ResponseMessage.Invoke ("-1", null);
+				} else {
+						// Notice and privacy text reach the callback wrapped in a table under
+						// "Content".
+						XTable xt = new XTable();
+            				xt["Content"] = upload.text;
+						ResponseMessage.Invoke (string.Empty, xt);
+				}
+				ResponseMessage = null;
+		} 
+}
