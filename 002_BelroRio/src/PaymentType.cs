@@ -27,6 +27,14 @@ namespace BelroRio
         /// 微软市场
         /// </summary>
         [Obsolete]
-        Market = 0x04
+        Market = 0x04,
+        /// <summary>
+        /// 微软市场 (Windows Phone Marketplace): the current name of Market, with its value
+        /// </summary>
+        WPM7 = 0x04,
+        /// <summary>
+        /// 统一支付: the SDK's own payment page, where the player picks any supported way to pay
+        /// </summary>
+        Unified = 0x05
     }
 }

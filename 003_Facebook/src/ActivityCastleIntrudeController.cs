@@ -35,7 +35,7 @@ public class ActivityCastleIntrudeController : GuiController
             {
                 //进入战斗
                 XTable table = new XTable();
-                table["BattleType"] = EBattleType.CastleIntrude;
+                table["BattleType"] = (int)NextScene.CastleIntrude;
                 GameApp.GameGui.OpenUI(EUiPanel.Curtain, table);
             }
             else

@@ -264,7 +264,7 @@ public class AttackController : GuiController
                 if (GameApp.GameWorld.PlayerTown.HeartNumber > 0)
                 {
                     XTable param = new XTable();
-                    param["BattleType"] = 2;
+                    param["BattleType"] = (int)NextScene.BattleNpc;
                     GameApp.GameGui.OpenUI(EUiPanel.Curtain, param);
                 }
                 else

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Assets.Scripts.Common;
-using Engine.Utility;
-using Assets.Scripts.GameLogic;
-using Assets.Scripts;
 
 
 
@@ -337,8 +333,8 @@ public class AttackObject
         ESpecifyDirection direction = ESpecifyDirection.None;
         BattleUnit battleUnit = target.GetComponent<BattleUnit>();
         if (battleUnit == null) return;
-        // Army units are pushed only horizontally; everything else radially from the origin.
-        if (battleUnit.Group == BattleUnitGroup.Army)
+        // Land units are pushed only horizontally; flying ones radially from the origin.
+        if (battleUnit.Group == BattleUnitGroup.Land)
         { direction = ESpecifyDirection.Horizontal; }
 
         UnityEngine.Vector2 hitForceVec = UnityEngine.Vector2.zero;
@@ -377,10 +373,10 @@ public class AttackObject
         if (IsValidTargetBattleUnit(target))
         {
             GameApp.GameWorld.AddBuff(target.gameObject, Template.Buff);
-            // Buff additions are recorded only for story and NPC battles when a buff id is set.
+            // Buff additions are recorded only for online and NPC battles when a buff id is set.
             if (GameApp.BattleSystem.Context.Settlement != null && Template.Buff != 0)
             {
-                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Story
+                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online
                     || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense
                     || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                 {

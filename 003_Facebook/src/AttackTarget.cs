@@ -148,7 +148,7 @@ public class AttackTarget : MonoBehaviour
             {
                 this.Health = 0;
             }
-            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Attack || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
+            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
             {
                 GameApp.BattleSystem.Recorder.Record_Damage(this, dmgValue);
@@ -243,7 +243,7 @@ public class AttackTarget : MonoBehaviour
                 }
 
             }
-            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Attack || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
+            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
             {
                 GameApp.BattleSystem.Recorder.Record_Death(this, playDeathAnimName);
@@ -422,8 +422,8 @@ public class AttackTarget : MonoBehaviour
             #region add skill
             if (monster.Template.IsItHero
                 && this.GetComponent<AttackTarget>().Energy == 1f
-                && GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Attack
-                && monster.GetComponent<BattleUnit>().Side == BattleUnitSide.sideA
+                && GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online
+                && monster.GetComponent<BattleUnit>().Side == BattleUnitSide.SideA
                 && this.GetComponent<Monster>().Template.HeroType == EHeroType.Captain)
             {
                 GameApp.BattleSystem.CheckSkillTypeAndAddSkill(this.GetComponent<Monster>(), 0);
@@ -431,7 +431,7 @@ public class AttackTarget : MonoBehaviour
                 this.GetComponent<AttackTarget>().SetHeroEnergy(0f);
                 if (GameApp.BattleSystem.Context.Settlement != null)
                 {
-                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Attack ||
+                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                         GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                     {
                         GameApp.BattleSystem.Recorder.RecordHeroSkill(EHeroType.Captain, 1);
@@ -504,7 +504,7 @@ public class AttackTarget : MonoBehaviour
     /// </summary>
     private void OnBuildingDeath()
     {
-        if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Attack)
+        if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
         {
             GameApp.TaskSystem.AddPoint(ETaskType.DestroyBuilding,
                                     GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(this.gameObject).FacilityTemplate.Type, 1); 

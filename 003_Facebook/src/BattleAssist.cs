@@ -130,7 +130,7 @@ public class BattleAssist
         // A tap on something with a rigidbody, or one made while NGController blocks clicks, never
         // reaches Onclick.
         if (UICamera.lastHit.rigidbody != null || NGController.mIsCanClick == false) return;
-        if (mBattleSettlement.BattleType == EBattleType.PVP 
+        if (mBattleSettlement.BattleType == EBattleType.Online 
             || mBattleSettlement.BattleType == EBattleType.NGAttack
             || mBattleSettlement.BattleType == EBattleType.NpcDefense
             || mBattleSettlement.BattleType == EBattleType.NpcAttack
@@ -343,7 +343,7 @@ public class BattleAssist
         mIsCanCheckInput = true;
         mBattleSettlement = GameApp.GameWorld.PlayerTown.BattleSettlement;
         GameApp.GameWorld.CurrentTown.BornCurrentRoom = null;//保证初始的时候不显示相应的出生点的特效
-        if (mBattleSettlement.BattleType == EBattleType.PVP
+        if (mBattleSettlement.BattleType == EBattleType.Online
             || mBattleSettlement.BattleType == EBattleType.NGAttack
             || mBattleSettlement.BattleType == EBattleType.NpcAttack
             || mBattleSettlement.BattleType == EBattleType.CastleIntrude
@@ -510,7 +510,7 @@ public class BattleAssist
                     {
                         GameApp.GameGui.AddTips(ETipsType.WrongPostion);
                     }
-                    else if (mBattleSettlement.BattleType == EBattleType.PVP)
+                    else if (mBattleSettlement.BattleType == EBattleType.Online)
                     {
                         GameApp.TaskSystem.AddPoint(ETaskType.UseMagicPVP, (int)mMagicTemplate.MagicType, 1);
                         GameApp.TaskSystem.AddPoint(ETaskType.UseMagicAny, (int)mMagicTemplate.MagicType, 1);

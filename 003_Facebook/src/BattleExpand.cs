@@ -51,7 +51,7 @@ public class BattleExpand : MonoBehaviour
                     building.GameObject.transform.GetComponent<AttackTarget>().Health = 0;
                     building.GameObject.transform.GetComponent<Animation>().Play("Death1");
 
-                    if (GameApp.BattleSystem.Context.Settlement != null && GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.PVP)
+                    if (GameApp.BattleSystem.Context.Settlement != null && GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
                     {
                         GameApp.TaskSystem.AddPoint(ETaskType.DestroyBuilding, building.FacilityTemplate.Type, 1);
                     }
@@ -109,7 +109,7 @@ public class BattleExpand : MonoBehaviour
         GameApp.BattleSystem.DestoryPercent = 1;
         if (GameApp.BattleSystem.Context.Settlement != null)
         {
-            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.PVP || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
+            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
             {
                 GameApp.BattleSystem.ExitBattle();
             }

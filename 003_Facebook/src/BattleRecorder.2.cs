@@ -902,7 +902,7 @@ using System;
 
      /// <summary>
      /// Waits for the recorder to produce a result after SendWaitReplay. Single quotes become
-     /// double quotes before the text is stored. Only normal battles are uploaded.
+     /// double quotes before the text is stored. Only online battles are uploaded.
      /// </summary>
      public void Update(float elapsed)
      {
@@ -911,7 +911,7 @@ using System;
              GameApp.BattleSystem.Recorder.Result = GameApp.BattleSystem.Recorder.Result.Replace("'","\"");
              mCurrentReplay.ReplayInfo = GameApp.BattleSystem.Recorder.Result;
              mIsWaitLoadInfo = false;
-             if (mCurrentReplay.mType == EBattleType.NormalBattle)
+             if (mCurrentReplay.mType == EBattleType.Online)
              {
                  SendBattleReplay(mCurrentReplay);
              }
@@ -934,7 +934,7 @@ using System;
              mPlayReplay = replay;
              mCurrentReplay = replay;
              XTable extraInfo = new XTable();
-             extraInfo["BattleType"] = (int) EBattleType.Replay;
+             extraInfo["BattleType"] = (int)NextScene.BattleReplay;
              GameApp.GameGui.OpenUI(EUiPanel.Curtain, extraInfo);
          }
          else

@@ -53,7 +53,7 @@ public class BattleRecorder
 		// battle types start without the town snapshot that End treats as the first entry.
 		if(GameApp.BattleSystem.Context.Settlement != null)
 		{
-			if(GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.PVP 
+			if(GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online 
                 || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense 
                 || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
 			{

@@ -75,7 +75,7 @@ public class BattleSettlement
 			starGrade = 0;
 		}
 
-		if ( this.BattleType == EBattleType.Attack || this.BattleType == EBattleType.NGAttack || this.BattleType == EBattleType.NpcAttack || this.BattleType == EBattleType.CastleIntrude)
+		if ( this.BattleType == EBattleType.Online || this.BattleType == EBattleType.NGAttack || this.BattleType == EBattleType.NpcAttack || this.BattleType == EBattleType.CastleIntrude)
 		{
 			this.StarGrade = starGrade;
 		}
@@ -88,7 +88,7 @@ public class BattleSettlement
 	}
 	
 	/// <summary>
-	/// Builds the replay and sends analytics. Only Attack battles fill the replay fields and report
+	/// Builds the replay and sends analytics. Only Online battles fill the replay fields and report
 	/// events; other types return a replay with just the type set.
 	/// </summary>
 	public Replay LoadReplay()
@@ -99,7 +99,7 @@ public class BattleSettlement
 		
 		replay.mType = this.BattleType;
 		
-		if (this.BattleType == EBattleType.Attack)
+		if (this.BattleType == EBattleType.Online)
 		{
 			replay.ReplayId = this.CurrentRID;
 			replay.BattleTime = GameApp.GameSystemTime;
@@ -133,7 +133,7 @@ public class BattleSettlement
 		}
 		
 		// 仅对进攻城池进行战斗流水的汇报
-		if (this.BattleType == EBattleType.Attack)
+		if (this.BattleType == EBattleType.Online)
 		{
 			// 统计用户进攻的等级				
 			GA.SettingsGA.SetCustomArea(GameApp.GameWorld.PlayerTown.PalaceLevel.ToString("000"));
@@ -332,7 +332,7 @@ public class BattleSettlement
 			{
 				GA.API.Design.NewEvent("use_spell:pve:" + magicTemplate.MagicType);
 			}
-			else if(BattleType == EBattleType.Attack)
+			else if(BattleType == EBattleType.Online)
 			{
 				GA.API.Design.NewEvent("use_spell:pvp:" + magicTemplate.MagicType);
 			}

@@ -162,7 +162,7 @@ public class BattleReadyStage : BattleStage
         base.DoUpdate(elapse);
 
         // 战斗准备状态，如果超过最大准备时间或是主动开始，进入战斗状态
-		if (this.Timer > CommonSettings.BattleTimeReady && this.Context.Settlement.BattleType == EBattleType.Attack)
+		if (this.Timer > CommonSettings.BattleTimeReady && this.Context.Settlement.BattleType == EBattleType.Online)
 		{
 			this.Context.IsStarted = true;
 		}
@@ -233,7 +233,7 @@ public class BattleFightStage : BattleStage
 		}
 		
         // 战斗结束判断
-        if (GameApp.GameWorld.PlayerTown.BattleSettlement.BattleType == EBattleType.Attack
+        if (GameApp.GameWorld.PlayerTown.BattleSettlement.BattleType == EBattleType.Online
             && this.Timer > CommonSettings.BattleTimeFight)
         {
 			GotoNext();
@@ -356,7 +356,7 @@ public class BattleFinishStage : BattleStage
 	public void FinalMonsterAnimation(Monster m)
 	{
 		// 胜利时，怪物全部播放伸懒腰动作
-		if (this.Context.Settlement.BattleType == EBattleType.Attack || this.Context.Settlement.BattleType == EBattleType.NpcAttack)
+		if (this.Context.Settlement.BattleType == EBattleType.Online || this.Context.Settlement.BattleType == EBattleType.NpcAttack)
 		{
 			if(this.Context.Settlement.StarGrade > 0)
 			{
@@ -400,7 +400,7 @@ public class BattleFinishStage : BattleStage
 		}
 		
 		// 失败时，守卫塔中的怪物播放欢呼动作，其余怪物待命
-		if (this.Context.Settlement.BattleType == EBattleType.Attack || this.Context.Settlement.BattleType == EBattleType.NpcAttack)
+		if (this.Context.Settlement.BattleType == EBattleType.Online || this.Context.Settlement.BattleType == EBattleType.NpcAttack)
 		{
 			if(this.Context.Settlement.StarGrade == 0)
 			{

@@ -11,7 +11,8 @@ public class BuildController : GuiController
     {
         Resource = 0,
         Amy,
-        Defense
+        Defense,
+        None = -1
     }
 
     public UIToggle ResourcesPanel = null;

@@ -1,8 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Common;
-using Engine.Utility;
-using Assets.Scripts.GameLogic;
-using Assets.Scripts;
 
 class CannonAttack : ParabolaAttack
 {

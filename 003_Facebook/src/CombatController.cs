@@ -1060,7 +1060,7 @@ public class CombatController : GuiController
                 {
                     GameApp.GameWorld.SendLeaveCastle(GameApp.GameWorld.CurrentTown.PlayerId);
                     XTable table = new XTable();
-                    table["BattleType"] = 3;
+                    table["BattleType"] = (int)NextScene.CombatToMain;
                     if (mBattleSettlement.BattleType == EBattleType.NpcAttack || mBattleSettlement.BattleType == EBattleType.NpcDefense || mBattleSettlement.BattleType == EBattleType.CastleIntrude)
                         table["BackType"] = 2;
                     else
@@ -1082,7 +1082,7 @@ public class CombatController : GuiController
                 else
                 {
                     XTable tableLeave = new XTable();
-                    tableLeave["BattleType"] = 3;
+                    tableLeave["BattleType"] = (int)NextScene.CombatToMain;
                     if (mBattleSettlement.BattleType == EBattleType.NpcAttack || mBattleSettlement.BattleType == EBattleType.NpcDefense || mBattleSettlement.BattleType == EBattleType.CastleIntrude)
                         tableLeave["BackType"] = 2;
                     else
@@ -1148,7 +1148,7 @@ public class CombatController : GuiController
         GameApp.GameWorld.SendLeaveCastle(GameApp.GameWorld.CurrentTown.PlayerId);
 
         XTable table = new XTable();
-        table["BattleType"] = 1;
+        table["BattleType"] = (int)NextScene.BattleMatch;
         GameApp.GameGui.OpenUI(EUiPanel.Curtain, table);
     }
     //选择生物造兵的Button后的处理

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Stage_Common;
-using Assets.Scripts.Common;
 
 public class CombatEndController : GuiController
 {
@@ -91,10 +89,10 @@ public class CombatEndController : GuiController
         mCloseTimeLeft -= elapsed;
         if (mCloseTimeLeft <= 0)
         {
-            // The auto close after the timeout only fires for Unkonwn and Replay battles; every
+            // The auto close after the timeout only fires for Online and Replay battles; every
             // other type waits for a button press. Once the timer passes zero it calls
             // OnclickGoHome on each later frame until the panel goes away.
-            if (mBattleSettlement.BattleType == EBattleType.Unkonwn || mBattleSettlement.BattleType == EBattleType.Replay)
+            if (mBattleSettlement.BattleType == EBattleType.Online || mBattleSettlement.BattleType == EBattleType.Replay)
             {
                 OnclickGoHome();
             }
@@ -123,7 +121,7 @@ public class CombatEndController : GuiController
             TextDefenseTroops.SetActive(true);
         }
         else if (mBattleSettlement.BattleType == EBattleType.NGAttack ||
-            mBattleSettlement.BattleType == EBattleType.Unkonwn)
+            mBattleSettlement.BattleType == EBattleType.Online)
         {
             CombatProgress.text = ((int)(mBattleSettlement.BattleCompleteness * 10000) / 100) + "%";
 
@@ -301,17 +299,17 @@ public class CombatEndController : GuiController
 
     private void InitShareButton()
     {
-        // Sharing is offered only after a win with at least one star, and only for Unkonwn,
+        // Sharing is offered only after a win with at least one star, and only for Online,
         // NpcAttack and NpcDefense battles.
         if (mBattleSettlement.StarGrade > 0)
         {
-            if (mBattleSettlement.BattleType == EBattleType.Unkonwn ||
+            if (mBattleSettlement.BattleType == EBattleType.Online ||
                 mBattleSettlement.BattleType == EBattleType.NpcAttack ||
                 mBattleSettlement.BattleType == EBattleType.NpcDefense)
             {
                 ButtonShare.gameObject.SetActive(true);
 
-                if (mBattleSettlement.BattleType == EBattleType.Unkonwn)
+                if (mBattleSettlement.BattleType == EBattleType.Online)
                 {
                     // For PVP the reward label shows only while SharePVPBattle is positive; the
                     // button itself stays visible either way.
@@ -505,9 +503,9 @@ public class CombatEndController : GuiController
     private void OnclickGoHome()
     {
         XTable actionTable = new XTable();
-        // BattleType is reset to Unkonwn and the curtain panel goes back to battle select for PVE
-        // and castle intrusion, or to the castle info panel otherwise.
-        actionTable["BattleType"] = (int)(EBattleType.Unkonwn);
+        // The curtain confirms the result and goes back to battle select for PVE and castle
+        // intrusion, or to the castle info panel otherwise.
+        actionTable["BattleType"] = (int)NextScene.CombatEndToMain;
 
         if (mBattleSettlement.BattleType == EBattleType.NpcAttack ||
             mBattleSettlement.BattleType == EBattleType.NpcDefense ||
@@ -533,16 +531,16 @@ public class CombatEndController : GuiController
     private void OnclickReplay()
     {
         XTable actionTable = new XTable();
-        // Replay passes the Replay battle type to the curtain; the result icons are cleared the
-        // same way as on going home.
-        actionTable["BattleType"] = (int)(EBattleType.Replay);
+        // The curtain replays the battle just fought; the result icons are cleared the same way as
+        // on going home.
+        actionTable["BattleType"] = (int)NextScene.BattleReplayNow;
         GameApp.GameGui.OpenUI(EUiPanel.Curtain, actionTable);
         ClearIcons();
     }
 
     private void OnclickShare()
     {
-        if (mBattleSettlement.BattleType == EBattleType.Unkonwn)
+        if (mBattleSettlement.BattleType == EBattleType.Online)
         {
             // The share button is hidden only when the share callback reports success, so a failed
             // share can be tried again.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using XLibGui.Widget;
 
 /// <summary>
 /// Curtain panel that covers a scene change: it plays "Close", runs one load coroutine chosen by
@@ -222,8 +221,9 @@ public class CurtainController : GuiController
         GameApp.GameGui.CloseUI(EUiPanel.Curtain);
     }
     /// <summary>
-    /// NPC or PvE battle. TemplateId selects the level. PlayerAttack levels fight inside the
-    /// player's own town, while other levels wait for an enemy town.
+    /// NPC or PvE battle. TemplateId selects the level. PlayerAttack levels wait for the enemy
+    /// town that NpcManager.InitPlayerAttack builds, while defense levels fight inside the player's
+    /// own town.
     /// </summary>
     IEnumerator LoadBattleNpc()
     {
@@ -231,7 +231,7 @@ public class CurtainController : GuiController
 
         Town town = GameApp.GameWorld.PlayerTown;
         LevelTemplate levelTemplate = LevelTemplate.GetTemplate(Attribute.Int("TemplateId"));
-        EBattleType battleType = levelTemplate.LevelType == LevelType.PlayerAttack ? EBattleType.PlayerAttack : EBattleType.NpcAttack;
+        EBattleType battleType = levelTemplate.LevelType == LevelType.PlayerAttack ? EBattleType.NpcAttack : EBattleType.NpcDefense;
 
         // Heart is spent before StartForBattle, so the cost is paid even if the battle never
         // loads.

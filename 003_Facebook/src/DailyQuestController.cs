@@ -1,5 +1,4 @@
 using UnityEngine;
-using XLibGui.Widget;
 
 /// <summary>
 /// Plays a "New" or "Complete" notice for a daily quest and resets its play state once the

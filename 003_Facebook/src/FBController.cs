@@ -1,5 +1,4 @@
 using Facebook;
-using SgLib;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using XLibGui.Widget;
 
 /// <summary>
 /// Prompt shown after a Facebook login is cancelled. OK starts the login again.

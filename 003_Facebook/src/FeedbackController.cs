@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using XLibGui.Widget;
 /// <summary>
 /// Feedback form that enforces a cooldown of mSendTimeCD between sends.
 /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using XLibGui.Widget;
 
 /// <summary>
 /// First-purchase offer: shows the price and the crystal bonus, counts down the time left, and

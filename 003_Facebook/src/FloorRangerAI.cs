@@ -88,14 +88,14 @@ public class FloorRangerAI : AIAgent
             if (GetComponent<Monster>().Template.IsItHero &&
                 GetComponent<AttackTarget>().Energy == 1 &&
                 GetComponent<Monster>().Template.HeroType == EHeroType.MK2 &&
-                GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Raid &&
-                bu.Group == EMonsterType.Footman)
+                GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online &&
+                bu.Group == BattleUnitGroup.Land)
             {
                 GameApp.BattleSystem.CheckSkillTypeAndAddSkill(GetComponent<Monster>(), 0);
                 // Energy is reset before recording, so the skill fires once per full charge.
                 GetComponent<AttackTarget>().SetHeroEnergy(0);
                 if (GameApp.BattleSystem.Context.Settlement != null)
-                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Raid ||
+                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                         GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                         GameApp.BattleSystem.Recorder.RecordHeroSkill(EHeroType.MK2, 1);
             }
@@ -109,7 +109,7 @@ public class FloorRangerAI : AIAgent
                     if (GetComponent<Monster>().Template.IsItHero &&
                         GetComponent<AttackTarget>().Energy == 1 &&
                         GetComponent<Monster>().Template.HeroType == EHeroType.Duke &&
-                        GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Raid)
+                        GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
                     {
                         if (at.transform.position.x > gameObject.transform.position.x)
                         {
@@ -122,7 +122,7 @@ public class FloorRangerAI : AIAgent
                         GameApp.BattleSystem.CheckSkillTypeAndAddSkill(GetComponent<Monster>(), 0);
                         GetComponent<AttackTarget>().SetHeroEnergy(0);
                         if (GameApp.BattleSystem.Context.Settlement != null)
-                            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Raid ||
+                            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                                 GameApp.BattleSystem.Recorder.RecordHeroSkill(EHeroType.Duke, 1);
                     }
@@ -141,7 +141,7 @@ public class FloorRangerAI : AIAgent
                     // units started together do not move in step.
                     mMovementAgent.StartMove(bu.PosR, bu.PosC, int.MaxValue, UnityEngine.Random.Range(0.1f, 0.3f), bu);
 
-                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Raid ||
+                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                     {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.GameLogic;
 
 class FollowAttack : LineAttack
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Holoville.HOTween;
 using Object = UnityEngine.Object;
 
 public class GameApp : MonoBehaviour 
@@ -873,7 +872,7 @@ public class GameApp : MonoBehaviour
 
     public void LoadNotice()
     {
-        msInstance.DownLoadText("http://203.0.113.10:5500/xampp/noticelist.php", (content) =>
+        msInstance.DownLoadText("http://" + NetClient.Host + ":5500/xampp/noticelist.php", (content) =>
         {
             // An empty or failed download leaves the announcement window untouched.
             // WindowAnnouncements must be set in the inspector, or a non-empty reply will throw.

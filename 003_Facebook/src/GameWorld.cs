@@ -227,7 +227,7 @@ public class GameWorld : KernelSystem
 		else
 		{
 			XTable xTable = new XTable();
-			xTable["BattleType", new object[0]] = 13;
+			xTable["BattleType", new object[0]] = (int)NextScene.Revenge;
 			GameApp.GameGui.OpenUI(EUiPanel.Curtain, xTable);
 			Town town = new Town();
 			CS_Town sCTownByXTable = Town.GetSCTownByXTable(message);

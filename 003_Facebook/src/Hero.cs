@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameStructs;
-using CS_Town;
+using static CS_Town;
 /// <summary>
 /// Tracks one hero. mHpLife is a fraction from 0 to 1, and mAllLife is the number of seconds a full
 /// recovery from 0 to 1 takes. Times are in game system seconds, and a start time of 0 means "not

@@ -236,7 +236,7 @@ public class HeroAttack : MonoBehaviour
             if (at.Health < 0)
                 at.Health = 0;
             // Only these battle types are recorded, so replays do not record again.
-            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Normal || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
+            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                 GameApp.BattleSystem.Recorder.Record_Damage(at, realHealth);
             if (at.mBloodbar != null)
             {
@@ -284,7 +284,7 @@ public class HeroAttack : MonoBehaviour
                         }
                         if (mon != null)
                         {
-                            bool bPlayDead = (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Normal || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack);
+                            bool bPlayDead = (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack);
                             mon.PlayDeathFx("Death1", bPlayDead);
                             mon.PlayDeathSound("Death1");
                         }
@@ -300,7 +300,7 @@ public class HeroAttack : MonoBehaviour
                             building.PlayDeathSound("Death1");
                             at.gameObject.SetActive(false);
                         }
-                        if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Normal)
+                        if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
                             GameApp.TaskSystem.AddPoint(ETaskType.DestroyBuilding, GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(bu.gameObject).FacilityTemplate.Type, 1);
                         //掠夺
                         GameApp.BattleSystem.Plunder(at);
@@ -313,7 +313,7 @@ public class HeroAttack : MonoBehaviour
                     }
                 }
 
-                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Normal || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
+                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                     GameApp.BattleSystem.Recorder.Record_Death(at, "Death1");
             }
         }

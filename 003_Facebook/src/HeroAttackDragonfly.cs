@@ -102,7 +102,7 @@ public class HeroAttackDragonfly : HeroAttack
         }
         if (GameApp.BattleSystem.Context.Settlement != null)
         {
-            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Normal || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
+            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                 GameApp.BattleSystem.Recorder.Record_CreateMonster(monster);
         }
         yield return new WaitForSeconds(1);
@@ -112,7 +112,7 @@ public class HeroAttackDragonfly : HeroAttack
         yield return new WaitForSeconds(Random.Range(0.0f, 3.0f));
         if (GameApp.BattleSystem.Context.Settlement != null)
         {
-            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Normal || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
+            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                 GameApp.BattleSystem.Recorder.Record_StartMove(monster.gameObject.GetComponent<MovementAgent>());
             // AI and movement start only when a settlement exists; otherwise the summon stays
             // idle.

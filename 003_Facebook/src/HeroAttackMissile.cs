@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameApp.BattleSystem;
 
 /// <summary>
 /// Missile hero skill: recharges its energy bar, then after the cast animation fires one homing

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameApp.BattleSystem;
 
 /// <summary>
 /// Fire burst skill: bursts travel room by room along the hero's row in the way it faces, hitting

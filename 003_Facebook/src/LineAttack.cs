@@ -218,7 +218,7 @@ public class LineAttack : AttackObject
     {
         if (null != mFlyingEffect)
         {
-            Destroy(mFlyingEffect);
+            UnityEngine.Object.Destroy(mFlyingEffect);
 
             if(GameApp.msInstance.fps > CommonSettings.FpsOptimizationValue) {
 	            // Hit effect is dropped at low frame rate; DoHit then ends the attack at once
@@ -259,7 +259,7 @@ public class LineAttack : AttackObject
                 {
                     // Entries may already be destroyed by their own playback, hence the null
                     // check.
-                    Destroy(mUndestroyGameObjects[index]);
+                    UnityEngine.Object.Destroy(mUndestroyGameObjects[index]);
                 }
             }
 

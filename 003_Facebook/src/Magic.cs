@@ -72,7 +72,7 @@ public class Magic : MonoBehaviour
 		mDamage = 0;
 		if (GameApp.BattleSystem.Context.Settlement != null)
 		{
-			if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Pvp)
+			if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
 			{
 				// BuffDamage is a fraction added on top of the base. For example, Pvpdamage 100
 				// with BuffDamage 0.25 gives 100 + 25 = 125. The cast truncates, so 0.255 still
@@ -322,7 +322,7 @@ public class Magic : MonoBehaviour
 			if (at.Health < 0f)
 				at.Health = 0f;
 
-			if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Pvp ||
+			if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
 			    GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
 			    GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
 			{
@@ -401,7 +401,7 @@ public class Magic : MonoBehaviour
 
 							at.gameObject.SetActive(false);
 						}
-						if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Pvp)
+						if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
 						{
 							// This lookup goes through building, which is null when the facility
 							// is not a Building.
@@ -422,7 +422,7 @@ public class Magic : MonoBehaviour
 						}
 					}
 				}
-				if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Pvp ||
+				if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                      GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
 				    GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
 				{

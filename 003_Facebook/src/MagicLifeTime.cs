@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameApp.BattleSystem;
 
 /// <summary>
 /// Counts down the life of a summoned monster, then plays its death and removes it. On buildings

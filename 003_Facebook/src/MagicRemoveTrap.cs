@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using GameApp.BattleSystem;
 public class MagicRemoveTrap : Magic 
 {
 	List<GameObject> mUndestroyGameObjects;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Module.Log;
-using Community;
-using Protocol;
 
 
 /// <summary>
@@ -338,7 +335,7 @@ public class MainMenuController : GuiController
         else
         {
             XTable argsTable = new XTable();
-            argsTable["BattleType"] = 1;
+            argsTable["BattleType"] = (int)NextScene.BattleMatch;
             GameApp.GameGui.OpenUI(EUiPanel.Curtain, argsTable);
         }
     }
@@ -411,7 +408,7 @@ public class MainMenuController : GuiController
     {
         XTable argsTable = new XTable();
         // Battle type 10 with the Test flag opens a battle curtain, while matchmaking uses type 1.
-        argsTable["BattleType"] = 10;
+        argsTable["BattleType"] = (int)NextScene.BattleNGAttack;
         argsTable["Test"] = 1;
         GameApp.GameGui.OpenUI(EUiPanel.Curtain, argsTable);
     }

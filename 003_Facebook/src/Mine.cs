@@ -26,7 +26,7 @@ public class Mine : Building
     {
         foreach (CS_Town.ResourceInformation resource in information.Resources)
         {
-            switch (resource.ResourceType)
+            switch ((ECurrencyType)resource.ResourceType)
             {
                 case ECurrencyType.Gold:
                     GoldStock = resource.Number;
@@ -45,7 +45,7 @@ public class Mine : Building
         if (GoldStock > 0)
         {
             CS_Town.ResourceInformation resource = new CS_Town.ResourceInformation();
-            resource.ResourceType = ECurrencyType.Gold;
+            resource.ResourceType = (int)ECurrencyType.Gold;
             // Stocks are saved truncated to whole units and are skipped when zero.
             resource.Number = (int)GoldStock;
             information.Resources.Add(resource);
@@ -54,7 +54,7 @@ public class Mine : Building
         if (MeatStock > 0)
         {
             CS_Town.ResourceInformation resource = new CS_Town.ResourceInformation();
-            resource.ResourceType = ECurrencyType.Meat;
+            resource.ResourceType = (int)ECurrencyType.Meat;
             resource.Number = (int)MeatStock;
             information.Resources.Add(resource);
         }

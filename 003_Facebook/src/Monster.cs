@@ -83,7 +83,7 @@ public class Monster : MonoBehaviour
         // BattleUnit
         BattleUnit battleUnit = go.AddComponent<BattleUnit>();
         battleUnit.Type = BattleUnitType.Monster;
-        battleUnit.Group = template.FlightProperties ? BattleUnitGroup.Flight : BattleUnitGroup.Normal;
+        battleUnit.Group = template.FlightProperties ? BattleUnitGroup.Air : BattleUnitGroup.Land;
         battleUnit.Side = side;
         battleUnit.TemplateId = template.TemplateID;
         battleUnit.SpeciesId = template.Type;
@@ -91,7 +91,7 @@ public class Monster : MonoBehaviour
 
         // MovementAgent
         MovementAgent move = go.AddComponent<MovementAgent>();
-        move.Mode = template.FlightProperties ? MovementAgent.MoveMode.Fly : MovementAgent.MoveMode.Walk;
+        move.Mode = template.FlightProperties ? MovementAgent.MoveMode.Flying : MovementAgent.MoveMode.Landing;
         move.BaseSpeed = template.Speed;
         selfMonster.MovementAgentComp = move;
         // Placement happens here, before any AI exists; col -1 is passed straight through to
@@ -156,7 +156,7 @@ public class Monster : MonoBehaviour
         selfMonster.AIAgentComp = selfComp;
 
         // Flying units get no ground shadow.
-        if (battleUnit.Group == BattleUnitGroup.Normal)
+        if (battleUnit.Group == BattleUnitGroup.Land)
         {
             selfMonster.ShowCharacterShadow();
         }
@@ -249,14 +249,14 @@ public class Monster : MonoBehaviour
         // BattleUnit
         BattleUnit battleUnit = go.AddComponent<BattleUnit>();
         battleUnit.Type = BattleUnitType.Monster;
-        battleUnit.Group = template.FlightProperties ? BattleUnitGroup.Flight : BattleUnitGroup.Normal;
+        battleUnit.Group = template.FlightProperties ? BattleUnitGroup.Air : BattleUnitGroup.Land;
         battleUnit.TemplateId = template.TemplateID;
         battleUnit.SpeciesId = template.Type;
         selfMonster.BattleUnitComp = battleUnit;
 
         // MovementAgent
         MovementAgent move = go.AddComponent<MovementAgent>();
-        move.Mode = template.FlightProperties ? MovementAgent.MoveMode.Fly : MovementAgent.MoveMode.Walk;
+        move.Mode = template.FlightProperties ? MovementAgent.MoveMode.Flying : MovementAgent.MoveMode.Landing;
         move.BaseSpeed = template.Speed;
         selfMonster.MovementAgentComp = move;
         move.StandAt(row, col, posZ);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DataTable;
 using System;
 
 /// <summary>
@@ -402,11 +401,11 @@ public class MovementAgent : MonoBehaviour
     {
         this.mDestination = this.transform.position;
         {
-            // Stops are recorded only in an unfinished CityBuild, NpcDefense or NpcAttack battle,
+            // Stops are recorded only in an unfinished Online, NpcDefense or NpcAttack battle,
             // the same rule Update uses for recording starts.
             if (GameApp.BattleSystem.Context.Settlement != null && !GameApp.BattleSystem.Context.VoluntarilyQuit && !GameApp.BattleSystem.Context.Settlement.IsQuit)
             {
-                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.CityBuild || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
+                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                 {
                     GameApp.BattleSystem.Recorder.Record_StopMove(this);
                 }
@@ -451,7 +450,7 @@ public class MovementAgent : MonoBehaviour
 
             if (GameApp.BattleSystem.Context.Settlement != null && !GameApp.BattleSystem.Context.VoluntarilyQuit && !GameApp.BattleSystem.Context.Settlement.IsQuit)
             {
-                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.CityBuild || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
+                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                 {
                     GameApp.BattleSystem.Recorder.Record_StartMove(this);
                 }
@@ -602,7 +601,7 @@ public class MovementAgent : MonoBehaviour
                 r = GameApp.GameWorld.CurrentTown.GetRoomByLocation(stair.LocationRows == pos.Row ? pos.Row + 1 : pos.Row - 1, pos.Column);
 
                 mOnStair = true;
-                if (GameApp.BattleSystem.Context.Settlement != null && GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.CityBuild)
+                if (GameApp.BattleSystem.Context.Settlement != null && GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
                 {
                     GameApp.TaskSystem.AddPoint(ETaskType.CrossBuilding, GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(stair.GameObject).FacilityTemplate.Type, 1);
                 }

@@ -335,12 +335,12 @@ public class NGController : MonoBehaviour {
                     // through to the panel unchanged.
                     GameApp.GameWorld.PlayerTown.mNpcManager.InitNGBattle();
                     XTable xtable1 = new XTable();
-                    xtable1["BattleType"] = 9;
+                    xtable1["BattleType"] = (int)NextScene.BattleNGDefense;
                     GameApp.GameGui.OpenUI(EUiPanel.Curtain, xtable1);
                     break;
                 case StartType.NpcAttack: //NPC进攻
                     XTable xtable2 = new XTable();
-                    xtable2["BattleType"] = 10;
+                    xtable2["BattleType"] = (int)NextScene.BattleNGAttack;
                     GameApp.GameGui.OpenUI(EUiPanel.Curtain, xtable2);
                     break;
                 case StartType.CanClick: //允许点击

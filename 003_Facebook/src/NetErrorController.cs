@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Community;
-using Module.Log;
 
 /// <summary>
 /// network is timeout,or net error,your can reconnect

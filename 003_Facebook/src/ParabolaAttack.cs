@@ -183,7 +183,7 @@ class ParabolaAttack : AttackObject
     {
         if (null != mFlyingEffect)
         {
-            Destroy(mFlyingEffect);
+            UnityEngine.Object.Destroy(mFlyingEffect);
 
             if (GameApp.msInstance.fps > CommonSettings.FpsOptimizationValue)
             {
@@ -210,7 +210,7 @@ class ParabolaAttack : AttackObject
         // Covers a bullet still alive if BeforeHit was skipped.
         if (null != mFlyingEffect)
         {
-            Destroy(mFlyingEffect);
+            UnityEngine.Object.Destroy(mFlyingEffect);
             mFlyingEffect = null;
         }
 
@@ -230,7 +230,7 @@ class ParabolaAttack : AttackObject
             {
                 if (null != mUndestroyGameObjects[index])
                 {
-                    Destroy(mUndestroyGameObjects[index]);
+                    UnityEngine.Object.Destroy(mUndestroyGameObjects[index]);
                 }
             }
 

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using BelroRio;
-using BelroRio.SDKManager.MsMarketPurchase;
-using BelroRio.SDKManager;
+using static BelroRio.SDKManager.MsMarketPurchase;
 using System.Collections.Generic;
 using System;
 using GA;

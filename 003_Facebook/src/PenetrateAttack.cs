@@ -140,8 +140,8 @@ internal class PenetrateAttack : AttackObject
                     // the forward leg is expected to end.
                     decelerationStartTime += Time.time;
 
-                    mForewardFlyAgent = new LineFlyAgent(Time.time, attackPoint, bulletTargetPoint, speed, acceleration, mFlyingEffect, rotationType);
-                    mForewardFlyAgent.Move += new MoveEvent(OnMove);
+                    mForewardFlyAgent = new LineFlyAgent(Time.time, attackPoint, bulletTargetPoint, speed, acceleration, mFlyingEffect, rotationType, caster.gameObject);
+                    mForewardFlyAgent.Move += new LineFlyAgent.MoveEvent(OnMove);
 
                     if (turnBack)
                     {
@@ -154,8 +154,9 @@ internal class PenetrateAttack : AttackObject
                             turnBackSpeed,
                             turnBackAcceleration,
                             mFlyingEffect,
-                            rotationType);
-                        mBackwardFlyAgent.Move += new MoveEvent(OnMove);
+                            rotationType,
+                            caster.gameObject);
+                        mBackwardFlyAgent.Move += new LineFlyAgent.MoveEvent(OnMove);
                     }
 
                     

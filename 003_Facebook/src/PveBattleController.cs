@@ -327,7 +327,7 @@ public class PveBattleController : GuiController
             // battle type and level id.
             GameApp.GameWorld.PlayerTown.mNpcManager.InitBattle(temp.TemplateID);
             XTable info = new XTable();
-            info["BattleType"] = EBattleType.NPC;
+            info["BattleType"] = (int)NextScene.BattleNpc;
             info["TemplateId"] = temp.TemplateID;
             GameApp.GameGui.OpenUI(EUiPanel.Curtain, info);
         }

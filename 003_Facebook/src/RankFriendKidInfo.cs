@@ -72,7 +72,7 @@ public class RankFriendKidInfo : MonoBehaviour {
 	private void OnclickVisit ()
 	{
 		XTable x = new XTable ();
-		x ["BattleType"] = EBattleType.Friend;
+		x ["BattleType"] = (int)NextScene.Visit;
 		x ["PlayerId"] = mKid.mPlayerId;
 		x ["RegionName"] = mKid.mRegionName;
 		x ["VisitType"] = EVisitType.Personal;

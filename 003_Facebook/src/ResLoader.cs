@@ -82,10 +82,12 @@ public class ResLoader : MonoBehaviour
         this.Add(new StreamingAssetInfo("SkillTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("BuildTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("BuffTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
+        this.Add(new StreamingAssetInfo("BulletTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("FacilityTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("MonsterTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("CastleTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("InvokeFunctionTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
+        this.Add(new StreamingAssetInfo("AttackStylesTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("ShopTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("AttackTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));
         this.Add(new StreamingAssetInfo("MagicTemplate.dat", EStreamingAssetFolder.Master, EStreamingAssetType.Datasheet, 0));

@@ -88,7 +88,8 @@ internal class RollingStoneAttack : AttackObject
                     AttackParam.Float("StartSpeed"), 
                     AttackParam.Float("StartAcceleration"), 
                     mFlyingEffect, 
-                    ERotationType.None);
+                    ERotationType.None,
+                    caster.gameObject);
                 
                 mUndestroyGameObjects.Add(mFlyingEffect);
 

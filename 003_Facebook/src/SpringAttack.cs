@@ -174,7 +174,7 @@ class SpringAttack : AttackObject
                     }
                 }
                 ////战报记录飞人单位
-                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Attack ||
+                if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                     GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
                     GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                 {

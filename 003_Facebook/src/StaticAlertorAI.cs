@@ -84,7 +84,7 @@ public class StaticAlertorAI : AIAgent
                                 m.AIAgentComp.enabled = true;
 
                                 if (GameApp.BattleSystem.Context.Settlement != null)
-                                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Raid ||
+                                    if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                                         GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
                                         GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                                         GameApp.BattleSystem.Recorder.Record_CreateMonster(m);
@@ -119,7 +119,7 @@ public class StaticAlertorAI : AIAgent
                         }
                         m.AIAgentComp.enabled = true;
                         if (GameApp.BattleSystem.Context.Settlement != null)
-                            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Raid ||
+                            if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online ||
                                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
                                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                                 GameApp.BattleSystem.Recorder.Record_CreateMonster(m);

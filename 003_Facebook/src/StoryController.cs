@@ -1730,13 +1730,13 @@ public class StoryController : MonoBehaviour
                             // InitNGBattle must run before the curtain opens, so the guided
                             // defense battle starts with the NPC setup already in place.
                             XTable tNGData = new XTable();
-                            tNGData["BattleType"] = (int)BattleType.DEFENSE_NG;
+                            tNGData["BattleType"] = (int)NextScene.BattleNGDefense;
                             GameApp.GameGui.OpenUI(EUiPanel.Curtain, tNGData);
                             
                             break ;
                         case StartType.NpcAttack :
                             XTable tNG2Data = new XTable();
-                            tNG2Data["BattleType" ] = (int)BattleType.ATTACK_NG;
+                            tNG2Data["BattleType" ] = (int)NextScene.BattleNGAttack;
                             GameApp.GameGui.OpenUI(EUiPanel.Curtain, tNG2Data);
                             break ;
                         case StartType.CanClick :

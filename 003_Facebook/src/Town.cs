@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GDGeek;
 using Facebook;
 
 /// <summary>
@@ -2132,7 +2131,7 @@ public class Town
         ExpeditionsArmy.Clear();
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         BattleSettlement = new BattleSettlement();
-        if (battleType == EBattleType.Attack
+        if (battleType == EBattleType.Online
             || battleType == EBattleType.NGAttack
             || battleType == EBattleType.Test
             || battleType == EBattleType.NpcAttack
@@ -2197,7 +2196,7 @@ public class Town
         GameApp.ReplaySystem.SendWaitReplay();
         GameApp.GameGui.HiddenRange();
         GameApp.GameWorld.PlayerTown.BattleSettlement.AttackHeroExpDic.Clear();
-        if (BattleSettlement.BattleType == EBattleType.Attack)
+        if (BattleSettlement.BattleType == EBattleType.Online)
         {
             // Troop counts change in every attack branch, so the monster flag is raised and
             // Monsters goes out with the next partial save.

@@ -57,8 +57,8 @@ public class VisitController : GuiController
     private void OnclickHome()
     {
         XTable table = new XTable();
-        // Going home is routed through the curtain panel as a BackHome battle type.
-        table["BattleType"] = (int)EBattleType.BackHome;
+        // Going home is routed through the curtain panel.
+        table["BattleType"] = (int)NextScene.VisitToMain;
 
         GameApp.GameGui.OpenUI(EUiPanel.Curtain, table);
     }

@@ -1,4 +1,3 @@
-using AnimationOrTween;
 
 /// <summary>
 /// Dialog shown when the player has no monsters; confirming sends them to the first barracks'

@@ -1,4 +1,3 @@
-using AnimationOrTween;
 
 /// <summary>
 /// Lets the player pick a payment method for the product already chosen in Pay.

@@ -1,4 +1,3 @@
-using AnimationOrTween;
 
 /// <summary>
 /// Warns that an action will remove the player's active shield.

@@ -1,4 +1,3 @@
-using AnimationOrTween;
 using System;
 using UnityEngine;
 

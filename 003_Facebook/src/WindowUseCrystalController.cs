@@ -252,7 +252,7 @@ public class WindowUseCrystalController : GuiController
 			// spending to the callback.
 			if (GameApp.GameWorld.PlayerTown.IsEnoughCurrency (ECurrencyType.Crystal, mCrystal)) {
 				// Finishes the work of the facility currently chosen in the GUI.
-				GameApp.GameWorld.PlayerTown.FinishWorkeNow (mCrystal, GameApp.GameGui.ChoisedFacility);
+				GameApp.GameWorld.PlayerTown.FinishWorkeNow (mCrystal, GameApp.GameGui.ChoisedFacility as Building);
 
 				GA.SettingsGA.SetCustomArea (GameApp.GameWorld.PlayerTown.PalaceLevel.ToString ("000"));
 				GA.API.Design.NewEvent ("use_crystal:finish_build", (float)mCrystal);

@@ -1,4 +1,3 @@
-using AnimationOrTween;
 
 /// <summary>
 /// Confirms using hero blood; the action itself is the caller's OnClickYes callback.

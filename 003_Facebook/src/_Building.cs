@@ -46,13 +46,6 @@ public enum EPrepareBuildResult
 	[Obfuscation(Exclude = true)]
 	NoMoreWorker
 }
-public enum EBuildingState
-{
-	Free = 1,
-	Work,
-	Upgrade,
-	Destroyed,
-}
 public enum EBuildingType
 {
 	Palace = 1,

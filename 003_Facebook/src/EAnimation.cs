@@ -1,0 +1,7 @@
+/// <summary>
+/// Names of the monsters' animation clips.
+/// </summary>
+public enum EAnimation
+{
+    Victory,
+}
