@@ -7,7 +7,7 @@
 //   PlayerLoop.PassRealtime(float s)    real time passes with no frame (the app is in the background).
 //   PlayerLoop.Quit()                   sends OnApplicationQuit to every active behaviour (once; Application.Quit
 //                                       only asks: the host calls this when it ends its loop).
-//   PlayerLoop.Reset()                  destroys every object at once, with no message; clears time, the quit
+//   PlayerLoop.Reset()                  destroys every object at once (OnDestroy, as a scene unload); clears time, the quit
 //                                       flag, coroutines, invokes, pending destroys and level loads, registered
 //                                       scenes, the Resources cache and Errors; seeds Random with 0; sets
 //                                       Application's paths and targetFrameRate back to their defaults.
@@ -120,11 +120,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in msObjects)
-			{
-				foreach (Component c in go.mComponents) c.mDestroyed = true;
-				go.mDestroyed = true;
-			}
+			// As a scene unload: every behaviour gets its OnDestroy, so the game's own lists let go of it.
+			foreach (GameObject go in msObjects.ToArray())
+				if (!go.mDestroyed) DestroyTree(go);
 			foreach (Coroutine c in msCoroutines) c.mDone = true;
 			msObjects.Clear();
 			msBehaviours.Clear();
