@@ -621,9 +621,9 @@ using System;
      }
 
      /// <summary>
-     /// Medals are put in ascending order, and each slot takes the first remaining entry with that
-     /// medal. Index 0 gets rank 1, so medals 30, 10, 20 give ranks 1, 2, 3 to the entries with 10,
-     /// 20 and 30. Entries with equal medals keep their list order.
+     /// Medals are put in ascending order and read from the highest down; each slot takes the first
+     /// remaining entry with that medal. Medals 30, 10, 20 give ranks 1, 2, 3 to the entries with 30,
+     /// 20 and 10 (mended: the fewest medals ranked first). Equal medals keep their list order.
      /// </summary>
      private void Rank()
      {
@@ -639,7 +639,7 @@ using System;
          List<RankFriendKid> mList = new List<RankFriendKid>();
          for (int i = 0; i < mDatas.Length; i++)
          {
-             int medal = mDatas[i];
+             int medal = mDatas[mDatas.Length - 1 - i];
              foreach (var kid in mRankList)
              {
                  if (kid.mMedal == medal)

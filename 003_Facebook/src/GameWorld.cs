@@ -328,6 +328,10 @@ public class GameWorld : KernelSystem
 
 	public void GetDaily()
 	{
+		// Tells the server that the daily medal gift was taken; it answers SC_DAILYMEDALGIFTFETCH.
+		XTable xTable = new XTable();
+		xTable["ProtoName", new object[0]] = "CS_DAILYMEDALGIFTFETCH";
+		GameApp.SendServerXtable(xTable);
 	}
 
 	public void OnSC_DailyMedalGiftFetch(XTable message)

@@ -694,7 +694,8 @@ public class Town
             // frame.
             if (mUpdateTimeLeft >= 0.5f)
             {
-                foreach (Facility facility in this.Facilities.Values)
+                // A copy, as in UpdateActive: a palace that finishes its upgrade here adds stairs.
+                foreach (Facility facility in new List<Facility>(this.Facilities.Values))
                 {
                     facility.Update(mUpdateTimeLeft);
                 }

@@ -30,6 +30,19 @@ namespace GameServer
         /// <summary>ERecordAction.CancelBuild: "code,template,facilityId" in a save's RecordAction.</summary>
         public const string CancelBuildAction = "5";
 
+        /// <summary>ERecordAction.BEHAVIOUR_REFREASHSKILL: "code,heroTemplate,level", a passive skill re-roll paid for.</summary>
+        public const string RefreshSkillAction = "24";
+
+        /// <summary>
+        /// The passive skills a re-roll draws from: template id and level, the rows of the shipped
+        /// PassiveSkillTemplate.dat.
+        /// </summary>
+        private static readonly (int Id, int Level)[] PassiveSkills =
+        {
+            (11, 1), (12, 2), (13, 3), (14, 4),
+            (21, 1), (22, 2), (23, 3), (24, 4),
+        };
+
         private const string Region = "local";
 
         private class Account
@@ -47,6 +60,7 @@ namespace GameServer
         private readonly HashSet<string> mRevenged = new HashSet<string>();
         private int mLoginCount;
         private int mMailCount;
+        private readonly Random mRandom = new Random();
 
         private static int Now
         {
@@ -80,6 +94,7 @@ namespace GameServer
                 else if (protoName == "CS_TOWN")
                 {
                     SaveTown(account, message);
+                    RefreshSkills(connection, message);
                 }
                 else if (protoName == "CS_CHANGENAME")
                 {
@@ -228,6 +243,23 @@ namespace GameServer
                 string[] args = action.Split(',');
                 if (args[0] == CancelBuildAction && args.Length > 2)
                     account.Town["O"] = string.Join("+", Records(account.Town.String("O")).Where(record => FacilityId(record) != args[2]));
+            }
+        }
+
+        /// <summary>
+        /// Each passive skill re-roll in a save's RecordAction is answered with SC_REFRESHSKILL: one of
+        /// the skills of the level paid for, drawn at random, for the hero to learn.
+        /// </summary>
+        private void RefreshSkills(Connection connection, XTable message)
+        {
+            foreach (string action in message.String("ac").Split(';'))
+            {
+                string[] args = action.Split(',');
+                if (args[0] != RefreshSkillAction || args.Length < 3)
+                    continue;
+                int[] skills = PassiveSkills.Where(skill => skill.Level.ToString() == args[2]).Select(skill => skill.Id).ToArray();
+                if (skills.Length > 0)
+                    connection.Send(Reply("SC_REFRESHSKILL", "templateId", skills[mRandom.Next(skills.Length)]));
             }
         }
 

@@ -220,6 +220,11 @@ namespace UnityEngine
 			if (mDefault == null) mDefault = newName;
 		}
 
+		internal void CopyClipsTo(Animation copy)
+		{
+			foreach (KeyValuePair<string, AnimationState> kv in mStates) copy.AddClip(kv.Value.mClip, kv.Key);
+		}
+
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState s = this[name];

@@ -407,7 +407,12 @@ namespace UnityEngine
 			root.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> kv in new List<KeyValuePair<Object, Object>>(map))
 				if (kv.Key is Component c && !(c is Transform))
+				{
 					CopyFields(c, (Component)kv.Value, map);
+					// An Animation's clips are serialised with it too.
+					if (c is Animation animation)
+						animation.CopyClipsTo((Animation)kv.Value);
+				}
 			root.transform.position = position;
 			root.transform.rotation = rotation;
 			AddToScene(root);

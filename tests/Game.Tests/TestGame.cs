@@ -23,6 +23,8 @@ static class TestGame
 		while (ShareBuffer.SendList(ShareBuffer.Operate.PopFront, null) != null) { }
 		Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
+		// A fresh install: the saved settings are static, and the last test's stay until cleared.
+		LocalSaved.Instance.Clear(0);
 		Application.RegisterScene("main", Player.Program.BuildMainScene);
 		Application.LoadLevel("main");
 		PlayerLoop.Frame();
@@ -32,6 +34,11 @@ static class TestGame
 		camera.AddComponent<Camera>();
 		// The PvE map's manager, switched off: its map and icons are scene UI, which is not written.
 		new GameObject("PveLevelManager").AddComponent<PveLevelManager>().enabled = false;
+		// The guide's arrows and talk boxes, which it hides when it ends (NGController.Update).
+		foreach (string guide in new[] { "HelpArrows", "NPCtalk", "NPCtalk2", "NPCtalk3" })
+		{
+			new GameObject(guide);
+		}
 		if (loadData)
 		{
 			LoadData();
@@ -47,6 +54,14 @@ static class TestGame
 			{
 				Art(model);
 			}
+			// The blood bar's prefab carries one bar per colour (BloodBar.InitObject).
+			GameObject blood = Resources.Load<GameObject>("Effect/Prefabs/Blood");
+			foreach (string bar in new[] { "Bloodbase", "Bloodblue", "Bloodgray", "Bloodgreen", "Bloodlightblue", "Bloodred", "Bloodviolet", "Bloodyellow" })
+			{
+				new GameObject(bar).transform.parent = blood.transform;
+			}
+			// A unit's shadow is drawn by its prefab's renderer.
+			Resources.Load<GameObject>("Effect/Prefabs/Charactershadow").AddComponent<MeshRenderer>();
 		}
 	}
 
@@ -83,13 +98,14 @@ static class TestGame
 	}
 
 	/// <summary>
-	/// The player's town as the server sends it after a login: SC_LOGIN with the server's time, then SC_TOWN.
+	/// The player's town as the server sends it after a login, through GameApp's own dispatch. The client
+	/// takes one packet a frame, so a connect result queued before it may delay it by a frame.
 	/// </summary>
 	public static Town Login(XTable town)
 	{
-		Receive(Message("SC_LOGIN", "ReturnCode", 0, "ServerTime", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), "RegionName", "r1", "LoginId", 1));
 		town["ProtoName"] = "SC_TOWN";
 		Receive(town);
+		RunUntil(() => GameApp.GameWorld.PlayerTown != null, 10);
 		return GameApp.GameWorld.PlayerTown;
 	}
 
@@ -123,7 +139,7 @@ static class TestGame
 	static string LongKey(string shortKey)
 	{
 		Dictionary<string, string> keys = (Dictionary<string, string>)typeof(GameApp)
-			.GetField("msNewKeyCS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			.GetField("msNewKeyCS", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 		foreach (KeyValuePair<string, string> key in keys)
 		{
 			if (key.Value == shortKey)
@@ -158,7 +174,12 @@ static class TestGame
 		{
 			return;
 		}
-		prefab.AddComponent<Animation>();
+		// The clips a unit plays in town: standing, wandering, cheering, a hero asleep (Monster.Update).
+		Animation clips = prefab.AddComponent<Animation>();
+		foreach (string clip in new[] { "Stand", "Victory", "Sleep" })
+		{
+			clips.AddClip(new AnimationClip(), clip);
+		}
 		prefab.AddComponent<AnimationController>();
 		foreach (string point in new[] { "AttackPoint", "HeadPoint", "StandPoint", "LeftTopPoint", "RightBottomPoint", "Stock" })
 		{

@@ -1,0 +1,211 @@
+extern alias server;
+
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Web;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The account jobs (JOBS.md §2 A 2-7) through the game as GameApp joins it, against the server
+/// stand-in on loopback at CommonSettings.Port. There is no Loading panel here: the tests call what
+/// it calls (the version check once connected, then the tutorial for a new player or the login for a
+/// registered one).
+/// </summary>
+[Collection("Engine")]
+public class AccountJobTests
+{
+	static server::GameServer.Server StartServer()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		server::GameServer.Server gameServer = new server::GameServer.Server(CommonSettings.Port, httpPort);
+		gameServer.Start();
+		return gameServer;
+	}
+
+	/// <summary>Frames with short sleeps until the server's replies have brought what is awaited.</summary>
+	static void WaitFor(Func<bool> done)
+	{
+		for (int i = 0; i < 600 && !done(); i++)
+		{
+			PlayerLoop.Frame();
+			Thread.Sleep(5);
+		}
+		Assert.True(done());
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	/// <summary>The Loading panel's version step: CS_VERDESC once connected, answered by SC_VERDESC.</summary>
+	static void CheckVersion()
+	{
+		WaitFor(() => GameApp.ClientSocket.Connected);
+		GameApp.GameWorld.SendVerDesc();
+		WaitFor(() => GameApp.mIsNewVersion && GameApp.ResLoader.Progress >= 1f);
+	}
+
+	/// <summary>
+	/// A fresh install's first run: the version check, then, unregistered, the tutorial, whose first
+	/// node asks for the account (StartType.InputName) and waits for the town.
+	/// </summary>
+	static Town FirstRun()
+	{
+		TestGame.Start();
+		// The guide's talk box comes in with its prefab's animation (NGController's Play step).
+		GameObject.Find("NPCtalk").AddComponent<Animation>().AddClip(new AnimationClip(), "NPCIn");
+		GameApp.mIsNewVersion = false;
+		NGController.mIsNGing = false;
+		CheckVersion();
+		Assert.False(GameApp.AccountSystem.IsRegistered());
+		GameApp.msInstance.GetNGController().StartNG();
+		WaitFor(() => GameApp.GameWorld.PlayerTown != null);
+		return GameApp.GameWorld.PlayerTown;
+	}
+
+	/// <summary>A network cut: the server stand-in closes its side of every connection.</summary>
+	static void DropConnections(server::GameServer.Server gameServer)
+	{
+		List<server::GameServer.Connection> connections = (List<server::GameServer.Connection>)typeof(server::GameServer.Server)
+			.GetField("mConnections", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gameServer);
+		lock (connections)
+		{
+			foreach (server::GameServer.Connection connection in connections)
+			{
+				connection.Close();
+			}
+		}
+	}
+
+	[Fact]
+	public void FirstRunMakesAnAccountWhoseTownIsSavedThroughADropAndComesBackAtTheNextLogin()
+	{
+		using (server::GameServer.Server gameServer = StartServer())
+		{
+			Town town = FirstRun();
+			XTable account = XDataExchange.Lua.GetTable(XFile.LoadPersisitentFile("Account/AccountInfo.data"));
+			Assert.Equal(GameApp.AccountSystem.mAccountId, account.Int("AccountId"));
+			Assert.Equal(GameApp.AccountSystem.mCheckString, account.String("CheckString"));
+			Assert.True(GameApp.AccountSystem.IsRegistered());
+			Assert.Equal("*" + account.Int("AccountId"), town.NickName);
+			Assert.Equal(server::GameServer.World.StartingFacilities.Length, town.Facilities.Count);
+			WaitFor(() => LocalSaved.Instance.NG == 1);
+
+			// The connection drops; a shield bought meanwhile waits for the login that the reconnect
+			// (3 s later) sends as CS_RELOGIN, then goes up in the 5 s save.
+			NetClient dropped = GameApp.ClientSocket;
+			DropConnections(gameServer);
+			WaitFor(() => !GameApp.msInstance.mIsLogin);
+			ShopTemplate shield = ShopTemplate.GetTemplate(1);
+			town.AddProtect(shield);
+			WaitFor(() => GameApp.ClientSocket != dropped && GameApp.msInstance.mIsLogin);
+			for (int i = 0; i < 200; i++)
+			{
+				PlayerLoop.Frame();
+				Thread.Sleep(2);
+			}
+			WaitFor(() => ShareBuffer.SendList(ShareBuffer.Operate.GetFirst, null) == null);
+			Thread.Sleep(200);
+
+			// The next start logs in with the stored account and gets the saved town back.
+			NetClient before = GameApp.ClientSocket;
+			GameApp.ReloadLevel();
+			PlayerLoop.Frame();
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			new GameObject("PveLevelManager").AddComponent<PveLevelManager>().enabled = false;
+			CheckVersion();
+			GameApp.msInstance.InitTemplateConfig();
+			Assert.True(GameApp.AccountSystem.IsRegistered());
+			GameApp.AccountSystem.LoginAccount();
+			WaitFor(() => GameApp.GameWorld.PlayerTown != null);
+			Town back = GameApp.GameWorld.PlayerTown;
+			Assert.Equal(town.PlayerId, back.PlayerId);
+			Assert.Equal(100 - shield.Price, (int)back.CrystalNumber);
+			Assert.Equal(shield.Value, back.ProtectTime);
+			before.Dispose();
+			GameApp.ClientSocket.Dispose();
+		}
+	}
+
+	[Fact]
+	public void RenameTakesOnlyANameNoOtherCastleHolds()
+	{
+		using (server::GameServer.Server gameServer = StartServer())
+		{
+			Town first = FirstRun();
+			Assert.True(GameApp.AccountSystem.mIsCanChangeName);
+			GameApp.AccountSystem.ChangeName("Lancelot");
+			WaitFor(() => first.NickName == "Lancelot");
+			Assert.False(GameApp.AccountSystem.mIsCanChangeName);
+			GameApp.ClientSocket.Dispose();
+
+			// Another install: its castle may not take the name the first one holds.
+			Town second = FirstRun();
+			Assert.False(WordsFilter.CheckWords("Sir,Kay"));
+			GameApp.AccountSystem.ChangeName("Lancelot");
+			WaitFor(() => GameApp.AccountSystem.mNameUsedTips == -1);
+			Assert.StartsWith("*", second.NickName);
+			Assert.True(GameApp.AccountSystem.mIsCanChangeName);
+			GameApp.AccountSystem.ChangeName("Gawain");
+			WaitFor(() => second.NickName == "Gawain");
+			GameApp.ClientSocket.Dispose();
+		}
+	}
+
+	[Fact]
+	public void SettingsKeepVolumesAndPushAndFeedbackIsPosted()
+	{
+		TestGame.Start();
+		GameApp.SetMusicVolume(0.25f);
+		GameApp.SetSoundVolume(0.5f);
+		GameApp.msInstance.PushControl(0);
+		// The setting's button toggles it back on.
+		GameApp.msInstance.PushControl(LocalSaved.Instance.IsOpenPush == 0 ? 1 : 0);
+		LocalSaved saved = new LocalSaved();
+		saved.LoadFile();
+		Assert.Equal(0.25f, saved.MusicVolume);
+		Assert.Equal(0.5f, saved.SoundVolume);
+		Assert.Equal(1, saved.IsOpenPush);
+		Assert.Equal(0.25f, GameApp.msInstance.GetComponent<AudioSource>().volume);
+		List<XTable> sent = TestGame.Sent().FindAll(m => m.String("ProtoName") == "CS_PUSHCONTROL");
+		Assert.Equal(new[] { 0, 1 }, sent.ConvertAll(m => m.Int("isopen")));
+
+		// Feedback goes to Config.dat's GetFeedBackUrl (port 5500), as a form.
+		using (HttpListener web = new HttpListener())
+		{
+			web.Prefixes.Add("http://127.0.0.1:5500/");
+			web.Start();
+			NameValueCollection form = null;
+			Thread listen = new Thread(() =>
+			{
+				while (form == null)
+				{
+					HttpListenerContext context = web.GetContext();
+					string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+					context.Response.Close();
+					if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/feedback")
+					{
+						form = HttpUtility.ParseQueryString(body);
+					}
+				}
+			});
+			listen.IsBackground = true;
+			listen.Start();
+			GameApp.WWWFileHandle.UploadFeedback("Anonymous", "0", "The gate sticks");
+			WaitFor(() => form != null);
+			Assert.Equal("Anonymous", form["Name"]);
+			Assert.Equal("0", form["Id"]);
+			Assert.Equal("The gate sticks", form["Content"]);
+		}
+		GameApp.ClientSocket.Dispose();
+	}
+}

@@ -1,0 +1,268 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The army jobs on the shipped data: troops trained in the barracks (by time, up to the town's
+/// population, cancelled, finished with crystals), troop and spell levels researched in the
+/// laboratory, technologies learned and reset, and spell points refilled in the magic room. The
+/// town comes from SC_TOWN; the jobs are driven the way their panels call the buildings, and a
+/// crystal price is confirmed on the game's own WindowUseCrystal panel.
+/// </summary>
+[Collection("Engine")]
+public class ArmyJobTests
+{
+	const int PalaceLevel2 = 3, Stair = 466, Barracks1 = 128, Laboratory1 = 149, Laboratory2 = 150, MagicRoom1 = 170;
+
+	/// <summary>
+	/// One facility of the Facilities text: id, template, floor, column and the building's own fields.
+	/// </summary>
+	static string Place(int id, int template, int row, int column, string resources = "", string producing = "",
+		string researchs = "", int points = 0, int pointStart = 0, int produceStart = 0, string researching = "")
+	{
+		return string.Join("~", id, id, template, row, column, 0, resources, "", 1, 0, producing, researchs, points,
+			pointStart, produceStart, 0, researching);
+	}
+
+	/// <summary>
+	/// The game started offline: the client lets go of its connection, so no save goes out (and
+	/// clears the town's change marks), whatever listens on the server's port.
+	/// </summary>
+	static void Start()
+	{
+		TestGame.Start();
+		GameApp.ClientSocket.Dispose();
+		LocalSaved.Instance.NG = 1000;
+	}
+
+	/// <summary>
+	/// The player's town, logged in: a level 2 palace (past the tutorial) holding the given gold and
+	/// meat, stairs, and the given buildings.
+	/// </summary>
+	static Town Login(int gold, int meat, int crystals, string monsters, params string[] buildings)
+	{
+		XTable town = TestGame.Message("SC_TOWN", "Level", 1, "NickName", "player", "CastleLevel", 2, "CastleStyle", "0,1",
+			"CrystalNumber", crystals, "Monsters", monsters, "Facilities", string.Join("+", new[] {
+				Place(1, Stair, 0, 0), Place(2, PalaceLevel2, 0, 1, "3/" + gold + "*4/" + meat), Place(3, Stair, 1, 4) }.Concat(buildings)));
+		TestGame.Login(town);
+		// The client takes one queued packet a frame: a connect's result queued just before comes first.
+		TestGame.RunUntil(() => GameApp.GameWorld.PlayerTown != null, 30);
+		return GameApp.GameWorld.PlayerTown;
+	}
+
+	/// <summary>
+	/// The WindowUseCrystal panel as the UI scene holds it (its parts blank), under a UI Root that GameGui finds.
+	/// </summary>
+	static WindowUseCrystalController CrystalWindow()
+	{
+		GameObject root = new GameObject("UI Root");
+		new GameObject("Camera").AddComponent<Camera>().transform.parent = root.transform;
+		GameObject panels = new GameObject("UIPanel");
+		panels.transform.parent = root.transform;
+		new GameObject("Alert").AddComponent<AlertController>().transform.parent = panels.transform;
+		GameObject panel = new GameObject(EUiPanel.WindowUseCrystal.ToString());
+		panel.transform.parent = panels.transform;
+		panel.SetActive(false);
+		WindowUseCrystalController window = panel.AddComponent<WindowUseCrystalController>();
+		foreach (FieldInfo field in typeof(WindowUseCrystalController).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+		{
+			GameObject part = new GameObject(field.Name);
+			part.transform.parent = panel.transform;
+			field.SetValue(window, field.FieldType == typeof(GameObject) ? part : part.AddComponent(field.FieldType.Name));
+		}
+		Assert.True(GameApp.GameGui.Init());
+		return window;
+	}
+
+	/// <summary>
+	/// The player presses Yes on the open crystal window.
+	/// </summary>
+	static void Yes(WindowUseCrystalController window)
+	{
+		Assert.True(window.gameObject.activeSelf);
+		PlayerLoop.Frame();
+		window.ButtonYes.OnClick();
+	}
+
+	/// <summary>
+	/// What the next town save (CS_TOWN, every five seconds while connected) carries: the changed town
+	/// fields and the player's recorded actions.
+	/// </summary>
+	static XTable Save(Town town)
+	{
+		XTable save = town.GetTownXTable(false);
+		save["RecordAction"] = GameApp.GameWorld.GetRecordAction();
+		return save;
+	}
+
+	static void Seconds(float seconds)
+	{
+		PlayerLoop.Run((int)(seconds * 30));
+	}
+
+	[Fact]
+	public void TroopsTrainInTheBarracksUpToThePopulationCap()
+	{
+		// 17 orcs in a town of 20; the level 1 barracks trains for meat, 20 a troop, 5 seconds each.
+		Start();
+		Town town = Login(0, 100, 0, "1/17", Place(4, Barracks1, 0, 3));
+		Barracks barracks = town.Barracks[0];
+		MonsterTemplate orc = GameWorld.GetMonsterTemplateByType(EMonsterType.Orc);
+		MonsterTemplate goblin = GameWorld.GetMonsterTemplateByType(EMonsterType.Goblin);
+
+		// Clicks on the train panel's troop icons (MonsterIcon).
+		foreach (MonsterTemplate troop in new[] { orc, orc, orc, goblin, goblin, goblin })
+		{
+			barracks.ProductOneMonster(troop);
+		}
+		// The sixth finds no meat left: it is not queued.
+		Assert.Equal(0, (int)town.MeatStockTotal);
+		Assert.Equal(2, barracks.MonstersProducting[EMonsterType.Goblin]);
+		// A goblin taken off the queue (a click on its TrainingIcon) gives its meat back.
+		barracks.DeleteOneProducting(goblin);
+		Assert.Equal(20, (int)town.MeatStockTotal);
+		Assert.Equal(4, barracks.MonsterProductingPopula);
+
+		// The three orcs join the town; the goblin would pass the cap of 20, so the barracks waits.
+		Seconds(20);
+		Assert.Equal(20, town.Monsters[EMonsterType.Orc]);
+		Assert.False(town.Monsters.ContainsKey(EMonsterType.Goblin));
+		Assert.True(barracks.IsPauseProducting);
+		Assert.Equal(new[] { EMonsterType.Goblin }, barracks.ProductingList);
+
+		XTable save = Save(town);
+		Assert.Equal("1/20", save.String("Monsters"));
+		Assert.Contains("1,1001,3", save.String("RecordAction").Split(';'));
+		Assert.Contains("1,1041,2", save.String("RecordAction").Split(';'));
+		Assert.Contains("13,1041,1", save.String("RecordAction").Split(';'));
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
+	public void TrainingLoadedFromTheTownIsFinishedNowForCrystals()
+	{
+		// The town comes back with two orcs and a goblin in training, the head started 2 seconds ago.
+		Start();
+		Town town = Login(0, 0, 5, "", Place(4, Barracks1, 0, 3, producing: "1/2*3/1", produceStart: GameApp.GameSystemTime - 2));
+		Barracks barracks = town.Barracks[0];
+		Assert.InRange(barracks.GetTimeLeftTotal(), 12, 13);
+		WindowUseCrystalController window = CrystalWindow();
+
+		// The barracks' "finish now": 13 seconds cost one crystal, confirmed on the crystal window.
+		barracks.FinishNow();
+		Yes(window);
+		Assert.Equal(4, (int)town.CrystalNumber);
+		Assert.Equal(2, town.Monsters[EMonsterType.Orc]);
+		Assert.Equal(1, town.Monsters[EMonsterType.Goblin]);
+		Assert.Empty(barracks.ProductingList);
+		Assert.Equal(0, barracks.MonsterProductingPopula);
+
+		XTable save = Save(town);
+		Assert.Equal("1/2*3/1", save.String("Monsters"));
+		Assert.Equal(4, save.Int("CrystalNumber"));
+		Assert.Matches("^6,1[23](\\.[0-9]+)?,2,0$", save.String("RecordAction"));
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
+	public void TroopAndSpellLevelsAreResearchedInTheLaboratory()
+	{
+		Start();
+		Town town = Login(500, 1000, 1, "", Place(4, Laboratory1, 1, 0));
+		Laboratory laboratory = town.Laboratory;
+
+		// The research panel (ResearchMonsterInfo) starts the orcs' next level for 500 gold; the lab
+		// takes one research at a time.
+		laboratory.LevelUpStart(GameWorld.GetMonsterTemplateByType(EMonsterType.Orc));
+		laboratory.LevelUpStart(GameWorld.GetMagicTemplateByType(EMagicType.LightningStorm, town));
+		Assert.Equal(0, (int)town.GoldStockTotal);
+		Assert.Equal(1000, (int)town.MeatStockTotal);
+		Seconds(61);
+		Assert.False(laboratory.IsResearching);
+		Assert.Equal(1002, GameWorld.GetMonsterTemplateByType(EMonsterType.Orc).TemplateID);
+
+		// The storm's next level for 1000 meat, finished at once for a crystal (the panel's finish now).
+		laboratory.LevelUpStart(GameWorld.GetMagicTemplateByType(EMagicType.LightningStorm, town));
+		Assert.True(laboratory.LevelUpNow());
+		Seconds(1);
+		Assert.Equal(12, GameWorld.GetMagicTemplateByType(EMagicType.LightningStorm, town).TemplateID);
+		Assert.Equal(0, (int)town.MeatStockTotal);
+		Assert.Equal(0, (int)town.CrystalNumber);
+
+		XTable save = Save(town);
+		Assert.Contains("~1/2/1*1/2/2~", save.String("Facilities"));
+		Assert.Equal(new[] { "9,1001", "6,60,3,11" }, save.String("RecordAction").Split(';'));
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
+	public void TechnologiesAreLearnedWithinThePalacePointsAndReset()
+	{
+		Start();
+		// A level 2 palace gives 10 technology points (TechlonogyPoint); the level 2 lab opens every
+		// technology. The technology panel's Upgrade and Reset call the lab.
+		Town town = Login(0, 0, 1, "", Place(4, Laboratory2, 1, 0));
+		Laboratory laboratory = town.Laboratory;
+
+		// Fire bolt needs the magic shield first. Then the first level of all ten spends the 10
+		// points, and the shield's second level (2 points) finds none left.
+		laboratory.LearnOneTechnology(ETechlonogyType.FireBolt);
+		Assert.Empty(laboratory.mTechnologies);
+		foreach (ETechlonogyType type in Enum.GetValues(typeof(ETechlonogyType)))
+		{
+			laboratory.LearnOneTechnology(type);
+		}
+		laboratory.LearnOneTechnology(ETechlonogyType.MagicShield);
+		Assert.Equal(10, laboratory.mTechnologies.Count);
+		Assert.All(laboratory.mTechnologies.Values, t => Assert.Equal(1, t.Level));
+		Assert.Equal(10, laboratory.mTechnologyPointUsed);
+
+		// A reset frees the points and starts a minute's wait; within it a reset buys off the wait
+		// for a crystal and leaves the technologies; the next reset clears them again.
+		laboratory.ResetTechnology();
+		Assert.Empty(laboratory.mTechnologies);
+		laboratory.LearnOneTechnology(ETechlonogyType.MagicShield);
+		laboratory.ResetTechnology();
+		Assert.Equal(0, (int)town.CrystalNumber);
+		Assert.Equal(1, laboratory.mTechnologyPointUsed);
+		laboratory.ResetTechnology();
+		Assert.Empty(laboratory.mTechnologies);
+		Assert.Equal(0, laboratory.mTechnologyPointUsed);
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
+	public void SpellPointsComeBackWithTimeOrAreFilledForCrystals()
+	{
+		Start();
+		int now = GameApp.GameSystemTime;
+		// The level 1 room holds 4 points, one back a minute (PointRecoverTime); empty since 130 s ago.
+		// The magic panel's finish now asks the crystal window.
+		Town town = Login(0, 0, 1, "", Place(4, MagicRoom1, 1, 0, pointStart: now - 130));
+		MagicRoom room = town.MagicRoom;
+		WindowUseCrystalController window = CrystalWindow();
+		Seconds(1);
+		Assert.Equal(2, (int)room.PointNumber);
+
+		// Filling the last 110 seconds costs 2 crystals: one is not enough.
+		room.FinishNow();
+		Yes(window);
+		Assert.Equal(2, (int)room.PointNumber);
+		Assert.Equal(1, (int)town.CrystalNumber);
+
+		// A minute on, one more point is back and the last 50 seconds cost the one crystal.
+		Seconds(60);
+		Assert.Equal(3, (int)room.PointNumber);
+		room.FinishNow();
+		Yes(window);
+		Assert.Equal(4, (int)room.PointNumber);
+		Assert.Equal(0, (int)town.CrystalNumber);
+
+		XTable save = Save(town);
+		Assert.Equal("4", save.String("Facilities").Split('+').Single(f => f.StartsWith("4~")).Split('~')[12]);
+		Assert.Matches("^6,[0-9.]+,4,0$", save.String("RecordAction"));
+		Assert.Empty(PlayerLoop.Errors);
+	}
+}

@@ -1,0 +1,318 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The social jobs: mail kept on the device and a system mail's gift claimed, the world and friend
+/// ranks, friends' hearts, daily quests with their reward boxes and the achievement points play
+/// gives, the daily medal gift, and the rate, share and like rewards. The player's town comes from
+/// SC_TOWN and the server's messages through the receive queue; where a panel does the job, the
+/// panel's own item does it, with the widgets its prefab would carry (View).
+/// </summary>
+[Collection("Engine")]
+public class SocialJobTests
+{
+	/// <summary>
+	/// A fresh game (nothing saved on the device, the guide done) and the player's town at castle
+	/// level 3: a level-3 palace holding 1000 gold and 1000 meat, a stair, 100 crystals, 5 hearts,
+	/// and the given SC_TOWN fields.
+	/// </summary>
+	internal static Town Login(params object[] fields)
+	{
+		TestGame.Start();
+		LocalSaved.Instance.NG = 1000;
+		XTable town = TestGame.Message("SC_TOWN", "Level", 1, "NickName", "me", "CastleLevel", 3, "CrystalNumber", 100, "HeartNumber", 5, "PlayerId", 7,
+			"Facilities", "1~1~4~0~0~0~3/1000*4/1000~~1~0~~~0~0~0~0~+2~2~466~0~4~0~~~0~0~~~0~0~0~0~");
+		for (int i = 0; i + 1 < fields.Length; i += 2)
+		{
+			town[fields[i]] = fields[i + 1];
+		}
+		return TestGame.Login(town);
+	}
+
+	/// <summary>
+	/// A panel item with what its prefab would carry: each widget, button, object and sub-item its
+	/// public fields name, on a child of a holder object of its own (the items show and hide the
+	/// holders).
+	/// </summary>
+	static T View<T>() where T : MonoBehaviour
+	{
+		return (T)Fill(new GameObject(typeof(T).Name).AddComponent(typeof(T).Name));
+	}
+
+	static Component Fill(Component view)
+	{
+		foreach (FieldInfo field in view.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+		{
+			if (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
+			{
+				GameObject part = new GameObject(field.Name);
+				part.transform.parent = new GameObject(field.Name + "Holder").transform;
+				part.transform.parent.parent = view.transform;
+				field.SetValue(view, field.FieldType == typeof(GameObject) ? part : Fill(part.AddComponent(field.FieldType.Name)));
+			}
+		}
+		return view;
+	}
+
+	static List<XTable> Sent(string protoName)
+	{
+		return TestGame.Sent().FindAll(message => message.String("ProtoName") == protoName);
+	}
+
+	static string[] Records()
+	{
+		return GameApp.GameWorld.GetRecordAction().Split(';');
+	}
+
+	[Fact]
+	public void MailIsKeptOnTheDeviceAndASystemMailsGiftIsClaimedOnce()
+	{
+		Town town = Login();
+		TestGame.Receive(TestGame.Message("SC_MAIL", "IdNumber", 1, "Sender", "GM", "Title", "gift", "Gold", 200, "Crystal", 5, "CreateTime", 10));
+		TestGame.Receive(TestGame.Message("SC_MAIL", "IdNumber", 2, "Title", "news"));
+		TestGame.Receive(TestGame.Message("SC_DEFENSEMAIL", "IdNumber", 3, "EnemyName", "foe", "DefenseResult", 1, "Gold", 50, "RId", "r3", "Revenge", 1, "Monsters", "1-1001-3"));
+		TestGame.Receive(TestGame.Message("SC_ATTACKMAIL", "IdNumber", 4, "EnemyName", "foe", "AttackResult", 1, "Star", 2, "RId", "r4"));
+		// A mail the server sends again is neither counted nor kept twice.
+		TestGame.Receive(TestGame.Message("SC_MAIL", "IdNumber", 1, "Title", "gift"));
+		Assert.Empty(PlayerLoop.Errors);
+		Assert.Equal(2, GameApp.MailSystem.mSystemNewMails);
+
+		// The next start reads back what the device keeps.
+		LocalSaved.Instance.LoadFile();
+		MailSystem kept = new MailSystem();
+		kept.Init();
+		Assert.Equal(new[] { 1, 2 }, kept.mSystemMails);
+		Assert.Equal(new[] { 3 }, kept.mDefenseMails);
+		Assert.Equal(new[] { 4 }, kept.mAttackMails);
+		Assert.Equal(200, kept.mMails[1].ReceiveGold);
+		Assert.Equal("r3", kept.mMails[3].ReplayId);
+		Assert.Equal(1, kept.mMails[3].Revenge);
+		Assert.Equal(2, kept.mMails[4].Star);
+
+		// The gift is claimed from the mail's view: granted, told to the server, and the claim button goes.
+		int gold = town.GoldStockTotal;
+		int crystals = town.CrystalNumber;
+		MailSystemInfo view = View<MailSystemInfo>();
+		view.InitInfo(GameApp.MailSystem.mMails[1]);
+		view.ButtonGet.OnClick();
+		Assert.Equal(gold + 200, (int)town.GoldStockTotal);
+		Assert.Equal(crystals + 5, (int)town.CrystalNumber);
+		Assert.False(view.ButtonGet.gameObject.activeSelf);
+		Assert.Equal(1, Sent("CS_RECEIVESYSTEMMAIL").Single().Int("MailId"));
+		Assert.Contains((int)ERecordAction.ReceiveRewardSystemMail + ",1", Records());
+
+		// Claimed stays claimed after a restart: the mail read back has nothing left to claim.
+		LocalSaved.Instance.LoadFile();
+		kept = new MailSystem();
+		kept.Init();
+		MailSystemInfo again = View<MailSystemInfo>();
+		again.InitInfo(kept.mMails[1]);
+		Assert.False(again.ButtonGet.gameObject.activeSelf);
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
+	public void TheWorldRankIsAskedOnceAndPlacesThePlayer()
+	{
+		Login();
+		RankSystem rank = GameApp.RankSystem;
+		rank.RequestRankWorld();
+		Assert.Equal((int)ERankType.Top100, Sent("CS_RANK").Single().Int("RankType"));
+		TestGame.Receive(TestGame.Message("SC_RANK", "RankType", (int)ERankType.Top100,
+			"RankInfo", "1,11,9,900,r1,ann;2,7,1,500,r1,me;3,12,5,300,r2,bob", "MyRank", "40,7,1,500,r1,me"));
+		Assert.Equal(new[] { "ann", "me", "bob" }, rank.mRankTop100Info.mRankList.ConvertAll(kid => kid.mName));
+		Assert.Equal(2, rank.mRankTop100Info.mMyRank.mRank);
+
+		// Loaded once: asking again sends nothing, and a later answer changes nothing.
+		rank.RequestRankWorld();
+		TestGame.Receive(TestGame.Message("SC_RANK", "RankType", (int)ERankType.Top100, "RankInfo", "1,12,5,300,r2,bob", "MyRank", "1,7,1,500,r1,me"));
+		Assert.Empty(Sent("CS_RANK"));
+		Assert.Equal(3, rank.mRankTop100Info.mRankList.Count);
+		Assert.Empty(PlayerLoop.Errors);
+
+		// A player the list leaves out reads as outside it, whatever rank the server gave.
+		RankInfo outside = new RankInfo();
+		outside.LoadRankWorld("1,11,9,900,r1,ann", "40,7,1,500,r1,me");
+		Assert.Equal(101, outside.mMyRank.mRank);
+	}
+
+	/// <summary>
+	/// The Facebook stand-in signs nobody in: with no Facebook friends nothing is asked, and an answer
+	/// listing none only tells the PvE map. For the rest, what Facebook's answers would store for a
+	/// signed-in player with two friends (FBController.mMe and mFriends, read by FriendSystem) is put
+	/// there here.
+	/// </summary>
+	[Fact]
+	public void FriendsAreRankedAndTheirHeartsGivenAndReceivedOnce()
+	{
+		Town town = Login();
+		GameApp.FriendSystem.GetFriends();
+		Assert.Empty(Sent("CS_FRIENDSINFO"));
+		TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;"));
+		Assert.True(PveLevelManager.Instances.InitFriendsInfo);
+		Assert.Empty(Sent("CS_GETNOTRECEIVEFRIENDSINFO"));
+
+		FBController.mMe = new FBPlayer("me", "Me", "me.png");
+		FBController.mFriends.Add("a", new FBPlayer("a", "Ann", "a.png"));
+		FBController.mFriends.Add("b", new FBPlayer("b", "Bob", "b.png"));
+		try
+		{
+			FriendSystem friends = GameApp.FriendSystem;
+			friends.GetFriends();
+			Assert.Equal("a;b", Sent("CS_FRIENDSINFO").Single().String("friendList"));
+			TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,"));
+			Assert.Single(Sent("CS_GETNOTRECEIVEFRIENDSINFO"));
+			Assert.Equal(new[] { "a", "b" }, friends.mFriends.Keys);
+			// A friend is shown at the level after the last one passed; one with no level at the first.
+			Assert.Equal(LevelTemplate.LevelDic[1][1].NextLevel().TemplateID, friends.mFriends["a"].mLevelTemplateId);
+			Assert.Equal(LevelTemplate.LevelDic[1][1].TemplateID, friends.mFriends["b"].mLevelTemplateId);
+			// The friend rank is built here, most medals first.
+			RankFriendInfo rank = GameApp.RankSystem.mRankFriendInfo;
+			Assert.Equal(new[] { "a", "b", "me" }, rank.mRankList.ConvertAll(kid => kid.mFBId));
+			Assert.Equal(3, rank.mMyRank.mRank);
+
+			// Hearts waiting from friends; an id that is no friend is passed over.
+			TestGame.Receive(TestGame.Message("SC_GETNOTRECEIVEFRIENDSINFO", "SenderFB", "a,x"));
+			Assert.True(friends.mFriends["a"].mIsReceiveHeart);
+			Assert.True(rank.mRankList[0].mIsGet);
+			friends.GetHeart("a");
+			friends.GetHeart("a");
+			Assert.Equal(6, (int)town.HeartNumber);
+			XTable receive = Sent("CS_RECEIVEFRIENDHEART").Single();
+			Assert.Equal("me", receive.String("RecieverFB"));
+			Assert.Equal("a", receive.String("SenderFB"));
+
+			friends.GiveHeart("b");
+			Assert.Equal("b", Sent("CS_GIVEFRIENDHEART").Single().String("RecieverFB"));
+			Assert.False(friends.mFriends["b"].mIsSendHeart);
+			Assert.StartsWith("b,", LocalSaved.Instance.FriendsSend);
+			TestGame.Receive(TestGame.Message("SC_GIVEFRIENDHEART", "SenderFB", "b"));
+			Assert.True(friends.mFriends["b"].mIsReceiveHeart);
+			Assert.Empty(PlayerLoop.Errors);
+		}
+		finally
+		{
+			FBController.mFriends.Clear();
+			FBController.mMe = null;
+		}
+	}
+
+	[Fact]
+	public void DailyQuestsCountPlayTheirBoxesPayOnceAndTheClaimCountsForAnAchievement()
+	{
+		Town town = Login();
+		DailyQuestSystem daily = GameApp.DailyQuestSystem;
+		TestGame.Receive(TestGame.Message("SC_DAILYQUESTSEND", "Quests", "1,2,3,4,5,6", "QuestDate", 100, "RefreshTimeLeft", 3600));
+		Assert.True(daily.mIsHasQuest);
+
+		// Quest 1 collects gold once, quest 2 trains 5 orcs; other targets count nothing.
+		TaskSystem tasks = GameApp.TaskSystem;
+		tasks.AddPoint(ETaskType.CollectResource, ETaskCollectResourceType.Meat);
+		tasks.AddPoint(ETaskType.TrainingMonster, (int)EMonsterType.Gnoll, 5);
+		tasks.AddPoint(ETaskType.CollectResource, ETaskCollectResourceType.Gold);
+		tasks.AddPoint(ETaskType.TrainingMonster, (int)EMonsterType.Orc, 3);
+		Assert.Equal(1, daily.FinishCount);
+		tasks.AddPoint(ETaskType.TrainingMonster, (int)EMonsterType.Orc, 2);
+		Assert.Equal(2, daily.FinishCount);
+		Assert.Equal(EDailyQuestState.UnGet, daily.Reward_1.State);
+		Assert.Equal(EDailyQuestState.UnFinish, daily.Reward_2.State);
+
+		// The boxes' views: the first pays its 500 gold once; the second, not yet earned, offers nothing.
+		DailyQuestRewardInfo box1 = View<DailyQuestRewardInfo>();
+		DailyQuestRewardInfo box2 = View<DailyQuestRewardInfo>();
+		PlayerLoop.Frame();
+		box1.InitInfo(daily.Reward_1);
+		box2.InitInfo(daily.Reward_2);
+		Assert.False(box2.ButtonGet.gameObject.activeSelf);
+		int gold = town.GoldStockTotal;
+		box1.ButtonGet.OnClick();
+		Assert.Equal(gold + 500, (int)town.GoldStockTotal);
+		Assert.Equal(EDailyQuestState.WasGet, daily.Reward_1.State);
+		Assert.False(box1.ButtonGet.gameObject.activeSelf);
+		Assert.Contains((int)ERecordAction.ReceiveRewardDailyQuest + ",1", Records());
+
+		// Achievement points through play: the level-3 palace at login, the box for TaskMaster; both go out in the next save.
+		AchievementSystem achievements = GameApp.AchievementSystem;
+		Assert.Equal(3, achievements.mAchievementPointList[EAchievementType.BetterBetter].mPoint);
+		Assert.Equal(1, achievements.mAchievementPointList[EAchievementType.TaskMaster].mPoint);
+		Assert.Equal(2, achievements.mUnReceivePoint);
+		string[] saved = town.GetTownXTable(false).String("AchievementInfo").Split(';');
+		Assert.Contains((int)EAchievementType.BetterBetter + ",3,0", saved);
+		Assert.Contains((int)EAchievementType.TaskMaster + ",1,0", saved);
+
+		// The same day's quests again (a restart) keep their progress and the box taken; a new day starts over.
+		TestGame.Receive(TestGame.Message("SC_DAILYQUESTSEND", "Quests", "1,2,3,4,5,6", "QuestDate", 100, "RefreshTimeLeft", 3000));
+		Assert.Equal(5, daily.DailyQuestList[2].mValue);
+		Assert.Equal(EDailyQuestState.WasGet, daily.Reward_1.State);
+		TestGame.Receive(TestGame.Message("SC_DAILYQUESTSEND", "Quests", "1,2,3,4,5,6", "QuestDate", 101, "RefreshTimeLeft", 86400));
+		Assert.Equal(0, daily.FinishCount);
+		Assert.Equal(EDailyQuestState.UnFinish, daily.Reward_1.State);
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
+	public void TheDailyMedalGiftIsClaimedOnce()
+	{
+		Town town = Login();
+		// A gift of nothing is not offered.
+		TestGame.Receive(TestGame.Message("SC_DAILYMEDALGIFT", "Gift", "0,0,0", "Medal", 30));
+		Assert.Null(GameApp.GameWorld.mDaily);
+		TestGame.Receive(TestGame.Message("SC_DAILYMEDALGIFT", "Gift", "100,50,5", "Medal", 30));
+
+		DailyInfo view = View<DailyInfo>();
+		PlayerLoop.Frame();
+		Assert.True(view.Show(GameApp.GameWorld.mDaily));
+		int gold = town.GoldStockTotal;
+		int meat = town.MeatStockTotal;
+		int crystals = town.CrystalNumber;
+		view.ButtonGet.OnClick();
+		Assert.Equal(gold + 100, (int)town.GoldStockTotal);
+		Assert.Equal(meat + 50, (int)town.MeatStockTotal);
+		Assert.Equal(crystals + 5, (int)town.CrystalNumber);
+		Assert.Contains(((int)ERecordAction.ReceiveRewardDaily).ToString(), Records());
+		Assert.False(view.ButtonGet.gameObject.activeSelf);
+		Assert.False(View<DailyInfo>().Show(GameApp.GameWorld.mDaily));
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	/// <summary>
+	/// Sharing and liking pay only a player signed in to Facebook, which the stand-in never has: they
+	/// start a sign-in that fails, and pay nothing.
+	/// </summary>
+	[Fact]
+	public void TheRateRewardIsPaidOnRatingAndShareAndLikePayNothingWithoutFacebook()
+	{
+		Town town = Login();
+		TestGame.Receive(TestGame.Message("SC_GEMTIPSSHOW", "Res", 0));
+		Assert.False(GameApp.GameGui.mIsShowRateAward);
+		TestGame.Receive(TestGame.Message("SC_GEMTIPSSHOW", "Res", 1));
+		Assert.True(GameApp.GameGui.mIsShowRateAward);
+
+		int crystals = town.CrystalNumber;
+		WindowRateController never = View<WindowRateController>();
+		WindowRateController rate = View<WindowRateController>();
+		PlayerLoop.Frame();
+		never.ButtonNever.OnClick();
+		Assert.Equal(crystals, (int)town.CrystalNumber);
+		Assert.True(town.mIsRate);
+		rate.ButtonRate.OnClick();
+		Assert.Equal(crystals + 10, (int)town.CrystalNumber);
+		Assert.Equal(new[] { (int)ERecordAction.Rate + ",0", (int)ERecordAction.Rate + ",1" }, Records());
+
+		bool? shared = null;
+		GameApp.ActivitiesSystem.Share(EShareType.PalaceUpgrade, string.Empty, result => shared = result);
+		LikeMeInfo like = View<LikeMeInfo>();
+		PlayerLoop.Frame();
+		like.ButtonLike.OnClick();
+		TestGame.RunUntil(() => !FBController.isConnect);
+		Assert.Null(shared);
+		Assert.False(town.mIsLike);
+		Assert.Equal(crystals + 10, (int)town.CrystalNumber);
+		Assert.Equal(2, Records().Length);
+		Assert.Empty(PlayerLoop.Errors);
+	}
+}
