@@ -623,7 +623,7 @@ using System;
      /// <summary>
      /// Medals are put in ascending order and read from the highest down; each slot takes the first
      /// remaining entry with that medal. Medals 30, 10, 20 give ranks 1, 2, 3 to the entries with 30,
-     /// 20 and 10 (mended: the fewest medals ranked first). Equal medals keep their list order.
+     /// 20 and 10. Equal medals keep their list order.
      /// </summary>
      private void Rank()
      {

@@ -1,11 +1,9 @@
 extern alias server;
 
-using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Web;
@@ -21,35 +19,12 @@ using Xunit;
 [Collection("Engine")]
 public class AccountJobTests
 {
-	static server::GameServer.Server StartServer()
-	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
-		server::GameServer.Server gameServer = new server::GameServer.Server(CommonSettings.Port, httpPort);
-		gameServer.Start();
-		return gameServer;
-	}
-
-	/// <summary>Frames with short sleeps until the server's replies have brought what is awaited.</summary>
-	static void WaitFor(Func<bool> done)
-	{
-		for (int i = 0; i < 600 && !done(); i++)
-		{
-			PlayerLoop.Frame();
-			Thread.Sleep(5);
-		}
-		Assert.True(done());
-		Assert.Empty(PlayerLoop.Errors);
-	}
-
 	/// <summary>The Loading panel's version step: CS_VERDESC once connected, answered by SC_VERDESC.</summary>
 	static void CheckVersion()
 	{
-		WaitFor(() => GameApp.ClientSocket.Connected);
+		TestGame.WaitFor(() => GameApp.ClientSocket.Connected);
 		GameApp.GameWorld.SendVerDesc();
-		WaitFor(() => GameApp.mIsNewVersion && GameApp.ResLoader.Progress >= 1f);
+		TestGame.WaitFor(() => GameApp.mIsNewVersion && GameApp.ResLoader.Progress >= 1f);
 	}
 
 	/// <summary>
@@ -58,15 +33,13 @@ public class AccountJobTests
 	/// </summary>
 	static Town FirstRun()
 	{
-		TestGame.Start();
+		TestGame.Start(registered: false);
 		// The guide's talk box comes in with its prefab's animation (NGController's Play step).
 		GameObject.Find("NPCtalk").AddComponent<Animation>().AddClip(new AnimationClip(), "NPCIn");
-		GameApp.mIsNewVersion = false;
-		NGController.mIsNGing = false;
 		CheckVersion();
 		Assert.False(GameApp.AccountSystem.IsRegistered());
 		GameApp.msInstance.GetNGController().StartNG();
-		WaitFor(() => GameApp.GameWorld.PlayerTown != null);
+		TestGame.WaitFor(() => GameApp.GameWorld.PlayerTown != null);
 		return GameApp.GameWorld.PlayerTown;
 	}
 
@@ -87,7 +60,7 @@ public class AccountJobTests
 	[Fact]
 	public void FirstRunMakesAnAccountWhoseTownIsSavedThroughADropAndComesBackAtTheNextLogin()
 	{
-		using (server::GameServer.Server gameServer = StartServer())
+		using (server::GameServer.Server gameServer = TestGame.StartServer())
 		{
 			Town town = FirstRun();
 			XTable account = XDataExchange.Lua.GetTable(XFile.LoadPersisitentFile("Account/AccountInfo.data"));
@@ -96,37 +69,34 @@ public class AccountJobTests
 			Assert.True(GameApp.AccountSystem.IsRegistered());
 			Assert.Equal("*" + account.Int("AccountId"), town.NickName);
 			Assert.Equal(server::GameServer.World.StartingFacilities.Length, town.Facilities.Count);
-			WaitFor(() => LocalSaved.Instance.NG == 1);
+			TestGame.WaitFor(() => LocalSaved.Instance.NG == 1);
 
 			// The connection drops; a shield bought meanwhile waits for the login that the reconnect
 			// (3 s later) sends as CS_RELOGIN, then goes up in the 5 s save.
 			NetClient dropped = GameApp.ClientSocket;
 			DropConnections(gameServer);
-			WaitFor(() => !GameApp.msInstance.mIsLogin);
+			TestGame.WaitFor(() => !GameApp.msInstance.mIsLogin);
 			ShopTemplate shield = ShopTemplate.GetTemplate(1);
 			town.AddProtect(shield);
-			WaitFor(() => GameApp.ClientSocket != dropped && GameApp.msInstance.mIsLogin);
+			TestGame.WaitFor(() => GameApp.ClientSocket != dropped && GameApp.msInstance.mIsLogin);
 			for (int i = 0; i < 200; i++)
 			{
 				PlayerLoop.Frame();
 				Thread.Sleep(2);
 			}
-			WaitFor(() => ShareBuffer.SendList(ShareBuffer.Operate.GetFirst, null) == null);
+			TestGame.WaitFor(() => ShareBuffer.SendList(ShareBuffer.Operate.GetFirst, null) == null);
 			Thread.Sleep(200);
 
 			// The next start logs in with the stored account and gets the saved town back.
 			NetClient before = GameApp.ClientSocket;
 			GameApp.ReloadLevel();
 			PlayerLoop.Frame();
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-			new GameObject("PveLevelManager").AddComponent<PveLevelManager>().enabled = false;
+			TestGame.SceneObjects();
 			CheckVersion();
 			GameApp.msInstance.InitTemplateConfig();
 			Assert.True(GameApp.AccountSystem.IsRegistered());
 			GameApp.AccountSystem.LoginAccount();
-			WaitFor(() => GameApp.GameWorld.PlayerTown != null);
+			TestGame.WaitFor(() => GameApp.GameWorld.PlayerTown != null);
 			Town back = GameApp.GameWorld.PlayerTown;
 			Assert.Equal(town.PlayerId, back.PlayerId);
 			Assert.Equal(100 - shield.Price, (int)back.CrystalNumber);
@@ -139,12 +109,12 @@ public class AccountJobTests
 	[Fact]
 	public void RenameTakesOnlyANameNoOtherCastleHolds()
 	{
-		using (server::GameServer.Server gameServer = StartServer())
+		using (server::GameServer.Server gameServer = TestGame.StartServer())
 		{
 			Town first = FirstRun();
 			Assert.True(GameApp.AccountSystem.mIsCanChangeName);
 			GameApp.AccountSystem.ChangeName("Lancelot");
-			WaitFor(() => first.NickName == "Lancelot");
+			TestGame.WaitFor(() => first.NickName == "Lancelot");
 			Assert.False(GameApp.AccountSystem.mIsCanChangeName);
 			GameApp.ClientSocket.Dispose();
 
@@ -152,11 +122,11 @@ public class AccountJobTests
 			Town second = FirstRun();
 			Assert.False(WordsFilter.CheckWords("Sir,Kay"));
 			GameApp.AccountSystem.ChangeName("Lancelot");
-			WaitFor(() => GameApp.AccountSystem.mNameUsedTips == -1);
+			TestGame.WaitFor(() => GameApp.AccountSystem.mNameUsedTips == -1);
 			Assert.StartsWith("*", second.NickName);
 			Assert.True(GameApp.AccountSystem.mIsCanChangeName);
 			GameApp.AccountSystem.ChangeName("Gawain");
-			WaitFor(() => second.NickName == "Gawain");
+			TestGame.WaitFor(() => second.NickName == "Gawain");
 			GameApp.ClientSocket.Dispose();
 		}
 	}
@@ -201,7 +171,7 @@ public class AccountJobTests
 			listen.IsBackground = true;
 			listen.Start();
 			GameApp.WWWFileHandle.UploadFeedback("Anonymous", "0", "The gate sticks");
-			WaitFor(() => form != null);
+			TestGame.WaitFor(() => form != null);
 			Assert.Equal("Anonymous", form["Name"]);
 			Assert.Equal("0", form["Id"]);
 			Assert.Equal("The gate sticks", form["Content"]);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -15,16 +14,6 @@ using Xunit;
 public class ArmyJobTests
 {
 	const int PalaceLevel2 = 3, Stair = 466, Barracks1 = 128, Laboratory1 = 149, Laboratory2 = 150, MagicRoom1 = 170;
-
-	/// <summary>
-	/// One facility of the Facilities text: id, template, floor, column and the building's own fields.
-	/// </summary>
-	static string Place(int id, int template, int row, int column, string resources = "", string producing = "",
-		string researchs = "", int points = 0, int pointStart = 0, int produceStart = 0, string researching = "")
-	{
-		return string.Join("~", id, id, template, row, column, 0, resources, "", 1, 0, producing, researchs, points,
-			pointStart, produceStart, 0, researching);
-	}
 
 	/// <summary>
 	/// The game started offline: the client lets go of its connection, so no save goes out (and
@@ -45,56 +34,8 @@ public class ArmyJobTests
 	{
 		XTable town = TestGame.Message("SC_TOWN", "Level", 1, "NickName", "player", "CastleLevel", 2, "CastleStyle", "0,1",
 			"CrystalNumber", crystals, "Monsters", monsters, "Facilities", string.Join("+", new[] {
-				Place(1, Stair, 0, 0), Place(2, PalaceLevel2, 0, 1, "3/" + gold + "*4/" + meat), Place(3, Stair, 1, 4) }.Concat(buildings)));
-		TestGame.Login(town);
-		// The client takes one queued packet a frame: a connect's result queued just before comes first.
-		TestGame.RunUntil(() => GameApp.GameWorld.PlayerTown != null, 30);
-		return GameApp.GameWorld.PlayerTown;
-	}
-
-	/// <summary>
-	/// The WindowUseCrystal panel as the UI scene holds it (its parts blank), under a UI Root that GameGui finds.
-	/// </summary>
-	static WindowUseCrystalController CrystalWindow()
-	{
-		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").AddComponent<Camera>().transform.parent = root.transform;
-		GameObject panels = new GameObject("UIPanel");
-		panels.transform.parent = root.transform;
-		new GameObject("Alert").AddComponent<AlertController>().transform.parent = panels.transform;
-		GameObject panel = new GameObject(EUiPanel.WindowUseCrystal.ToString());
-		panel.transform.parent = panels.transform;
-		panel.SetActive(false);
-		WindowUseCrystalController window = panel.AddComponent<WindowUseCrystalController>();
-		foreach (FieldInfo field in typeof(WindowUseCrystalController).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-		{
-			GameObject part = new GameObject(field.Name);
-			part.transform.parent = panel.transform;
-			field.SetValue(window, field.FieldType == typeof(GameObject) ? part : part.AddComponent(field.FieldType.Name));
-		}
-		Assert.True(GameApp.GameGui.Init());
-		return window;
-	}
-
-	/// <summary>
-	/// The player presses Yes on the open crystal window.
-	/// </summary>
-	static void Yes(WindowUseCrystalController window)
-	{
-		Assert.True(window.gameObject.activeSelf);
-		PlayerLoop.Frame();
-		window.ButtonYes.OnClick();
-	}
-
-	/// <summary>
-	/// What the next town save (CS_TOWN, every five seconds while connected) carries: the changed town
-	/// fields and the player's recorded actions.
-	/// </summary>
-	static XTable Save(Town town)
-	{
-		XTable save = town.GetTownXTable(false);
-		save["RecordAction"] = GameApp.GameWorld.GetRecordAction();
-		return save;
+				TestGame.Facility(1, Stair, 0, 0), TestGame.Facility(2, PalaceLevel2, 0, 1, "3/" + gold + "*4/" + meat), TestGame.Facility(3, Stair, 1, 4) }.Concat(buildings)));
+		return TestGame.Login(town);
 	}
 
 	static void Seconds(float seconds)
@@ -107,7 +48,7 @@ public class ArmyJobTests
 	{
 		// 17 orcs in a town of 20; the level 1 barracks trains for meat, 20 a troop, 5 seconds each.
 		Start();
-		Town town = Login(0, 100, 0, "1/17", Place(4, Barracks1, 0, 3));
+		Town town = Login(0, 100, 0, "1/17", TestGame.Facility(4, Barracks1, 0, 3));
 		Barracks barracks = town.Barracks[0];
 		MonsterTemplate orc = GameWorld.GetMonsterTemplateByType(EMonsterType.Orc);
 		MonsterTemplate goblin = GameWorld.GetMonsterTemplateByType(EMonsterType.Goblin);
@@ -132,7 +73,7 @@ public class ArmyJobTests
 		Assert.True(barracks.IsPauseProducting);
 		Assert.Equal(new[] { EMonsterType.Goblin }, barracks.ProductingList);
 
-		XTable save = Save(town);
+		XTable save = TestGame.Save();
 		Assert.Equal("1/20", save.String("Monsters"));
 		Assert.Contains("1,1001,3", save.String("RecordAction").Split(';'));
 		Assert.Contains("1,1041,2", save.String("RecordAction").Split(';'));
@@ -145,21 +86,21 @@ public class ArmyJobTests
 	{
 		// The town comes back with two orcs and a goblin in training, the head started 2 seconds ago.
 		Start();
-		Town town = Login(0, 0, 5, "", Place(4, Barracks1, 0, 3, producing: "1/2*3/1", produceStart: GameApp.GameSystemTime - 2));
+		Town town = Login(0, 0, 5, "", TestGame.Facility(4, Barracks1, 0, 3, producing: "1/2*3/1", produceStart: GameApp.GameSystemTime - 2));
 		Barracks barracks = town.Barracks[0];
 		Assert.InRange(barracks.GetTimeLeftTotal(), 12, 13);
-		WindowUseCrystalController window = CrystalWindow();
+		TestGame.Panel<WindowUseCrystalController>(EUiPanel.WindowUseCrystal);
 
 		// The barracks' "finish now": 13 seconds cost one crystal, confirmed on the crystal window.
 		barracks.FinishNow();
-		Yes(window);
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(4, (int)town.CrystalNumber);
 		Assert.Equal(2, town.Monsters[EMonsterType.Orc]);
 		Assert.Equal(1, town.Monsters[EMonsterType.Goblin]);
 		Assert.Empty(barracks.ProductingList);
 		Assert.Equal(0, barracks.MonsterProductingPopula);
 
-		XTable save = Save(town);
+		XTable save = TestGame.Save();
 		Assert.Equal("1/2*3/1", save.String("Monsters"));
 		Assert.Equal(4, save.Int("CrystalNumber"));
 		Assert.Matches("^6,1[23](\\.[0-9]+)?,2,0$", save.String("RecordAction"));
@@ -170,7 +111,7 @@ public class ArmyJobTests
 	public void TroopAndSpellLevelsAreResearchedInTheLaboratory()
 	{
 		Start();
-		Town town = Login(500, 1000, 1, "", Place(4, Laboratory1, 1, 0));
+		Town town = Login(500, 1000, 1, "", TestGame.Facility(4, Laboratory1, 1, 0));
 		Laboratory laboratory = town.Laboratory;
 
 		// The research panel (ResearchMonsterInfo) starts the orcs' next level for 500 gold; the lab
@@ -191,7 +132,7 @@ public class ArmyJobTests
 		Assert.Equal(0, (int)town.MeatStockTotal);
 		Assert.Equal(0, (int)town.CrystalNumber);
 
-		XTable save = Save(town);
+		XTable save = TestGame.Save();
 		Assert.Contains("~1/2/1*1/2/2~", save.String("Facilities"));
 		Assert.Equal(new[] { "9,1001", "6,60,3,11" }, save.String("RecordAction").Split(';'));
 		Assert.Empty(PlayerLoop.Errors);
@@ -203,7 +144,7 @@ public class ArmyJobTests
 		Start();
 		// A level 2 palace gives 10 technology points (TechlonogyPoint); the level 2 lab opens every
 		// technology. The technology panel's Upgrade and Reset call the lab.
-		Town town = Login(0, 0, 1, "", Place(4, Laboratory2, 1, 0));
+		Town town = Login(0, 0, 1, "", TestGame.Facility(4, Laboratory2, 1, 0));
 		Laboratory laboratory = town.Laboratory;
 
 		// Fire bolt needs the magic shield first. Then the first level of all ten spends the 10
@@ -240,15 +181,15 @@ public class ArmyJobTests
 		int now = GameApp.GameSystemTime;
 		// The level 1 room holds 4 points, one back a minute (PointRecoverTime); empty since 130 s ago.
 		// The magic panel's finish now asks the crystal window.
-		Town town = Login(0, 0, 1, "", Place(4, MagicRoom1, 1, 0, pointStart: now - 130));
+		Town town = Login(0, 0, 1, "", TestGame.Facility(4, MagicRoom1, 1, 0, pointStart: now - 130));
 		MagicRoom room = town.MagicRoom;
-		WindowUseCrystalController window = CrystalWindow();
+		TestGame.Panel<WindowUseCrystalController>(EUiPanel.WindowUseCrystal);
 		Seconds(1);
 		Assert.Equal(2, (int)room.PointNumber);
 
 		// Filling the last 110 seconds costs 2 crystals: one is not enough.
 		room.FinishNow();
-		Yes(window);
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(2, (int)room.PointNumber);
 		Assert.Equal(1, (int)town.CrystalNumber);
 
@@ -256,11 +197,11 @@ public class ArmyJobTests
 		Seconds(60);
 		Assert.Equal(3, (int)room.PointNumber);
 		room.FinishNow();
-		Yes(window);
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(4, (int)room.PointNumber);
 		Assert.Equal(0, (int)town.CrystalNumber);
 
-		XTable save = Save(town);
+		XTable save = TestGame.Save();
 		Assert.Equal("4", save.String("Facilities").Split('+').Single(f => f.StartsWith("4~")).Split('~')[12]);
 		Assert.Matches("^6,[0-9.]+,4,0$", save.String("RecordAction"));
 		Assert.Empty(PlayerLoop.Errors);

@@ -18,8 +18,6 @@ public class BattleJobTests
 	const int PlayerId = 100;
 	const int EnemyId = 200;
 
-	static GameObject sAlert;
-
 	/// <summary>
 	/// The player's town: a level 2 palace (so the guide only hides its talk), Duke on his throne, ten
 	/// orcs and a goblin; level 1-2 of the campaign won with one star.
@@ -27,10 +25,10 @@ public class BattleJobTests
 	internal static Town Login(int gold)
 	{
 		TestGame.Start();
-		sAlert = Panels();
+		Panels();
 		return TestGame.Login(TestGame.Message("SC_TOWN", "Level", 1, "NickName", "player", "CastleLevel", 2, "PlayerId", PlayerId,
 			"Medal", 100, "HeartNumber", 5, "CrystalNumber", 100, "PveInfoes", "1,2+1,2,1", "Monsters", (int)EMonsterType.Orc + "/10*" + (int)EMonsterType.Goblin + "/1",
-			"Heroes", "2001/0//100/0/0/0/0/0/0", "Facilities", Facilities(Facility(1, 3, 3, 0, "3/" + gold + "*4/1000"), Facility(7, 233, 1, 1, "", 2001))));
+			"Heroes", "2001/0//100/0/0/0/0/0/0", "Facilities", Facilities(TestGame.Facility(1, 3, 3, 0, "3/" + gold + "*4/1000"), TestGame.Facility(7, 233, 1, 1, hero: 2001))));
 	}
 
 	/// <summary>
@@ -39,52 +37,28 @@ public class BattleJobTests
 	static XTable Town(string protoName, string nickName, int playerId)
 	{
 		return TestGame.Message(protoName, "Level", 1, "NickName", nickName, "CastleLevel", 1, "PlayerId", playerId, "Medal", 100,
-			"Facilities", Facilities(Facility(1, 2, 0, 1, "3/1000*4/1000")));
+			"Facilities", Facilities(TestGame.Facility(1, 2, 0, 1, "3/1000*4/1000")));
 	}
 
 	static string Facilities(params string[] buildings)
 	{
-		return string.Join("+", buildings.Concat(new[] { Facility(2, 466, 0, 0, ""), Facility(4, 466, 1, 4, ""), Facility(5, 466, 2, 0, ""), Facility(6, 466, 3, 4, "") }));
-	}
-
-	static string Facility(int id, int template, int row, int column, string resources, int hero = 0)
-	{
-		return string.Join("~", 0, id, template, row, column, 0, resources, "", 1, hero, "", "", 0, 0, 0, 0, "");
+		return string.Join("+", buildings.Concat(new[] { TestGame.Facility(2, 466, 0, 0), TestGame.Facility(4, 466, 1, 4), TestGame.Facility(5, 466, 2, 0), TestGame.Facility(6, 466, 3, 4) }));
 	}
 
 	/// <summary>
-	/// The main scene's UI root with the panels these jobs use: the Alert (hidden, so its tips stay)
-	/// and the Curtain; and the PvE map's level root and camera, which the curtain hides.
+	/// The main scene's panels these jobs use: the Alert (closed, so its tips stay) and the Curtain;
+	/// and the PvE map's level root and camera, which the curtain hides.
 	/// </summary>
-	static GameObject Panels()
+	static void Panels()
 	{
-		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").AddComponent<Camera>().transform.parent = root.transform;
-		GameObject panels = new GameObject("UIPanel");
-		panels.transform.parent = root.transform;
-		GameObject alert = new GameObject("Alert");
-		alert.transform.parent = panels.transform;
-		TipsInfo tip = new GameObject("Tip").AddComponent<TipsInfo>();
-		tip.transform.parent = alert.transform;
-		tip.gameObject.AddComponent<Animation>();
-		tip.gameObject.AddComponent<UILabel>();
-		tip.Content = tip.gameObject.AddComponent<UILocalize>();
-		alert.AddComponent<AlertController>().ModelTipsInfo = tip;
-		alert.SetActive(false);
-		GameObject curtain = new GameObject("Curtain");
-		curtain.transform.parent = panels.transform;
-		curtain.AddComponent<Animation>();
-		curtain.AddComponent<CurtainController>();
-		curtain.SetActive(false);
-		GameApp.GameGui.Init();
+		TestGame.Panel<CurtainController>(EUiPanel.Curtain).gameObject.AddComponent<Animation>();
 		PveLevelManager.Instances.PveLevel = new GameObject("PveLevel");
 		PveLevelManager.Instances.MainCamera = Camera.main;
-		return alert;
 	}
 
 	static string[] Tips()
 	{
-		return sAlert.GetComponentsInChildren<UILabel>(true).Select(label => label.text).Where(text => text.Length > 0).ToArray();
+		return TestGame.Panel(EUiPanel.Alert).GetComponentsInChildren<UILabel>(true).Select(label => label.text).Where(text => text.Length > 0).ToArray();
 	}
 
 	internal static void Curtain(NextScene scene, params object[] attributes)

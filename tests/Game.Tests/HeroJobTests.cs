@@ -1,10 +1,3 @@
-extern alias server;
-
-using System;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -22,15 +15,12 @@ public class HeroJobTests
 	const int Throne2 = 12;
 
 	/// <summary>
-	/// The game started on an install that has an account and is past the guide, at the server's time
-	/// (as SC_LOGIN gives it to the login the account sends).
+	/// The game started on an install past the guide.
 	/// </summary>
-	static void Start()
+	static void Start(bool registered = true)
 	{
-		TestGame.Start();
+		TestGame.Start(registered: registered);
 		LocalSaved.Instance.NG = 1000;
-		TalkingData.GetInstance().account = TDGAAccount.SetAccount("1");
-		GameApp.GameSystemTime = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 	}
 
 	/// <summary>
@@ -46,15 +36,10 @@ public class HeroJobTests
 		// The castle level is the palace's level (template 1 is level 0).
 		town["CastleLevel"] = palace - 1;
 		town["Heroes"] = heroes;
-		town["Facilities"] = string.Join("+", Facility(1, palace, 3, 0, "3/1600*4/0", 0), Facility(2, 466, 0, 0, "", 0),
-			Facility(4, 466, 1, 4, "", 0), Facility(5, 466, 2, 0, "", 0), Facility(6, 466, 3, 4, "", 0),
-			Facility(Throne1, 232, 2, 2, "", hero1), Facility(Throne2, 232, 2, 3, "", hero2));
+		town["Facilities"] = string.Join("+", TestGame.Facility(1, palace, 3, 0, "3/1600*4/0"), TestGame.Facility(2, 466, 0, 0),
+			TestGame.Facility(4, 466, 1, 4), TestGame.Facility(5, 466, 2, 0), TestGame.Facility(6, 466, 3, 4),
+			TestGame.Facility(Throne1, 232, 2, 2, hero: hero1), TestGame.Facility(Throne2, 232, 2, 3, hero: hero2));
 		return TestGame.Login(town);
-	}
-
-	static string Facility(int id, int template, int row, int column, string resources, int hero)
-	{
-		return "0~" + id + "~" + template + "~" + row + "~" + column + "~0~" + resources + "~~1~" + hero + "~~~0~0~0~0~";
 	}
 
 	/// <summary>monsterId/exp/skills/hp%/pending skill/star/evolution start/state/spirit start/recovery start</summary>
@@ -63,21 +48,14 @@ public class HeroJobTests
 		return template + "/0//" + hp + "/0/" + star + "/0/" + (hp == 0 ? 1 : 0) + "/0/" + recoverStart;
 	}
 
-	static GameObject sPanels;
-
 	/// <summary>
-	/// The main scene's UI as far as the hero jobs reach: UI Root, its panel container with the alert,
-	/// the hero panel, the crystal window and the building menu, found by GameGui as at start.
+	/// The main scene's UI as far as the hero jobs reach: the building menu, the hero panel and the
+	/// crystal window.
 	/// </summary>
 	static void Ui()
 	{
-		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").AddComponent<Camera>().transform.parent = root.transform;
-		sPanels = new GameObject("UIPanel");
-		sPanels.transform.parent = root.transform;
-		Widgets(sPanels, "Alert", typeof(AlertController));
-		Widgets(sPanels, "BuildFunction", typeof(GameObject));
-		HeroController hero = (HeroController)Widgets(sPanels, "Hero", typeof(HeroController));
+		TestGame.Panel(EUiPanel.BuildFunction);
+		HeroController hero = TestGame.Panel<HeroController>(EUiPanel.Hero);
 		// A blood counter's prefab shows its number on a child label.
 		new GameObject("Label").AddComponent<UILabel>().transform.parent = hero.HeroSkillLearnPanel.SpriteBloodModel.transform;
 		hero.HeroSkillLearnPanel.ObjSkillOperations.AddComponent<Animation>();
@@ -85,72 +63,17 @@ public class HeroJobTests
 		UISprite spirit = new GameObject("Spirit").AddComponent<UISprite>();
 		spirit.transform.parent = hero.transform;
 		hero.LabelSpiritTime.transform.parent = spirit.transform;
-		Widgets(sPanels, "WindowUseCrystal", typeof(WindowUseCrystalController));
-		Assert.True(GameApp.GameGui.Init());
+		TestGame.Panel<WindowUseCrystalController>(EUiPanel.WindowUseCrystal);
 		PlayerLoop.Frame();
 	}
 
-	/// <summary>
-	/// An object named name under parent, carrying the given type: a game component gets a blank widget
-	/// in each of its public widget fields, as its prefab would. Buttons carry their sprite and collider,
-	/// localised labels their label.
-	/// </summary>
-	static object Widgets(GameObject parent, string name, Type type)
-	{
-		GameObject owner = new GameObject(name);
-		owner.transform.parent = parent.transform;
-		if (type == typeof(GameObject))
-		{
-			return owner;
-		}
-		Component component = owner.AddComponent(type.FullName);
-		if (type == typeof(UIButton))
-		{
-			owner.AddComponent<UISprite>();
-			owner.AddComponent<BoxCollider>();
-		}
-		if (type == typeof(UILocalize))
-		{
-			owner.AddComponent<UILabel>();
-		}
-		if (type.Assembly == typeof(GameApp).Assembly)
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
-			{
-				if (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
-				{
-					field.SetValue(component, Widgets(owner, field.Name, field.FieldType));
-				}
-			}
-		}
-		return component;
-	}
-
-	static T Panel<T>(EUiPanel panel) where T : Component
-	{
-		return sPanels.transform.FindChild(panel.ToString()).GetComponent<T>();
-	}
-
-	/// <summary>The hero panel opened on a hero, as the throne's info button opens it.</summary>
+	/// <summary>The hero panel opened on a hero, as the throne's info button opens it, and shown a frame.</summary>
 	static HeroController HeroPanel(Hero hero)
 	{
 		Ui();
 		GameApp.GameGui.OpenUI(EUiPanel.Hero, new XTable(), hero);
-		return Panel<HeroController>(EUiPanel.Hero);
-	}
-
-	/// <summary>The player presses Yes on the crystal window that is open.</summary>
-	static void Yes()
-	{
-		WindowUseCrystalController window = Panel<WindowUseCrystalController>(EUiPanel.WindowUseCrystal);
-		Assert.True(window.gameObject.activeSelf);
-		window.ButtonYes.OnClick();
-	}
-
-	static XTable Save()
-	{
-		GameApp.AccountSystem.SavePlayerInfoToServer();
-		return TestGame.Sent().FindLast(message => message.String("ProtoName") == "CS_TOWN");
+		PlayerLoop.Frame();
+		return TestGame.Panel<HeroController>(EUiPanel.Hero);
 	}
 
 	[Fact]
@@ -179,7 +102,7 @@ public class HeroJobTests
 		Assert.Null(town.GetHeroSationThrone(captain));
 		Assert.Contains(EUIPanelBuildFunction.StationHero, first.GetShowPanels());
 
-		XTable save = Save();
+		XTable save = TestGame.Save();
 		Assert.Equal("2001/0//100/0/1/0/0/0/0*2021/0//100/0/1/0/0/0/0", save.String("Heroes"));
 		Assert.Equal("22,2001,500;22,2021,1000", save.String("RecordAction"));
 		Assert.Contains("~12~232~2~3~0~~~1~2001~", save.String("Facilities"));
@@ -207,7 +130,7 @@ public class HeroJobTests
 		Assert.Equal(Duke + 2, ((HeroThrone)town.Facilities[Throne1]).mHeroTemplateId);
 		panel.ButtonEvolution.OnClick();
 		panel.ButtonFinishEvolutioning.OnClick();
-		Yes();
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(3, duke.mStar);
 		Assert.Equal(0, (int)town.Blood2);
 		Assert.Equal(100 - GameWorld.TimeCostCrystal(120), (int)town.CrystalNumber);
@@ -218,7 +141,7 @@ public class HeroJobTests
 		Assert.Equal(10, (int)town.Blood3);
 		Assert.Equal(0, duke.EvolutionStartTime);
 
-		XTable save = Save();
+		XTable save = TestGame.Save();
 		Assert.StartsWith("2003/0//100/0/3/0/", save.String("Heroes"));
 		Assert.Equal("21,2002,10;21,2003,10;6,120,5,2003", save.String("RecordAction"));
 		Assert.Empty(PlayerLoop.Errors);
@@ -227,23 +150,18 @@ public class HeroJobTests
 	[Fact]
 	public void ReRolledSkillComesFromTheServerIsLearnedAndAPendingOneIsForgottenForBlood()
 	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
 		Town town;
 		Hero duke;
 		HeroSkillLearnPanel learn;
-		using (server::GameServer.Server gameServer = new server::GameServer.Server(CommonSettings.Port, httpPort))
+		using (TestGame.StartServer())
 		{
-			gameServer.Start();
-			Start();
+			Start(registered: false);
 			town = Login(3, Duke + 1, 0, Hero(Duke + 1, 2), "Blood1", 10, "Blood2", 10);
 			duke = town.Heroes[EHeroType.Duke];
 			// The game's start on its connection: the version check and a new account, logged in.
 			GameApp.GameWorld.SendVerDesc();
 			GameApp.AccountSystem.RegistAccount("");
-			Await(() => GameApp.AccountSystem.mAccountId != 0);
+			TestGame.WaitFor(() => GameApp.AccountSystem.mAccountId != 0);
 
 			HeroController panel = HeroPanel(duke);
 			panel.ButtonLearnSkill.OnClick();
@@ -254,9 +172,9 @@ public class HeroJobTests
 			learn.ButtonSkillLevel_1.OnClick();
 			Assert.Equal(0, (int)town.Blood1);
 			// The record goes up with the next town save; the answer's skill fills the empty slot.
-			Await(() => duke.mPassiveSkillLists.Count == 1);
+			TestGame.WaitFor(() => duke.mPassiveSkillLists.Count == 1);
 		}
-		Await(() => !GameApp.ClientSocket.Connected);
+		TestGame.WaitFor(() => !GameApp.ClientSocket.Connected);
 		int first = duke.mPassiveSkillLists[0];
 		Assert.Equal(1, PassiveSkillTemplate.GetTemplate(first).Level);
 		Assert.Equal(0, duke.mTPassiveSkill);
@@ -278,17 +196,6 @@ public class HeroJobTests
 		Assert.Empty(PlayerLoop.Errors);
 	}
 
-	/// <summary>Frames, with the server's time to answer between them, until done.</summary>
-	static void Await(Func<bool> done)
-	{
-		for (int i = 0; i < 500 && !done(); i++)
-		{
-			PlayerLoop.Frame();
-			Thread.Sleep(10);
-		}
-		Assert.True(done());
-	}
-
 	[Fact]
 	public void HeroesHealByTimeOrForCrystalsAndTakeOneSpiritAtATime()
 	{
@@ -306,10 +213,10 @@ public class HeroJobTests
 
 		// The captain's 600 s cost more than the 5 crystals; the duke's 150 s cost 3.
 		captain.HealthHero();
-		Yes();
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(0f, captain.mHpLife, 2);
 		duke.HealthHero();
-		Yes();
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(1f, duke.mHpLife);
 		Assert.Equal(5 - GameWorld.TimeCostCrystal(150), (int)town.CrystalNumber);
 		Assert.DoesNotContain(EUIPanelBuildFunction.Heal, throne.GetShowPanels());

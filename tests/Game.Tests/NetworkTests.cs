@@ -2,8 +2,6 @@ extern alias server;
 
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -17,17 +15,6 @@ using Xunit;
 [Collection("Engine")]
 public class NetworkTests
 {
-	static server::GameServer.Server StartServer()
-	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
-		server::GameServer.Server gameServer = new server::GameServer.Server(CommonSettings.Port, httpPort);
-		gameServer.Start();
-		return gameServer;
-	}
-
 	static NetClient Connect()
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
@@ -77,7 +64,7 @@ public class NetworkTests
 	public void VersionCheckGoesThroughTheGamesClientAndDisposeReportsNothing()
 	{
 		PlayerLoop.Reset();
-		using (server::GameServer.Server gameServer = StartServer())
+		using (server::GameServer.Server gameServer = TestGame.StartServer())
 		{
 			NetClient client = Connect();
 			Assert.Equal("CC_CLIENTCONNECTSUCCESS", Receive().String("ProtoName"));
@@ -104,7 +91,7 @@ public class NetworkTests
 		Assert.Equal("CC_CLIENTCONNECTFAIL", Receive().String("ProtoName"));
 		Assert.Equal(ENetworkState.Closed, client.State);
 
-		using (server::GameServer.Server gameServer = StartServer())
+		using (server::GameServer.Server gameServer = TestGame.StartServer())
 		{
 			client = Connect();
 			Assert.Equal("CC_CLIENTCONNECTSUCCESS", Receive().String("ProtoName"));
@@ -117,7 +104,7 @@ public class NetworkTests
 	public void NewAccountLogsInAndGetsBackWhatItsTownSaveStored()
 	{
 		PlayerLoop.Reset();
-		using (server::GameServer.Server gameServer = StartServer())
+		using (server::GameServer.Server gameServer = TestGame.StartServer())
 		{
 			NetClient client = Connect();
 			Receive();

@@ -52,29 +52,9 @@ public class PayJobTests
 			{
 				byte[] pack = mBytes.GetRange(0, 4 + BitConverter.ToInt32(mBytes.ToArray(), 0)).ToArray();
 				mBytes.RemoveRange(0, pack.Length);
-				foreach (byte[] body in CastleProtocolParser.ParsePckStreamToMessageStream(pack))
-				{
-					XTable message = new XTable();
-					foreach (KeyValuePair<object, object> node in XDataExchange.Lua.GetTable(System.Text.Encoding.UTF8.GetString(body)).Nodes)
-					{
-						message[LongKey(node.Key.ToString())] = node.Value;
-					}
-					messages.Add(message);
-				}
+				messages.AddRange(TestGame.Messages(pack));
 			}
 			return messages;
-		}
-
-		static string LongKey(string shortKey)
-		{
-			foreach (KeyValuePair<string, string> key in GameApp.msNewKeyCS)
-			{
-				if (key.Value == shortKey)
-				{
-					return key.Key;
-				}
-			}
-			return shortKey;
 		}
 
 		public void Dispose()
@@ -91,47 +71,24 @@ public class PayJobTests
 
 	/// <summary>
 	/// The game started with the server's end listening and connected, the main scene's UI as far as
-	/// paying reaches (the alert, the crystal shop, the waiting cover and the purchase result window,
-	/// all closed), a new account made by the server, and the player's town loaded from SC_TOWN: castle
-	/// level 3 (a level-3 palace, so the guide is done) and a stair, 100 crystals, the given PrivateInfo.
+	/// paying reaches (the crystal shop, the waiting cover and the purchase result window, all closed),
+	/// a new account made by the server, and the player's town loaded from SC_TOWN: castle level 3 (a
+	/// level-3 palace, so the guide is done) and a stair, 100 crystals, the given PrivateInfo.
 	/// </summary>
 	static Town Login(string privateInfo)
 	{
 		TestGame.Start();
 		LocalSaved.Instance.NG = 1000;
-		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").AddComponent<Camera>().transform.parent = root.transform;
-		GameObject panels = new GameObject("UIPanel");
-		panels.transform.parent = root.transform;
-		Panel(panels, EUiPanel.Alert).AddComponent<AlertController>().gameObject.SetActive(true);
-		Panel(panels, EUiPanel.ShopCrystal).AddComponent<ShopCrystalController>();
-		sWaiting = Panel(panels, EUiPanel.BoxColliderWaitting);
-		sWaiting.AddComponent<BoxColliderWaittingController>();
-		GameObject productback = Panel(panels, EUiPanel.WindowProductback);
-		sProductback = productback.AddComponent<WindowProductbackController>();
-		sProductback.ButtonYes = Panel(productback, "ButtonYes").AddComponent<UIButton>();
-		sProductback.ObjPurchaseSuccess = Panel(productback, "ObjPurchaseSuccess");
-		sProductback.ObjPurchaseFail = Panel(productback, "ObjPurchaseFail");
-		Assert.True(GameApp.GameGui.Init());
+		TestGame.Panel<ShopCrystalController>(EUiPanel.ShopCrystal);
+		sWaiting = TestGame.Panel<BoxColliderWaittingController>(EUiPanel.BoxColliderWaitting).gameObject;
+		sProductback = TestGame.Panel<WindowProductbackController>(EUiPanel.WindowProductback);
 
 		// The client takes one queued packet a frame: its connect's result comes first.
-		for (int i = 0; i < 200 && !(GameApp.ClientSocket.Connected && ShareBuffer.ReceiveList(ShareBuffer.Operate.GetFirst, null) == null); i++)
-		{
-			PlayerLoop.Frame();
-			Thread.Sleep(10);
-		}
+		TestGame.WaitFor(() => GameApp.ClientSocket.Connected && ShareBuffer.ReceiveList(ShareBuffer.Operate.GetFirst, null) == null);
 		TestGame.Receive(TestGame.Message("SC_NEWACCOUNT", "ReturnCode", 0, "AccountId", 7, "CheckString", "c7", "RegionName", "r1"));
 		return TestGame.Login(TestGame.Message("SC_TOWN", "Level", 1, "NickName", "player", "CastleLevel", 3, "CastleStyle", "0,1",
 			"CrystalNumber", 100, "PrivateInfo", privateInfo,
-			"Facilities", "1~1~4~0~0~0~3/1000*4/1000~~1~0~~~0~0~0~0~+2~2~466~0~4~0~~~0~0~~~0~0~0~0~"));
-	}
-
-	static GameObject Panel(GameObject parent, object name)
-	{
-		GameObject panel = new GameObject(name.ToString());
-		panel.transform.parent = parent.transform;
-		panel.SetActive(false);
-		return panel;
+			"Facilities", TestGame.Facility(1, 4, 0, 0, "3/1000*4/1000") + "+" + TestGame.Facility(2, 466, 0, 4, state: 0)));
 	}
 
 	/// <summary>Runs the game for that many seconds and gives back the CS_PAYCHECKs it wrote.</summary>

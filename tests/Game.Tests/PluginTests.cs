@@ -1,12 +1,10 @@
-using System;
-using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The plug-in stand-ins the game leans on: the LZF codec its data files and battle replays go
-/// through, a button click, and billing that answers unpaid.
+/// through, and a button click. (Billing that answers unpaid is PayJobTests' failed purchase.)
 /// </summary>
 [Collection("Engine")]
 public class PluginTests
@@ -40,33 +38,5 @@ public class PluginTests
 		button.OnClick();
 
 		Assert.Equal("ab", clicked);
-	}
-
-	[Fact]
-	public void BillingReportsAPurchaseFailedOnALaterFrameAndNothingOwned()
-	{
-		PlayerLoop.Reset();
-		string failure = null;
-		int owned = -1;
-		Action<string, int> onFailed = (error, response) => failure = error;
-		Action<List<GooglePurchase>, List<GoogleSkuInfo>> onInventory = (purchases, skus) => owned = purchases.Count;
-		GoogleIABManager.purchaseFailedEvent += onFailed;
-		GoogleIABManager.queryInventorySucceededEvent += onInventory;
-		try
-		{
-			GoogleIAB.purchaseProduct("mc_store_0.99");
-			GoogleIAB.queryInventory(new[] { "mc_store_0.99" });
-			Assert.Null(failure);
-
-			PlayerLoop.Frame();
-
-			Assert.NotNull(failure);
-			Assert.Equal(0, owned);
-		}
-		finally
-		{
-			GoogleIABManager.purchaseFailedEvent -= onFailed;
-			GoogleIABManager.queryInventorySucceededEvent -= onInventory;
-		}
 	}
 }

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -25,7 +23,7 @@ public class SocialJobTests
 		TestGame.Start();
 		LocalSaved.Instance.NG = 1000;
 		XTable town = TestGame.Message("SC_TOWN", "Level", 1, "NickName", "me", "CastleLevel", 3, "CrystalNumber", 100, "HeartNumber", 5, "PlayerId", 7,
-			"Facilities", "1~1~4~0~0~0~3/1000*4/1000~~1~0~~~0~0~0~0~+2~2~466~0~4~0~~~0~0~~~0~0~0~0~");
+			"Facilities", TestGame.Facility(1, 4, 0, 0, "3/1000*4/1000") + "+" + TestGame.Facility(2, 466, 0, 4, state: 0));
 		for (int i = 0; i + 1 < fields.Length; i += 2)
 		{
 			town[fields[i]] = fields[i + 1];
@@ -34,38 +32,16 @@ public class SocialJobTests
 	}
 
 	/// <summary>
-	/// A panel item with what its prefab would carry: each widget, button, object and sub-item its
-	/// public fields name, on a child of a holder object of its own (the items show and hide the
-	/// holders).
+	/// A panel's item with what its prefab would carry (TestGame.Widgets).
 	/// </summary>
 	static T View<T>() where T : MonoBehaviour
 	{
-		return (T)Fill(new GameObject(typeof(T).Name).AddComponent(typeof(T).Name));
-	}
-
-	static Component Fill(Component view)
-	{
-		foreach (FieldInfo field in view.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-		{
-			if (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
-			{
-				GameObject part = new GameObject(field.Name);
-				part.transform.parent = new GameObject(field.Name + "Holder").transform;
-				part.transform.parent.parent = view.transform;
-				field.SetValue(view, field.FieldType == typeof(GameObject) ? part : Fill(part.AddComponent(field.FieldType.Name)));
-			}
-		}
-		return view;
+		return TestGame.Widgets(new GameObject(typeof(T).Name).AddComponent<T>());
 	}
 
 	static List<XTable> Sent(string protoName)
 	{
 		return TestGame.Sent().FindAll(message => message.String("ProtoName") == protoName);
-	}
-
-	static string[] Records()
-	{
-		return GameApp.GameWorld.GetRecordAction().Split(';');
 	}
 
 	[Fact]
@@ -103,7 +79,7 @@ public class SocialJobTests
 		Assert.Equal(crystals + 5, (int)town.CrystalNumber);
 		Assert.False(view.ButtonGet.gameObject.activeSelf);
 		Assert.Equal(1, Sent("CS_RECEIVESYSTEMMAIL").Single().Int("MailId"));
-		Assert.Contains((int)ERecordAction.ReceiveRewardSystemMail + ",1", Records());
+		Assert.Contains((int)ERecordAction.ReceiveRewardSystemMail + ",1", TestGame.Records());
 
 		// Claimed stays claimed after a restart: the mail read back has nothing left to claim.
 		LocalSaved.Instance.LoadFile();
@@ -233,7 +209,7 @@ public class SocialJobTests
 		Assert.Equal(gold + 500, (int)town.GoldStockTotal);
 		Assert.Equal(EDailyQuestState.WasGet, daily.Reward_1.State);
 		Assert.False(box1.ButtonGet.gameObject.activeSelf);
-		Assert.Contains((int)ERecordAction.ReceiveRewardDailyQuest + ",1", Records());
+		Assert.Contains((int)ERecordAction.ReceiveRewardDailyQuest + ",1", TestGame.Records());
 
 		// Achievement points through play: the level-3 palace at login, the box for TaskMaster; both go out in the next save.
 		AchievementSystem achievements = GameApp.AchievementSystem;
@@ -273,7 +249,7 @@ public class SocialJobTests
 		Assert.Equal(gold + 100, (int)town.GoldStockTotal);
 		Assert.Equal(meat + 50, (int)town.MeatStockTotal);
 		Assert.Equal(crystals + 5, (int)town.CrystalNumber);
-		Assert.Contains(((int)ERecordAction.ReceiveRewardDaily).ToString(), Records());
+		Assert.Contains(((int)ERecordAction.ReceiveRewardDaily).ToString(), TestGame.Records());
 		Assert.False(view.ButtonGet.gameObject.activeSelf);
 		Assert.False(View<DailyInfo>().Show(GameApp.GameWorld.mDaily));
 		Assert.Empty(PlayerLoop.Errors);
@@ -301,7 +277,7 @@ public class SocialJobTests
 		Assert.True(town.mIsRate);
 		rate.ButtonRate.OnClick();
 		Assert.Equal(crystals + 10, (int)town.CrystalNumber);
-		Assert.Equal(new[] { (int)ERecordAction.Rate + ",0", (int)ERecordAction.Rate + ",1" }, Records());
+		Assert.Equal(new[] { (int)ERecordAction.Rate + ",0", (int)ERecordAction.Rate + ",1" }, TestGame.Records());
 
 		bool? shared = null;
 		GameApp.ActivitiesSystem.Share(EShareType.PalaceUpgrade, string.Empty, result => shared = result);
@@ -312,7 +288,7 @@ public class SocialJobTests
 		Assert.Null(shared);
 		Assert.False(town.mIsLike);
 		Assert.Equal(crystals + 10, (int)town.CrystalNumber);
-		Assert.Equal(2, Records().Length);
+		Assert.Equal(2, TestGame.Records().Length);
 		Assert.Empty(PlayerLoop.Errors);
 	}
 }

@@ -1,9 +1,3 @@
-extern alias server;
-
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -14,39 +8,19 @@ using Xunit;
 [Collection("Engine")]
 public class StartTests
 {
-	static GameObject LoadMainScene()
-	{
-		PlayerLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid());
-		Application.RegisterScene("main", Player.Program.BuildMainScene);
-		Application.LoadLevel("main");
-		PlayerLoop.Frame();
-		return GameObject.Find("GameApp");
-	}
-
 	[Fact]
 	public void TheSceneInitialisesEverySystemAndConnectsToTheServer()
 	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
-		using (server::GameServer.Server gameServer = new server::GameServer.Server(CommonSettings.Port, httpPort))
+		using (TestGame.StartServer())
 		{
-			gameServer.Start();
-			GameObject app = LoadMainScene();
+			TestGame.Start(loadData: false);
+			GameObject app = GameObject.Find("GameApp");
 
 			// Awake fetches the components only after every kernel system's Init has returned.
 			Assert.Same(app.GetComponent<GameApp>(), GameApp.msInstance);
 			Assert.Same(app.GetComponent<ResLoader>(), GameApp.ResLoader);
 			Assert.Same(app.GetComponent<Pay>(), GameApp.Pay);
-			for (int i = 0; i < 100 && !GameApp.ClientSocket.Connected; i++)
-			{
-				PlayerLoop.Frame();
-				System.Threading.Thread.Sleep(20);
-			}
-			Assert.True(GameApp.ClientSocket.Connected);
+			TestGame.WaitFor(() => GameApp.ClientSocket.Connected);
 			GameApp.ClientSocket.Dispose();
 		}
 	}
@@ -54,13 +28,8 @@ public class StartTests
 	[Fact]
 	public void TheShippedDataFillsEveryTemplateAndConfigAnswers()
 	{
-		LoadMainScene();
-		GameApp.ResLoader.LoadAsyc();
-		for (int i = 0; i < 100 && GameApp.ResLoader.Progress < 1f; i++)
-		{
-			PlayerLoop.Frame();
-		}
-		GameApp.msInstance.InitTemplateConfig();
+		TestGame.Start(loadData: false);
+		TestGame.LoadData();
 
 		Assert.NotEmpty(UserTemplate.msTemplates);
 		Assert.NotEmpty(SkillTemplate.msTemplates);

@@ -1,44 +1,55 @@
+extern alias server;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// The game as the Player's scene starts it, on the shipped data, for the job tests. The server's side
 /// is played by putting its messages into the client's receive queue, where NetClient puts what it
 /// reads, and what the game sends is read back from the send queue, where packets wait while no
-/// server is connected. Beside the Player's scene a test scene holds what the main scene has and the
-/// jobs need: the main camera and the PvE map's manager. There is no art: Art gives a model what its
-/// prefab would carry.
+/// server is connected; or by the server stand-in, started in-process (StartServer). Beside the
+/// Player's scene a test scene holds what the main scene has and the jobs need: the main camera, the
+/// PvE map's manager and, once a test asks for a panel, the UI Root with its panels on blank widgets
+/// (Panel). There is no art: Art gives a model what its prefab would carry. A town's Facilities text
+/// is built by Facility.
 /// </summary>
 static class TestGame
 {
 	/// <summary>
-	/// The scene main, a frame later: every kernel system initialised, the client trying to connect.
+	/// The scene main, a frame later, as in a fresh process: every kernel system initialised, the client
+	/// trying to connect, the clock at the server's time (as SC_LOGIN sets it). The install has an
+	/// account (AccountInfo.data, read by AccountSystem.Init), as a player's whose town the server
+	/// sends; unregistered, it is a first run.
 	/// </summary>
-	public static void Start(bool loadData = true)
+	public static void Start(bool loadData = true, bool registered = true)
 	{
 		PlayerLoop.Reset();
 		while (ShareBuffer.ReceiveList(ShareBuffer.Operate.PopFront, null) != null) { }
 		while (ShareBuffer.SendList(ShareBuffer.Operate.PopFront, null) != null) { }
+		// The game's and the analytics' statics that the last test may have left set.
+		GameApp.mIsNewVersion = false;
+		NGController.mIsNGing = false;
+		TalkingData.GetInstance().account = null;
+		GameApp.GameSystemTime = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
 		// A fresh install: the saved settings are static, and the last test's stay until cleared.
 		LocalSaved.Instance.Clear(0);
+		if (registered)
+		{
+			XFile.CreatePersisitentFile("Account/AccountInfo.data", XDataExchange.Lua.GetString(Message("Account", "AccountId", 100, "CheckString", "check", "RegionName", "r1")));
+		}
 		Application.RegisterScene("main", Player.Program.BuildMainScene);
 		Application.LoadLevel("main");
 		PlayerLoop.Frame();
-
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		// The PvE map's manager, switched off: its map and icons are scene UI, which is not written.
-		new GameObject("PveLevelManager").AddComponent<PveLevelManager>().enabled = false;
-		// The guide's arrows and talk boxes, which it hides when it ends (NGController.Update).
-		foreach (string guide in new[] { "HelpArrows", "NPCtalk", "NPCtalk2", "NPCtalk3" })
-		{
-			new GameObject(guide);
-		}
+		SceneObjects();
 		if (loadData)
 		{
 			LoadData();
@@ -62,6 +73,24 @@ static class TestGame
 			}
 			// A unit's shadow is drawn by its prefab's renderer.
 			Resources.Load<GameObject>("Effect/Prefabs/Charactershadow").AddComponent<MeshRenderer>();
+		}
+	}
+
+	/// <summary>
+	/// What the main scene holds beside the Player's scene and the jobs need: the main camera, the PvE
+	/// map's manager and the guide's arrows and talk boxes.
+	/// </summary>
+	public static void SceneObjects()
+	{
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		// The PvE map's manager, switched off: its map and icons are scene UI, which is not written.
+		new GameObject("PveLevelManager").AddComponent<PveLevelManager>().enabled = false;
+		// The guide's arrows and talk boxes, which it hides when it ends (NGController.Update).
+		foreach (string guide in new[] { "HelpArrows", "NPCtalk", "NPCtalk2", "NPCtalk3" })
+		{
+			new GameObject(guide);
 		}
 	}
 
@@ -105,7 +134,7 @@ static class TestGame
 	{
 		town["ProtoName"] = "SC_TOWN";
 		Receive(town);
-		RunUntil(() => GameApp.GameWorld.PlayerTown != null, 10);
+		RunUntil(() => GameApp.GameWorld.PlayerTown != null, 30);
 		return GameApp.GameWorld.PlayerTown;
 	}
 
@@ -114,23 +143,31 @@ static class TestGame
 	/// </summary>
 	public static List<XTable> Sent()
 	{
-		Dictionary<string, string> longKeys = new Dictionary<string, string>();
 		List<XTable> sent = new List<XTable>();
 		byte[] pack;
 		while ((pack = ShareBuffer.SendList(ShareBuffer.Operate.PopFront, null)) != null)
 		{
-			foreach (byte[] body in CastleProtocolParser.ParsePckStreamToMessageStream(pack))
-			{
-				XTable wire = XDataExchange.Lua.GetTable(System.Text.Encoding.UTF8.GetString(body));
-				XTable message = new XTable();
-				foreach (KeyValuePair<object, object> node in wire.Nodes)
-				{
-					message[LongKey(node.Key.ToString())] = node.Value;
-				}
-				sent.Add(message);
-			}
+			sent.AddRange(Messages(pack));
 		}
 		return sent;
+	}
+
+	/// <summary>
+	/// The messages of one packet the client wrote, with their keys long again.
+	/// </summary>
+	public static List<XTable> Messages(byte[] pack)
+	{
+		List<XTable> messages = new List<XTable>();
+		foreach (byte[] body in CastleProtocolParser.ParsePckStreamToMessageStream(pack))
+		{
+			XTable message = new XTable();
+			foreach (KeyValuePair<object, object> node in XDataExchange.Lua.GetTable(System.Text.Encoding.UTF8.GetString(body)).Nodes)
+			{
+				message[LongKey(node.Key.ToString())] = node.Value;
+			}
+			messages.Add(message);
+		}
+		return messages;
 	}
 
 	/// <summary>
@@ -138,9 +175,7 @@ static class TestGame
 	/// </summary>
 	static string LongKey(string shortKey)
 	{
-		Dictionary<string, string> keys = (Dictionary<string, string>)typeof(GameApp)
-			.GetField("msNewKeyCS", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		foreach (KeyValuePair<string, string> key in keys)
+		foreach (KeyValuePair<string, string> key in GameApp.msNewKeyCS)
 		{
 			if (key.Value == shortKey)
 			{
@@ -148,6 +183,156 @@ static class TestGame
 			}
 		}
 		return shortKey;
+	}
+
+	/// <summary>
+	/// What the next town save carries (CS_TOWN, which AccountSystem.SavePlayerInfoToServer sends every
+	/// five seconds while logged in and connected): the changed town fields and the player's recorded
+	/// actions. Built as it builds it, so that it does not hang on the connection.
+	/// </summary>
+	public static XTable Save()
+	{
+		XTable save = GameApp.GameWorld.PlayerTown.GetTownXTable(false);
+		save["RecordAction"] = GameApp.GameWorld.GetRecordAction();
+		return save;
+	}
+
+	/// <summary>
+	/// The player's actions recorded for the next save.
+	/// </summary>
+	public static string[] Records()
+	{
+		return GameApp.GameWorld.GetRecordAction().Split(';');
+	}
+
+	/// <summary>
+	/// One facility of a town's Facilities text (its instance id its id): the fields its building
+	/// uses, the rest blank. Resources and producing are type/count*..., researchs id/level/kind*...,
+	/// researching id*level*kind; state 1 is a free building.
+	/// </summary>
+	public static string Facility(int id, int template, int row, int column, string resources = "", int state = 1, int hero = 0,
+		string producing = "", string researchs = "", int points = 0, int pointStart = 0, int produceStart = 0, string researching = "")
+	{
+		return string.Join("~", id, id, template, row, column, 0, resources, "", state, hero, producing, researchs, points,
+			pointStart, produceStart, 0, researching);
+	}
+
+	/// <summary>
+	/// The server stand-in on CommonSettings.Port, where the game connects, with its web side on a free
+	/// port; started.
+	/// </summary>
+	public static server::GameServer.Server StartServer()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		server::GameServer.Server gameServer = new server::GameServer.Server(CommonSettings.Port, httpPort);
+		gameServer.Start();
+		return gameServer;
+	}
+
+	/// <summary>
+	/// Frames with short sleeps, a bounded number, until the real network's replies have brought what
+	/// is awaited; and no frame failed.
+	/// </summary>
+	public static void WaitFor(Func<bool> done)
+	{
+		for (int i = 0; i < 600 && !done(); i++)
+		{
+			PlayerLoop.Frame();
+			Thread.Sleep(10);
+		}
+		Assert.True(done());
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	/// <summary>
+	/// The main scene's panel of that name under the UI Root (made, closed and bare, if it is not
+	/// there yet). The UI Root comes with the UI camera, the panel container and the Alert panel, and
+	/// GameGui finds them again as GameApp's start does.
+	/// </summary>
+	public static GameObject Panel(EUiPanel name)
+	{
+		GameObject root = GameObject.Find("UI Root");
+		if (root == null)
+		{
+			root = new GameObject("UI Root");
+			new GameObject("Camera").AddComponent<Camera>().transform.parent = root.transform;
+			new GameObject("UIPanel").transform.parent = root.transform;
+			// The alert's tip plays its prefab's hint animation.
+			Panel<AlertController>(EUiPanel.Alert).ModelTipsInfo.gameObject.AddComponent<Animation>();
+			Assert.True(GameApp.GameGui.Init());
+		}
+		Transform panels = root.transform.FindChild("UIPanel");
+		Transform panel = panels.FindChild(name.ToString());
+		if (panel == null)
+		{
+			panel = new GameObject(name.ToString()).transform;
+			panel.parent = panels;
+			panel.gameObject.SetActive(false);
+		}
+		return panel.gameObject;
+	}
+
+	/// <summary>
+	/// The panel's controller, on the panel as its prefab carries it (Widgets).
+	/// </summary>
+	public static T Panel<T>(EUiPanel name) where T : GuiController
+	{
+		GameObject panel = Panel(name);
+		return panel.GetComponent<T>() ?? Widgets(panel.AddComponent<T>());
+	}
+
+	/// <summary>
+	/// The player presses Yes on the confirm window the game opened (the crystal window or the
+	/// two-button window): it is shown for a frame, then its ButtonYes (where Widgets put it) is clicked.
+	/// </summary>
+	public static void Yes(EUiPanel window)
+	{
+		GameObject panel = Panel(window);
+		Assert.True(panel.activeSelf);
+		PlayerLoop.Frame();
+		panel.transform.Find("ButtonYesFrame/ButtonYes").GetComponent<UIButton>().OnClick();
+	}
+
+	/// <summary>
+	/// Every widget, button, object and item that a panel's or an item's public fields name, blank, as
+	/// its prefab would carry them: each on an object of the field's name in a frame widget of its own
+	/// (the panels show and hide the frames), the game's own items filled the same way. Buttons carry
+	/// their sprite and collider, localised labels their label.
+	/// </summary>
+	public static T Widgets<T>(T owner) where T : Component
+	{
+		foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (field.GetValue(owner) != null || (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType)))
+			{
+				continue;
+			}
+			GameObject frame = new GameObject(field.Name + "Frame");
+			frame.transform.parent = owner.transform;
+			frame.AddComponent<UIWidget>();
+			GameObject part = new GameObject(field.Name);
+			part.transform.parent = frame.transform;
+			if (field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(owner, part);
+				continue;
+			}
+			Component component = part.AddComponent(field.FieldType.FullName);
+			if (component is UIButton)
+			{
+				part.AddComponent<UISprite>();
+				part.AddComponent<BoxCollider>();
+			}
+			if (component is UILocalize)
+			{
+				part.AddComponent<UILabel>();
+			}
+			field.SetValue(owner, field.FieldType.Assembly == typeof(GameApp).Assembly ? Widgets(component) : component);
+		}
+		return owner;
 	}
 
 	/// <summary>

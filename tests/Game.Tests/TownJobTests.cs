@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,11 +15,6 @@ public class TownJobTests
 	const int GoldMine = 8;
 	const int MeatMine = 10;
 
-	static string Facility(int id, int template, int row, int column, int state, string resources)
-	{
-		return string.Join("~", id, id, template, row, column, 0, resources, "", state, 0, "", "", 0, 0, 0, 0, "");
-	}
-
 	/// <summary>
 	/// A player with an account and a town past the guide: palace level 1 holding the given gold and
 	/// meat (1500 of each at most), stairs, one worker hut, a barracks, an autoballista, a gold mine and
@@ -32,88 +25,31 @@ public class TownJobTests
 		TestGame.Start();
 		LocalSaved.Instance.NG = 1000;
 		Panels();
-		TestGame.Receive(TestGame.Message("SC_NEWACCOUNT", "ReturnCode", 0, "AccountId", 100, "CheckString", "check", "RegionName", "r1"));
 		Town town = TestGame.Login(TestGame.Message("SC_TOWN", "Level", 1, "NickName", "player", "CastleLevel", 1, "CastleStyle", "0,1", "CrystalNumber", crystals,
-			"Facilities", string.Join("+", Facility(Palace, 2, 3, 0, 1, palace), Facility(2, 466, 0, 0, 0, ""), Facility(4, 466, 1, 4, 0, ""),
-				Facility(5, 466, 2, 0, 0, ""), Facility(6, 466, 3, 4, 0, ""), Facility(7, 107, 1, 1, 1, ""), Facility(11, 128, 2, 1, 1, ""),
-				Facility(12, 296, 2, 3, 1, ""), Facility(GoldMine, 23, 0, 1, 1, goldMine), Facility(MeatMine, 44, 0, 3, 1, meatMine))));
+			"Facilities", string.Join("+", TestGame.Facility(Palace, 2, 3, 0, palace), TestGame.Facility(2, 466, 0, 0, state: 0), TestGame.Facility(4, 466, 1, 4, state: 0),
+				TestGame.Facility(5, 466, 2, 0, state: 0), TestGame.Facility(6, 466, 3, 4, state: 0), TestGame.Facility(7, 107, 1, 1), TestGame.Facility(11, 128, 2, 1),
+				TestGame.Facility(12, 296, 2, 3), TestGame.Facility(GoldMine, 23, 0, 1, goldMine), TestGame.Facility(MeatMine, 44, 0, 3, meatMine))));
 		PlayerLoop.Frame();
 		return town;
 	}
 
 	/// <summary>
 	/// The panels of the main scene that these jobs go through, closed, as their prefabs carry them.
-	/// GameGui finds them again as GameApp's start does.
 	/// </summary>
 	static void Panels()
 	{
-		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").AddComponent<Camera>().transform.parent = root.transform;
-		GameObject panels = new GameObject("UIPanel");
-		panels.transform.parent = root.transform;
-		foreach (Type type in new[] { typeof(AlertController), typeof(MainMenuController), typeof(WindowUseCrystalController), typeof(WindowTwoButtonController), typeof(ShopShieldController) })
-		{
-			GameObject panel = new GameObject(type.Name.Replace("Controller", ""));
-			panel.transform.parent = panels.transform;
-			panel.SetActive(false);
-			Fill(panel.AddComponent(type.FullName));
-		}
-		panels.transform.FindChild("Alert").GetComponent<AlertController>().ModelTipsInfo.gameObject.AddComponent<Animation>();
+		TestGame.Panel<WindowUseCrystalController>(EUiPanel.WindowUseCrystal);
+		TestGame.Panel<WindowTwoButtonController>(EUiPanel.WindowTwoButton);
+		TestGame.Panel<ShopShieldController>(EUiPanel.ShopShield);
 		// The menu's gold and meat icons, where the collected coins fly.
 		Transform topRight = new GameObject("TopRight").transform;
-		topRight.parent = panels.transform.FindChild("MainMenu");
+		topRight.parent = TestGame.Panel<MainMenuController>(EUiPanel.MainMenu).transform;
 		foreach (string resource in new[] { "Gold", "Meat" })
 		{
 			Transform icon = new GameObject(resource).transform;
 			icon.parent = topRight;
 			new GameObject("Sprite").transform.parent = icon;
 		}
-		GameApp.GameGui.Init();
-	}
-
-	/// <summary>
-	/// Every widget, button or object a panel's script names, each in a frame widget of its own; the
-	/// game's own parts filled the same way.
-	/// </summary>
-	static void Fill(Component owner)
-	{
-		foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			if (field.GetValue(owner) != null || (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType)))
-			{
-				continue;
-			}
-			GameObject frame = new GameObject(field.Name + "Frame");
-			frame.transform.parent = owner.transform;
-			frame.AddComponent<UIWidget>();
-			GameObject part = new GameObject(field.Name);
-			part.transform.parent = frame.transform;
-			if (field.FieldType == typeof(GameObject))
-			{
-				field.SetValue(owner, part);
-				continue;
-			}
-			Component component = part.AddComponent(field.FieldType.FullName);
-			field.SetValue(owner, component);
-			if (field.FieldType.Assembly == typeof(GameApp).Assembly)
-			{
-				Fill(component);
-			}
-		}
-	}
-
-	static T Panel<T>() where T : GuiController
-	{
-		return GameObject.Find("UI Root/UIPanel").transform.FindChild(typeof(T).Name.Replace("Controller", "")).GetComponent<T>();
-	}
-
-	/// <summary>
-	/// The window is shown for a frame, then its Yes is clicked.
-	/// </summary>
-	static void Yes(UIButton yes)
-	{
-		PlayerLoop.Frame();
-		yes.OnClick();
 	}
 
 	/// <summary>
@@ -128,15 +64,6 @@ public class TownJobTests
 	static Building Find(Town town, int template)
 	{
 		return (Building)town.Facilities.Values.SingleOrDefault(f => f.FacilityTemplate.TemplateID == template);
-	}
-
-	/// <summary>
-	/// The town's periodic save (AccountSystem sends it every 5 s while connected), as sent.
-	/// </summary>
-	static XTable Save()
-	{
-		GameApp.AccountSystem.SavePlayerInfoToServer();
-		return TestGame.Sent().Last(m => m.String("ProtoName") == "CS_TOWN");
 	}
 
 	[Fact]
@@ -169,7 +96,7 @@ public class TownJobTests
 		town.ConfirmBuild();
 		Building hut = Find(town, 106);
 		Assert.Equal(50, (int)town.CrystalNumber);
-		XTable save = Save();
+		XTable save = TestGame.Save();
 		Assert.Equal("2,85;2,106", save.String("RecordAction"));
 		Assert.Equal(50, save.Int("CrystalNumber"));
 		Assert.Contains("~85~", save.String("Facilities"));
@@ -202,7 +129,7 @@ public class TownJobTests
 		town.StartUpGradeBuilding(palace);
 		Assert.Equal(500, (int)town.GoldStockTotal);
 		town.CancelGradeBuilding(Select(palace));
-		Yes(Panel<WindowTwoButtonController>().ButtonYes);
+		TestGame.Yes(EUiPanel.WindowTwoButton);
 		Assert.Equal(1000, (int)town.GoldStockTotal);
 		Assert.Equal(EBuildingState.Free, palace.BuildingState);
 		Assert.Equal(2, palace.FacilityTemplate.TemplateID);
@@ -212,11 +139,11 @@ public class TownJobTests
 		town.ConfirmBuild();
 		Building storage = Find(town, 85);
 		town.CancelGradeBuilding(Select(storage));
-		Yes(Panel<WindowTwoButtonController>().ButtonYes);
+		TestGame.Yes(EUiPanel.WindowTwoButton);
 		Assert.Null(Find(town, 85));
 		Assert.Equal(600, (int)town.MeatStockTotal);
 		Assert.Equal(1, (int)town.WorkerNumber);
-		Assert.Equal("2,23;6,60,1,23;2,2;4,2;2,85;5,85," + storage.FacilityId, Save().String("RecordAction"));
+		Assert.Equal("2,23;6,60,1,23;2,2;4,2;2,85;5,85," + storage.FacilityId, TestGame.Save().String("RecordAction"));
 
 		// The palace upgraded again and left to its 120 s: castle level 2, a floor more with its
 		// stair, and the new buildings it allows marked new.
@@ -243,7 +170,7 @@ public class TownJobTests
 		Assert.Equal(100, (int)goldMine.GoldStock);
 		Assert.Equal(1200, (int)town.MeatStockTotal);
 		Assert.Equal(0, (int)meatMine.MeatStock);
-		Assert.Equal("8,8,0,300;8,10,0,200", Save().String("RecordAction"));
+		Assert.Equal("8,8,0,300;8,10,0,200", TestGame.Save().String("RecordAction"));
 
 		// 10 s on the ground floor (Lua MineEfficiency 100%) make the mine's 5 meat.
 		PlayerLoop.Run(320);
@@ -255,27 +182,27 @@ public class TownJobTests
 	public void CrystalsBuyGoldAndMeatFromTheMenuAndTopUpAnUpgrade()
 	{
 		Town town = Login(5, "3/1200*4/200");
-		MainMenuController menu = Panel<MainMenuController>();
+		MainMenuController menu = TestGame.Panel<MainMenuController>(EUiPanel.MainMenu);
 		// +Gold fills the store: 300 gold for Lua ResourcePurchase's 3 crystals.
 		menu.ButtonGoldAdd.OnClick();
-		Yes(Panel<WindowUseCrystalController>().ButtonYes);
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(1500, (int)town.GoldStockTotal);
 		Assert.Equal(2, (int)town.CrystalNumber);
 
 		// +Meat's 1300 meat would take 13 crystals: nothing is bought.
 		menu.ButtonMeatAdd.OnClick();
-		Yes(Panel<WindowUseCrystalController>().ButtonYes);
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(200, (int)town.MeatStockTotal);
 		Assert.Equal(2, (int)town.CrystalNumber);
 
 		// The gold mine's upgrade, 100 meat short, buys it for a crystal and starts.
 		Building goldMine = Select((Building)town.GetFacilityByID(GoldMine));
 		town.StartUpGradeBuilding(goldMine);
-		Yes(Panel<WindowUseCrystalController>().ButtonYes);
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
 		Assert.Equal(EBuildingState.Upgrade, goldMine.BuildingState);
 		Assert.Equal(0, (int)town.MeatStockTotal);
 		Assert.Equal(1, (int)town.CrystalNumber);
-		Assert.Equal("7,3,300,7,0;7,4,100,4,23;2,23", Save().String("RecordAction"));
+		Assert.Equal("7,3,300,7,0;7,4,100,4,23;2,23", TestGame.Save().String("RecordAction"));
 		Assert.Empty(PlayerLoop.Errors);
 	}
 
@@ -286,11 +213,11 @@ public class TownJobTests
 		// The shop's button is wired in the scene; the panel makes an icon a shield at its start.
 		GameApp.GameGui.OpenUI(EUiPanel.ShopShield);
 		PlayerLoop.Run(2);
-		ShopShieldIcon[] icons = Panel<ShopShieldController>().GetComponentsInChildren<ShopShieldIcon>();
+		ShopShieldIcon[] icons = TestGame.Panel<ShopShieldController>(EUiPanel.ShopShield).GetComponentsInChildren<ShopShieldIcon>();
 		ShopShieldIcon day = icons.Single(i => i.mTemplate.TemplateID == 1);
 		ShopShieldIcon twoDays = icons.Single(i => i.mTemplate.TemplateID == 2);
 		day.ButtonIcon.OnClick();
-		Yes(Panel<WindowTwoButtonController>().ButtonYes);
+		TestGame.Yes(EUiPanel.WindowTwoButton);
 		Assert.Equal(30, (int)town.CrystalNumber);
 		Assert.Equal(86400, town.ProtectTime);
 		Assert.StartsWith("1,", LocalSaved.Instance.ShieldCD);
@@ -303,9 +230,9 @@ public class TownJobTests
 
 		// The two-day shield lengthens the running one.
 		twoDays.ButtonIcon.OnClick();
-		Yes(Panel<WindowTwoButtonController>().ButtonYes);
+		TestGame.Yes(EUiPanel.WindowTwoButton);
 		Assert.Equal(5, (int)town.CrystalNumber);
-		XTable save = Save();
+		XTable save = TestGame.Save();
 		Assert.Equal(86400 + 172800, save.Int("ProtectTime"));
 		Assert.Equal("12,1;12,2", save.String("RecordAction"));
 		Assert.Empty(PlayerLoop.Errors);
