@@ -6,7 +6,6 @@
 // "persistent" folder beside the program). The scene's UI (UI Root and its panels) is engine scene content,
 // which is not written: nothing of it is made here, so the game stops before its first screen (Loading).
 using System;
-using System.IO;
 using System.Threading;
 using UnityEngine;
 
@@ -17,7 +16,7 @@ namespace Player
         public static int Main(string[] args)
         {
             int frames = -1;
-            string data = Path.Combine(AppContext.BaseDirectory, "persistent");
+            string data = null; // null: the engine's default folder
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--frames")

@@ -118,7 +118,6 @@ public class BattleSystem : KernelSystem
     public bool IsEnemyPalaceDestroyed
     {
         get { return Context.IsEnemyPalaceDestroyed; }
-        set { Context.IsEnemyPalaceDestroyed = value; }
     }
 
     #endregion
@@ -276,8 +275,7 @@ public class BattleSystem : KernelSystem
     /// <summary>
     /// Sends one unit of the battle's army (the player's, or the NPC waves of a defence) onto side B,
     /// in the born room chosen (or at the camp beside the castle when none is), with bloodPoint of its
-    /// health.
-    /// False when the army has no such unit left. The first unit begins the fight.
+    /// health. False when the army has no such unit left. The first unit begins the fight.
     /// </summary>
     public bool CreateCombatUnit(ECombatUnitType type, int templateId, LevelTemplate levelTemplate, float bloodPoint)
     {
@@ -748,11 +746,7 @@ public class BattleSystem : KernelSystem
 
     private T GetOrAddSkill<T>(Monster monster, SkillTemplate skill, int type) where T : HeroAttack
     {
-        T attack = monster.GetComponent<T>();
-        if (attack == null)
-        {
-            attack = monster.gameObject.AddComponent<T>();
-        }
+        T attack = XUtility.FindOrCreateComponent<T>(monster.gameObject);
         attack.mTemplate = skill;
         attack.mType = type;
         return attack;

@@ -6,8 +6,8 @@
 /// </summary>
 public class LocalSaved
 {
-    public const string SavedPath = "Local/Saved.data";
-    public const string MailsPath = "Local/Mails.data";
+    private const string SavedPath = "Local/Saved.data";
+    private const string MailsPath = "Local/Mails.data";
 
     private static LocalSaved msInstance = new LocalSaved();
 

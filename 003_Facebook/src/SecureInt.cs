@@ -37,11 +37,6 @@ public struct SecureInt
         return new SecureInt(value.Value + 1);
     }
 
-    public static SecureInt operator --(SecureInt value)
-    {
-        return new SecureInt(value.Value - 1);
-    }
-
     public override bool Equals(object obj)
     {
         return obj is SecureInt && ((SecureInt)obj).Value == Value;

@@ -41,14 +41,9 @@ public class Task
     /// </summary>
     public void UpdateValue(int number)
     {
-        if (!mIsFinish && number > mValue)
+        if (number > mValue)
         {
-            mValue = number;
-            if (mValue >= mTemplate.TargetNumber)
-            {
-                mValue = mTemplate.TargetNumber;
-                mIsFinish = true;
-            }
+            AddValue(number - mValue);
         }
     }
 }

@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class XFile
 {
-    public const string TempFolder = "Temp";
+    private const string TempFolder = "Temp";
 
     /// <summary>
     /// Writes content to path (relative to the persistent folder), creating its folders.

@@ -5,7 +5,7 @@ public class XMath
     /// <summary>
     /// How far apart two floats may be and still count as equal.
     /// </summary>
-    public const float Epsilon = 0.0001f;
+    private const float Epsilon = 0.0001f;
 
     public static bool RealEqual(float a, float b)
     {

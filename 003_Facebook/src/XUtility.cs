@@ -36,8 +36,8 @@ public class XUtility
 
     /// <summary>
     /// The object with this name below parent at any depth, or null (also for no parent, as when
-    /// the scene has no UI). Nearer levels are searched
-    /// first, so a panel is found before a deeper object of the same name.
+    /// the scene has no UI). Nearer levels are searched first, so a panel is found before a deeper
+    /// object of the same name.
     /// </summary>
     public static GameObject FindGameObjectInChildrenRecursively(GameObject parent, string name)
     {

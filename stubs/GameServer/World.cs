@@ -28,10 +28,10 @@ namespace GameServer
         };
 
         /// <summary>ERecordAction.CancelBuild: "code,template,facilityId" in a save's RecordAction.</summary>
-        public const string CancelBuildAction = "5";
+        private const string CancelBuildAction = "5";
 
         /// <summary>ERecordAction.BEHAVIOUR_REFREASHSKILL: "code,heroTemplate,level", a passive skill re-roll paid for.</summary>
-        public const string RefreshSkillAction = "24";
+        private const string RefreshSkillAction = "24";
 
         /// <summary>
         /// The passive skills a re-roll draws from: template id and level, the rows of the shipped

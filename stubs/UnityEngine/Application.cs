@@ -21,7 +21,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Action> msScenes = new Dictionary<string, Action>();
 		static string msPersistentDataPath;
-		static string msStreamingAssetsPath;
 
 		// Host: the builder that LoadLevel(name) runs once the old scene's objects are gone.
 		public static void RegisterScene(string name, Action build) { msScenes[name] = build; }
@@ -40,11 +39,10 @@ namespace UnityEngine
 			set { msPersistentDataPath = value; }
 		}
 
-		// Host-settable; by default the folder "StreamingAssets" beside the running program.
+		// The folder "StreamingAssets" beside the running program.
 		public static string streamingAssetsPath
 		{
-			get { return msStreamingAssetsPath ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
-			set { msStreamingAssetsPath = value; }
+			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
 		}
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
@@ -72,7 +70,6 @@ namespace UnityEngine
 		{
 			msScenes.Clear();
 			msPersistentDataPath = null;
-			msStreamingAssetsPath = null;
 			targetFrameRate = -1;
 		}
 	}
@@ -125,7 +122,6 @@ namespace UnityEngine
 		internal readonly List<KeyValuePair<string, string>> mFields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { mFields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
 	// file:// (or a plain path) is read at once; http(s):// is a GET, or a POST of the form, on a background task.

@@ -6,10 +6,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
+	public enum AnimationCullingType { BasedOnRenderers = 1 }
 	public enum TextureFormat { DXT1 = 10 }
 
 	public class Shader : Object
@@ -189,7 +189,7 @@ namespace UnityEngine
 			}
 		}
 
-		bool Endless { get { WrapMode m = Mode; return m == WrapMode.Loop || m == WrapMode.PingPong || m == WrapMode.ClampForever; } }
+		bool Endless { get { WrapMode m = Mode; return m == WrapMode.Loop || m == WrapMode.ClampForever; } }
 
 		// When a clip that plays once ends: its length, at its speed, after it started.
 		internal double End { get { return speed == 0f ? double.MaxValue : mStart + mClip.mLength / Math.Abs(speed); } }

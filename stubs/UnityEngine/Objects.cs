@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Object, GameObject, Component, Behaviour, Transform and ScriptableObject —
+// Stand-in for the Unity engine: Object, GameObject, Component, Behaviour and Transform —
 // the scene's objects, their components and hierarchy, Find, SetActive, Destroy and Instantiate.
 // Destroy is deferred to the end of the frame, as in Unity; a destroyed object then compares equal to null
 // and converts to false. Resources.Load placeholders are assets: they are not in the scene (Find does not
@@ -61,11 +61,9 @@ namespace UnityEngine
 		}
 	}
 
-	public class ScriptableObject : Object { }
-
 	// Marks a non-public field that Instantiate copies, as Unity does.
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
+	internal sealed class SerializeField : Attribute { }
 
 	public class GameObject : Object
 	{
@@ -260,7 +258,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
 
 	public class Behaviour : Component

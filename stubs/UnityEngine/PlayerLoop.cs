@@ -10,12 +10,12 @@
 //   PlayerLoop.Reset()                  destroys every object at once (OnDestroy, as a scene unload); clears time, the quit
 //                                       flag, coroutines, invokes, pending destroys and level loads, registered
 //                                       scenes, the Resources cache and Errors; seeds Random with 0; sets
-//                                       Application's paths and targetFrameRate back to their defaults.
+//                                       Application's persistentDataPath and targetFrameRate back to their defaults.
 //   PlayerLoop.QuitRequested            true once Application.Quit (or PlayerLoop.Quit) was called.
 //   PlayerLoop.Errors                   exceptions thrown by game code inside messages, coroutines and invokes
 //                                       since Reset; each is logged and the loop goes on, as in Unity.
 //   Application.RegisterScene(string name, System.Action build)   the builder that LoadLevel(name) runs.
-//   Application.persistentDataPath, Application.streamingAssetsPath   settable.
+//   Application.persistentDataPath      settable.
 //
 // A frame: time moves one step — 1/Application.targetFrameRate when that is above 0, else 1/30 s.
 // Time.deltaTime is the step times Time.timeScale, and Time.time adds it; Time.realtimeSinceStartup adds the

@@ -62,4 +62,30 @@ public class StartTests
 		Assert.Equal(3, GameWorld.ResourceCostCrystal(250));
 		GameApp.ClientSocket.Dispose();
 	}
+
+	[Fact]
+	public void PauseSavesTheTownAndAResumeAfterFiveSecondsReloadsMain()
+	{
+		TestGame.Start();
+		Town town = TestGame.Login(TestGame.Message("SC_TOWN", "Level", 1, "NickName", "me", "CastleLevel", 3, "CrystalNumber", 100,
+			"Facilities", TestGame.Facility(1, 4, 0, 0, "3/1000*4/1000") + "+" + TestGame.Facility(2, 466, 0, 4, state: 0)));
+		town.AddResources(ECurrencyType.Crystal, 5, "test");
+		TestGame.Sent();
+
+		// Going to the background sends the change at once; back within five seconds, the game goes on.
+		PlayerLoop.Pause(true);
+		Assert.Equal(105, TestGame.Sent().Find(message => message.String("ProtoName") == "CS_TOWN").Int("CrystalNumber"));
+		PlayerLoop.PassRealtime(3);
+		PlayerLoop.Pause(false);
+		PlayerLoop.Frame();
+		Assert.Same(town, GameApp.GameWorld.PlayerTown);
+
+		// Back after longer, the scene main loads again, to fetch the town anew.
+		PlayerLoop.Pause(true);
+		PlayerLoop.PassRealtime(6);
+		PlayerLoop.Pause(false);
+		PlayerLoop.Frame();
+		Assert.Null(GameApp.GameWorld.PlayerTown);
+		Assert.Empty(PlayerLoop.Errors);
+	}
 }

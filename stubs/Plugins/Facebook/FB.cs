@@ -19,7 +19,7 @@ public class FBResult
 	public Texture2D Texture { get; private set; }
 }
 
-public sealed class FB : ScriptableObject
+public static class FB
 {
 	private const string NotAvailable = "Facebook is not available here";
 
@@ -33,7 +33,7 @@ public sealed class FB : ScriptableObject
 		get { return string.Empty; }
 	}
 
-	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
+	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
 	{
 		Debug.Log("FB.Init");
 		if (onInitComplete != null) Answer(() => onInitComplete());
@@ -77,22 +77,7 @@ public sealed class FB : ScriptableObject
 
 	private static void Answer(Action answer)
 	{
-		FBComponentFactory.GetComponent<Responder>().mAnswers.Add(answer);
-	}
-
-	/// <summary>
-	/// The SDK's object: runs the answers given since the last frame.
-	/// </summary>
-	private class Responder : MonoBehaviour
-	{
-		public List<Action> mAnswers = new List<Action>();
-
-		void Update()
-		{
-			List<Action> answers = new List<Action>(mAnswers);
-			mAnswers.Clear();
-			foreach (Action answer in answers) answer();
-		}
+		PluginAnswers.Later(FBComponentFactory.ObjectName, answer);
 	}
 
 	/// <summary>

@@ -31,7 +31,7 @@ namespace Facebook
 
 	public static class FBComponentFactory
 	{
-		private const string ObjectName = "UnityFacebookSDKPlugin";
+		internal const string ObjectName = "UnityFacebookSDKPlugin";
 
 		/// <summary>
 		/// The T on the SDK's own object, added on first use; the object is made when missing.

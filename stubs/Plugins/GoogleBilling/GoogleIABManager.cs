@@ -1,6 +1,6 @@
-// Stand-in for the Google Play in-app billing plug-in's event object (GoogleIABManager) and its
-// data (GooglePurchase, GoogleSkuInfo). The store's answers are queued on a GameObject and raised
-// as these events on its next Update.
+// Stand-in for the Google Play in-app billing plug-in's events (GoogleIABManager) and its data
+// (GooglePurchase, GoogleSkuInfo). The store's answers are raised as these events on a later frame
+// (PluginAnswers).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,37 +22,25 @@ public class GoogleSkuInfo
 	public string productId;
 }
 
-public class GoogleIABManager : MonoBehaviour
+public static class GoogleIABManager
 {
 	public static event Action billingSupportedEvent;
-	public static event Action<string> billingNotSupportedEvent;
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+	// The game listens for these two, but here billing is always there and the inventory always
+	// answers (with what is owned), so they are never raised.
+#pragma warning disable CS0067
+	public static event Action<string> billingNotSupportedEvent;
 	public static event Action<string> queryInventoryFailedEvent;
+#pragma warning restore CS0067
 	public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
 	public static event Action<string, int> purchaseFailedEvent;
 	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 	public static event Action<string> consumePurchaseFailedEvent;
 
-	private List<Action> mAnswers = new List<Action>();
-
-	/// <summary>
-	/// Queues a store answer on the manager object (made when missing) for its next Update.
-	/// </summary>
 	private static void Later(Action answer)
 	{
-		GameObject go = GameObject.Find("GoogleIABManager");
-		if (go == null) go = new GameObject("GoogleIABManager");
-		GoogleIABManager manager = go.GetComponent<GoogleIABManager>();
-		if (manager == null) manager = go.AddComponent<GoogleIABManager>();
-		manager.mAnswers.Add(answer);
-	}
-
-	void Update()
-	{
-		List<Action> answers = new List<Action>(mAnswers);
-		mAnswers.Clear();
-		foreach (Action answer in answers) answer();
+		PluginAnswers.Later("GoogleIABManager", answer);
 	}
 
 	internal static void BillingSupported()

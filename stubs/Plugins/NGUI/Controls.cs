@@ -16,11 +16,9 @@ public class UIButton : UIButtonColor
 {
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	/// <summary>
-	/// Runs every frame while the button is held down.
+	/// Runs every frame while the button is held down; there is no input here to hold it.
 	/// </summary>
 	public List<EventDelegate> onContinuousClick = new List<EventDelegate>();
-
-	private bool mPressed;
 
 	/// <summary>
 	/// A click on the button: runs onClick, unless the button is disabled.
@@ -28,19 +26,6 @@ public class UIButton : UIButtonColor
 	public void OnClick()
 	{
 		if (enabled) EventDelegate.Execute(onClick);
-	}
-
-	/// <summary>
-	/// The button is pressed (true) or released (false).
-	/// </summary>
-	public void OnPress(bool isPressed)
-	{
-		mPressed = isPressed && enabled;
-	}
-
-	void Update()
-	{
-		if (mPressed) EventDelegate.Execute(onContinuousClick);
 	}
 }
 
@@ -153,23 +138,18 @@ public class UIButtonActivate : MonoBehaviour
 
 public class UIPlayAnimation : MonoBehaviour
 {
-	/// <summary>
-	/// The animation to play; when unset, the one on this object or below it.
-	/// </summary>
-	public Animation target;
-
 	public void Play(bool forward)
 	{
 		Play(forward, true);
 	}
 
 	/// <summary>
-	/// Plays the target animation. The engine's Animation has no clock to run backwards, so
-	/// forward and onlyIfDifferent do not change what is played.
+	/// Plays the animation on this object or below it. The engine's Animation has no clock to run
+	/// backwards, so forward and onlyIfDifferent do not change what is played.
 	/// </summary>
 	public void Play(bool forward, bool onlyIfDifferent)
 	{
-		Animation anim = target != null ? target : GetComponentInChildren<Animation>();
+		Animation anim = GetComponentInChildren<Animation>();
 		if (anim != null) anim.Play();
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UITable : UIWidgetContainer
 {
-	public float cellHeight = 100f;
+	private const float CellHeight = 100f;
 
 	/// <summary>
 	/// Places the active children one under the other.
@@ -16,7 +16,7 @@ public class UITable : UIWidgetContainer
 		{
 			Transform child = transform.GetChild(i);
 			if (!child.gameObject.activeInHierarchy) continue;
-			child.localPosition = new Vector3(0f, -row * cellHeight, 0f);
+			child.localPosition = new Vector3(0f, -row * CellHeight, 0f);
 			row++;
 		}
 	}
@@ -24,7 +24,7 @@ public class UITable : UIWidgetContainer
 
 public class UIGrid : UIWidgetContainer
 {
-	public float cellWidth = 200f;
+	private const float CellWidth = 200f;
 
 	/// <summary>
 	/// Places the active children side by side.
@@ -36,7 +36,7 @@ public class UIGrid : UIWidgetContainer
 		{
 			Transform child = transform.GetChild(i);
 			if (!child.gameObject.activeInHierarchy) continue;
-			child.localPosition = new Vector3(column * cellWidth, 0f, 0f);
+			child.localPosition = new Vector3(column * CellWidth, 0f, 0f);
 			column++;
 		}
 	}
