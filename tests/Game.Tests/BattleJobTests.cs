@@ -19,8 +19,8 @@ public class BattleJobTests
 	const int EnemyId = 200;
 
 	/// <summary>
-	/// The player's town: a level 2 palace (so the guide only hides its talk), Duke on his throne, ten
-	/// orcs and a goblin; level 1-2 of the campaign won with one star.
+	/// The player's town: a level 2 palace (so the guide only hides its talk), Duke on his throne, a
+	/// magic room holding 4 points, ten orcs and a goblin; level 1-2 of the campaign won with one star.
 	/// </summary>
 	internal static Town Login(int gold)
 	{
@@ -28,7 +28,7 @@ public class BattleJobTests
 		Panels();
 		return TestGame.Login(TestGame.Message("SC_TOWN", "Level", 1, "NickName", "player", "CastleLevel", 2, "PlayerId", PlayerId,
 			"Medal", 100, "HeartNumber", 5, "CrystalNumber", 100, "PveInfoes", "1,2+1,2,1", "Monsters", (int)EMonsterType.Orc + "/10*" + (int)EMonsterType.Goblin + "/1",
-			"Heroes", "2001/0//100/0/0/0/0/0/0", "Facilities", Facilities(TestGame.Facility(1, 3, 3, 0, "3/" + gold + "*4/1000"), TestGame.Facility(7, 233, 1, 1, hero: 2001))));
+			"Heroes", "2001/0//100/0/0/0/0/0/0", "Facilities", Facilities(TestGame.Facility(1, 3, 3, 0, "3/" + gold + "*4/1000"), TestGame.Facility(7, 233, 1, 1, hero: 2001), TestGame.Facility(8, 170, 2, 1, points: 4))));
 	}
 
 	/// <summary>
@@ -134,9 +134,14 @@ public class BattleJobTests
 		AttackTarget mine = castle.Facilities.Values.First(f => f.FacilityTemplate.TemplateID == 23).GameObject.GetComponent<AttackTarget>();
 		mine.PhysicalDefense = 4;
 		BattleSettlement settlement = player.BattleSettlement;
-		SendOrc(settlement);
+		// A lightning storm cast on the mine strikes it in both its rings, each for the spell's PvE damage.
+		MagicTemplate lightning = MagicTemplate.GetTemplate(11);
+		Assert.Equal(0, settlement.StartMagic(lightning, mine.transform.position));
 		TestGame.RunUntil(() => mine.Health < 500);
-		Assert.Equal(500 - (MonsterTemplate.GetTemplate(1001).Damage - 4), mine.Health);
+		Assert.Equal(500 - 2 * lightning.Pvedamage, mine.Health);
+		SendOrc(settlement);
+		TestGame.RunUntil(() => mine.Health < 300);
+		Assert.Equal(300 - (MonsterTemplate.GetTemplate(1001).Damage - 4), mine.Health);
 
 		Win(player, 7);
 		Assert.Equal(3, settlement.StarGrade);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -77,23 +78,36 @@ public class HeroJobTests
 	}
 
 	[Fact]
-	public void HeroesAreRecruitedForGoldAndEachSitsOnOneThrone()
+	public void HeroesAreRecruitedForCrystalsAndEachSitsOnOneThrone()
 	{
 		Start();
-		Town town = Login(4, 0, 0, "");
+		Town town = Login(4, 0, 0, "", "CrystalNumber", 1600);
 		HeroThrone first = (HeroThrone)town.Facilities[Throne1];
 		HeroThrone second = (HeroThrone)town.Facilities[Throne2];
 		Assert.True(town.IsCanUnlockHero(EHeroType.MK2));
 
-		Hero duke = town.RecruitHero(EHeroType.Duke);
+		// The throne's hero list, as its StationHero function opens it: the duke's card asks the
+		// crystal window for his price, and its Yes recruits him.
+		TestGame.Panel(EUiPanel.BuildFunction);
+		TestGame.Panel<WindowUseCrystalController>(EUiPanel.WindowUseCrystal);
+		HeroThroneController list = TestGame.Panel<HeroThroneController>(EUiPanel.HeroThrone);
+		GameApp.GameGui.SetCholiseFacilityActive(first);
+		GameApp.GameGui.OpenUI(EUiPanel.HeroThrone);
+		PlayerLoop.Frame();
+		string dukeCard = list.HeroIconModel.name + "(Clone)" + (int)EHeroType.Duke;
+		list.GetComponentsInChildren<HeroThroneIcon>().Single(icon => icon.name == dukeCard).ButtonUnlock.OnClick();
+		TestGame.Yes(EUiPanel.WindowUseCrystal);
+		Hero duke = town.Heroes[EHeroType.Duke];
 		Hero captain = town.RecruitHero(EHeroType.Captain);
 		Assert.Null(town.RecruitHero(EHeroType.Duke));
-		// 100 gold left: the MK2's 1500 are not there.
+		// 100 crystals left: the MK2's 1500 are not there; the gold is untouched.
 		Assert.Null(town.RecruitHero(EHeroType.MK2));
-		Assert.Equal(100, (int)town.GoldStockTotal);
+		Assert.Equal(100, (int)town.CrystalNumber);
+		Assert.Equal(1600, (int)town.GoldStockTotal);
 		Assert.Equal(new[] { EHeroType.Duke, EHeroType.Captain }, town.Heroes.Keys);
 
-		Assert.True(first.StationHero(EHeroType.Duke));
+		// Recruited on the chosen empty throne, the duke sits on it.
+		Assert.Same(duke, first.mStationHero);
 		Assert.True(second.StationHero(EHeroType.Captain));
 		// The duke moves to the second throne: the first is left empty.
 		Assert.True(second.StationHero(EHeroType.Duke));
