@@ -14,13 +14,15 @@ namespace GameServer
     {
         private readonly TcpListener mListener;
         private readonly Web mWeb;
-        private readonly World mWorld = new World();
+        private readonly World mWorld;
         private readonly List<Connection> mConnections = new List<Connection>();
 
-        public Server(int port, int httpPort)
+        /// <param name="version">The client version served (World.GameVersion, the game's own, by default).</param>
+        public Server(int port, int httpPort, string version = World.GameVersion)
         {
             mListener = new TcpListener(IPAddress.Loopback, port);
-            mWeb = new Web(httpPort);
+            mWeb = new Web(httpPort, version);
+            mWorld = new World(version, Web.Address(httpPort) + Web.ClientPage);
         }
 
         public void Start()

@@ -1,7 +1,8 @@
 // Stands in for the game's server: the HTTP side on 127.0.0.1. The notice list at the path the game
-// names (GameApp.LoadNotice), and the pages that Config.dat's URL functions point at: replay upload
-// and download, feedback (written to the console), the privacy page. Form fields come url-encoded,
-// as WWWForm posts them.
+// names (GameApp.LoadNotice), read from Notices/list.txt beside the program, and the notices in that
+// folder; the page of the client version served, where SC_VERDESC sends a client of another version;
+// and the pages that Config.dat's URL functions point at: replay upload and download, feedback
+// (written to the console), the privacy page. Form fields come url-encoded, as WWWForm posts them.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -17,12 +18,26 @@ namespace GameServer
     {
         private const string Privacy = "This server keeps accounts, towns, replays and feedback in memory only, and passes nothing on.";
 
+        /// <summary>The page of the client version served.</summary>
+        public const string ClientPage = "/client";
+
+        private const string NoticePages = "/notices/";
+
+        private static readonly string msNotices = Path.Combine(AppContext.BaseDirectory, "Notices");
+
         private readonly HttpListener mListener = new HttpListener();
         private readonly Dictionary<string, string> mReplays = new Dictionary<string, string>();
+        private readonly string mVersion;
 
-        public Web(int port)
+        public Web(int port, string version)
         {
-            mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            mListener.Prefixes.Add(Address(port) + "/");
+            mVersion = version;
+        }
+
+        public static string Address(int port)
+        {
+            return "http://127.0.0.1:" + port;
         }
 
         public void Start()
@@ -60,8 +75,16 @@ namespace GameServer
                 string path = context.Request.Url.AbsolutePath;
                 if (path == "/xampp/noticelist.php")
                 {
-                    // "title^text^title^text…"; this server has no announcements.
-                    reply = string.Empty;
+                    // "picture address^text address^…", one pair per notice (WindowAnnouncements.InitInfo).
+                    reply = File.ReadAllText(Path.Combine(msNotices, "list.txt"));
+                }
+                else if (path.StartsWith(NoticePages) && File.Exists(Path.Combine(msNotices, Path.GetFileName(path))))
+                {
+                    reply = File.ReadAllText(Path.Combine(msNotices, Path.GetFileName(path)));
+                }
+                else if (path == ClientPage)
+                {
+                    reply = "The client of version " + mVersion + ".";
                 }
                 else if (path == "/replay/upload")
                 {

@@ -1,6 +1,7 @@
-// Stands in for the game's server: the accounts, towns, battle reports and mails it keeps in memory,
-// and its answer to each message. Messages use the short keys of the game's key maps
-// (GameApp.SetNewKeyCS / SetNewKeySC); keys without a short form travel under their own name.
+// Stands in for the game's server: the accounts (with the Facebook ids linked to them), towns, battle
+// reports and mails it keeps in memory, and its answer to each message. Messages use the short keys of
+// the game's key maps (GameApp.SetNewKeyCS / SetNewKeySC); keys without a short form travel under
+// their own name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,10 +46,20 @@ namespace GameServer
 
         private const string Region = "local";
 
+        /// <summary>The game's own current client version (CommonSettings.ClientVer), served by default.</summary>
+        public const string GameVersion = "0.150125.001";
+
+        /// <summary>SC_VERDESC's ReturnCode for a client of another version: it must fetch NewClientUrl.</summary>
+        private const int OtherVersion = 1;
+
+        private readonly string mVersion;
+        private readonly string mClientUrl;
+
         private class Account
         {
             public int Id;
             public string CheckString;
+            public string FBUserId;
             public XTable Town = new XTable();
             public List<XTable> Mails = new List<XTable>();
             public Connection Online;
@@ -61,6 +72,13 @@ namespace GameServer
         private int mLoginCount;
         private int mMailCount;
         private readonly Random mRandom = new Random();
+
+        /// <param name="version">The client version served; another one is sent to clientUrl.</param>
+        public World(string version, string clientUrl)
+        {
+            mVersion = version;
+            mClientUrl = clientUrl;
+        }
 
         private static int Now
         {
@@ -76,8 +94,11 @@ namespace GameServer
                 string protoName = message.String("cv");
                 if (protoName == "CS_VERDESC")
                 {
-                    // Every version is accepted, and no data file needs an update.
-                    connection.Send(Reply("SC_VERDESC", "c", 0, "DConfig", "", "LConfig", "", "BasicAddress", ""));
+                    // The version served is accepted, another is sent for the new client; no data
+                    // file needs an update.
+                    bool isServed = message.String("VerDesc") == mVersion;
+                    connection.Send(Reply("SC_VERDESC", "c", isServed ? 0 : OtherVersion, "NewClientUrl", isServed ? "" : mClientUrl,
+                        "DConfig", "", "LConfig", "", "BasicAddress", ""));
                 }
                 else if (protoName == "CS_NEWACCOUNT")
                 {
@@ -86,6 +107,10 @@ namespace GameServer
                 else if (protoName == "CS_LOGIN" || protoName == "CS_RELOGIN")
                 {
                     Login(connection, message, protoName == "CS_RELOGIN");
+                }
+                else if (protoName == "CS_FBLOGIN")
+                {
+                    FacebookLogin(connection, message.String("b"), message.Int("d"));
                 }
                 else if (account == null)
                 {
@@ -147,11 +172,6 @@ namespace GameServer
                 else if (protoName == "CS_SAVEREPLAY")
                 {
                     SaveReport(account, message);
-                }
-                else if (protoName == "CS_FBLOGIN")
-                {
-                    // No Facebook account is linked here: the client logs out of Facebook.
-                    connection.Send(Reply("SC_FBLOGIN", "h", 2));
                 }
                 else if (protoName == "CS_PAYCHECK")
                 {
@@ -225,6 +245,30 @@ namespace GameServer
             foreach (XTable mail in account.Mails)
                 connection.Send(mail);
             account.Mails.Clear();
+        }
+
+        /// <summary>
+        /// SC_FBLOGIN's Result as GameApp.OnSC_FBLogin reads it: 2 no Facebook id (the client signs
+        /// out); 6 no account yet (it asks again once it has one); 1 the id is linked to this account
+        /// now; 5 it was already; 4 it is another account's, sent along for the player to take.
+        /// </summary>
+        private void FacebookLogin(Connection connection, string fbUserId, int accountId)
+        {
+            Account account;
+            Account linked = mAccounts.Values.FirstOrDefault(other => other.FBUserId == fbUserId);
+            if (fbUserId.Length == 0)
+                connection.Send(Reply("SC_FBLOGIN", "h", 2));
+            else if (!mAccounts.TryGetValue(accountId, out account))
+                connection.Send(Reply("SC_FBLOGIN", "h", 6));
+            else if (linked == null)
+            {
+                account.FBUserId = fbUserId;
+                connection.Send(Reply("SC_FBLOGIN", "h", 1));
+            }
+            else if (linked == account)
+                connection.Send(Reply("SC_FBLOGIN", "h", 5));
+            else
+                connection.Send(Reply("SC_FBLOGIN", "h", 4, "d", linked.Id, "e", linked.CheckString, "RegionName", Region));
         }
 
         private void SaveTown(Account account, XTable message)

@@ -43,6 +43,38 @@ public class AccountJobTests
 		return GameApp.GameWorld.PlayerTown;
 	}
 
+	/// <summary>
+	/// The start after the scene main was loaded again: the version check, then the login with the
+	/// stored account, which brings its town.
+	/// </summary>
+	static Town NextStart()
+	{
+		PlayerLoop.Frame();
+		TestGame.SceneObjects();
+		CheckVersion();
+		GameApp.msInstance.InitTemplateConfig();
+		Assert.True(GameApp.AccountSystem.IsRegistered());
+		GameApp.AccountSystem.LoginAccount();
+		TestGame.WaitFor(() => GameApp.GameWorld.PlayerTown != null);
+		return GameApp.GameWorld.PlayerTown;
+	}
+
+	/// <summary>
+	/// The player, signed in to Facebook (by the test's own call on the stand-in), presses the
+	/// settings' Facebook login; the server's answer opens the login tips.
+	/// </summary>
+	static WindowLoginTipsController FacebookLogin()
+	{
+		FB.TestSignIn("fb1", "Ann");
+		WindowLoginTipsController tips = TestGame.Panel<WindowLoginTipsController>(EUiPanel.WindowLoginTips);
+		SettingController settings = TestGame.Panel<SettingController>(EUiPanel.Setting);
+		GameApp.GameGui.OpenUI(EUiPanel.Setting);
+		PlayerLoop.Frame();
+		settings.ButtonFBLogin.OnClick();
+		TestGame.WaitFor(() => tips.gameObject.activeSelf);
+		return tips;
+	}
+
 	/// <summary>A network cut: the server stand-in closes its side of every connection.</summary>
 	static void DropConnections(server::GameServer.Server gameServer)
 	{
@@ -90,17 +122,36 @@ public class AccountJobTests
 			// The next start logs in with the stored account and gets the saved town back.
 			NetClient before = GameApp.ClientSocket;
 			GameApp.ReloadLevel();
-			PlayerLoop.Frame();
-			TestGame.SceneObjects();
-			CheckVersion();
-			GameApp.msInstance.InitTemplateConfig();
-			Assert.True(GameApp.AccountSystem.IsRegistered());
-			GameApp.AccountSystem.LoginAccount();
-			TestGame.WaitFor(() => GameApp.GameWorld.PlayerTown != null);
-			Town back = GameApp.GameWorld.PlayerTown;
+			Town back = NextStart();
 			Assert.Equal(town.PlayerId, back.PlayerId);
 			Assert.Equal(100 - shield.Price, (int)back.CrystalNumber);
 			Assert.Equal(shield.Value, back.ProtectTime);
+			before.Dispose();
+			GameApp.ClientSocket.Dispose();
+		}
+	}
+
+	[Fact]
+	public void AFacebookSignInLinksTheAccountAndASecondInstallSignedInAsTheSameTakesItOver()
+	{
+		using (server::GameServer.Server gameServer = TestGame.StartServer())
+		{
+			// The first sign-in links the account (1) and loads the player's Facebook profile.
+			Town first = FirstRun();
+			WindowLoginTipsController tips = FacebookLogin();
+			Assert.True(tips.Label1.gameObject.activeSelf);
+			TestGame.WaitFor(() => FBController.mMe?.mFBName == "Ann");
+			GameApp.ClientSocket.Dispose();
+
+			// Another install signing in as the same Facebook user is asked (4); on yes it logs in
+			// as the first account.
+			FirstRun();
+			tips = FacebookLogin();
+			Assert.True(tips.Label4.gameObject.activeSelf);
+			PlayerLoop.Frame();
+			NetClient before = GameApp.ClientSocket;
+			tips.ButtonOk.OnClick();
+			Assert.Equal(first.PlayerId, NextStart().PlayerId);
 			before.Dispose();
 			GameApp.ClientSocket.Dispose();
 		}

@@ -74,6 +74,10 @@ public class NetworkTests
 			Assert.Equal("SC_VERDESC", reply.String("ProtoName"));
 			Assert.Equal(0, reply.Int("ReturnCode"));
 			Assert.Equal("", reply.String("DConfig"));
+			// A client of another version is refused and sent for the new one.
+			reply = Request("CS_VERDESC", "Platform", 3, "VerDesc", "0.0.1");
+			Assert.NotEqual(0, reply.Int("ReturnCode"));
+			Assert.StartsWith("http://127.0.0.1:", reply.String("NewClientUrl"));
 
 			client.Dispose();
 			client.Dispose();

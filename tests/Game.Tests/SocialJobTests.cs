@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -117,13 +119,13 @@ public class SocialJobTests
 	}
 
 	/// <summary>
-	/// The Facebook stand-in signs nobody in: with no Facebook friends nothing is asked, and an answer
-	/// listing none only tells the PvE map. For the rest, what Facebook's answers would store for a
-	/// signed-in player with two friends (FBController.mMe and mFriends, read by FriendSystem) is put
-	/// there here.
+	/// Signed out of Facebook, with no friends, nothing is asked, and an answer listing none only tells
+	/// the PvE map. Signed in (by the test, on the Facebook stand-in) and logging in from the Rank
+	/// panel's friend tab, the player's Facebook profile and friends load once the server knows the
+	/// link (SC_FBLOGIN 5), and the friends' ids go out; the tab's invite reaches Facebook.
 	/// </summary>
 	[Fact]
-	public void FriendsAreRankedAndTheirHeartsGivenAndReceivedOnce()
+	public void FriendsAreRankedAndTheirHeartsGivenAndReceivedOnceAndInvited()
 	{
 		Town town = Login();
 		GameApp.FriendSystem.GetFriends();
@@ -132,49 +134,57 @@ public class SocialJobTests
 		Assert.True(PveLevelManager.Instances.InitFriendsInfo);
 		Assert.Empty(Sent("CS_GETNOTRECEIVEFRIENDSINFO"));
 
-		FBController.mMe = new FBPlayer("me", "Me", "me.png");
-		FBController.mFriends.Add("a", new FBPlayer("a", "Ann", "a.png"));
-		FBController.mFriends.Add("b", new FBPlayer("b", "Bob", "b.png"));
-		try
-		{
-			FriendSystem friends = GameApp.FriendSystem;
-			friends.GetFriends();
-			Assert.Equal("a;b", Sent("CS_FRIENDSINFO").Single().String("friendList"));
-			TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,"));
-			Assert.Single(Sent("CS_GETNOTRECEIVEFRIENDSINFO"));
-			Assert.Equal(new[] { "a", "b" }, friends.mFriends.Keys);
-			// A friend is shown at the level after the last one passed; one with no level at the first.
-			Assert.Equal(LevelTemplate.LevelDic[1][1].NextLevel().TemplateID, friends.mFriends["a"].mLevelTemplateId);
-			Assert.Equal(LevelTemplate.LevelDic[1][1].TemplateID, friends.mFriends["b"].mLevelTemplateId);
-			// The friend rank is built here, most medals first.
-			RankFriendInfo rank = GameApp.RankSystem.mRankFriendInfo;
-			Assert.Equal(new[] { "a", "b", "me" }, rank.mRankList.ConvertAll(kid => kid.mFBId));
-			Assert.Equal(3, rank.mMyRank.mRank);
+		RankController rankPanel = TestGame.Panel<RankController>(EUiPanel.Rank);
+		GameApp.GameGui.OpenUI(EUiPanel.Rank);
+		PlayerLoop.Frame();
+		FB.TestSignIn("me", "Me", ("a", "Ann"), ("b", "Bob"));
+		rankPanel.FriendLogin.OnClick();
+		TestGame.RunUntil(() => !FBController.isConnect);
+		Assert.Equal("me", Sent("CS_FBLOGIN").Single().String("FBUserId"));
+		TestGame.Receive(TestGame.Message("SC_FBLOGIN", "Result", 5));
+		TestGame.RunUntil(() => FBController.mFriends.Count == 2);
+		FriendSystem friends = GameApp.FriendSystem;
+		XTable friendsInfo = Sent("CS_FRIENDSINFO").Single();
+		Assert.Equal("me", friendsInfo.String("myFBId"));
+		Assert.Equal("a;b", friendsInfo.String("friendList"));
+		TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,"));
+		Assert.Single(Sent("CS_GETNOTRECEIVEFRIENDSINFO"));
+		Assert.Equal(new[] { "a", "b" }, friends.mFriends.Keys);
+		// A friend is shown at the level after the last one passed; one with no level at the first.
+		Assert.Equal(LevelTemplate.LevelDic[1][1].NextLevel().TemplateID, friends.mFriends["a"].mLevelTemplateId);
+		Assert.Equal(LevelTemplate.LevelDic[1][1].TemplateID, friends.mFriends["b"].mLevelTemplateId);
+		// The friend rank is built here, most medals first.
+		RankFriendInfo rank = GameApp.RankSystem.mRankFriendInfo;
+		Assert.Equal(new[] { "a", "b", "me" }, rank.mRankList.ConvertAll(kid => kid.mFBId));
+		Assert.Equal(3, rank.mMyRank.mRank);
 
-			// Hearts waiting from friends; an id that is no friend is passed over.
-			TestGame.Receive(TestGame.Message("SC_GETNOTRECEIVEFRIENDSINFO", "SenderFB", "a,x"));
-			Assert.True(friends.mFriends["a"].mIsReceiveHeart);
-			Assert.True(rank.mRankList[0].mIsGet);
-			friends.GetHeart("a");
-			friends.GetHeart("a");
-			Assert.Equal(6, (int)town.HeartNumber);
-			XTable receive = Sent("CS_RECEIVEFRIENDHEART").Single();
-			Assert.Equal("me", receive.String("RecieverFB"));
-			Assert.Equal("a", receive.String("SenderFB"));
+		// Hearts waiting from friends; an id that is no friend is passed over.
+		TestGame.Receive(TestGame.Message("SC_GETNOTRECEIVEFRIENDSINFO", "SenderFB", "a,x"));
+		Assert.True(friends.mFriends["a"].mIsReceiveHeart);
+		Assert.True(rank.mRankList[0].mIsGet);
+		friends.GetHeart("a");
+		friends.GetHeart("a");
+		Assert.Equal(6, (int)town.HeartNumber);
+		XTable receive = Sent("CS_RECEIVEFRIENDHEART").Single();
+		Assert.Equal("me", receive.String("RecieverFB"));
+		Assert.Equal("a", receive.String("SenderFB"));
 
-			friends.GiveHeart("b");
-			Assert.Equal("b", Sent("CS_GIVEFRIENDHEART").Single().String("RecieverFB"));
-			Assert.False(friends.mFriends["b"].mIsSendHeart);
-			Assert.StartsWith("b,", LocalSaved.Instance.FriendsSend);
-			TestGame.Receive(TestGame.Message("SC_GIVEFRIENDHEART", "SenderFB", "b"));
-			Assert.True(friends.mFriends["b"].mIsReceiveHeart);
-			Assert.Empty(PlayerLoop.Errors);
-		}
-		finally
-		{
-			FBController.mFriends.Clear();
-			FBController.mMe = null;
-		}
+		friends.GiveHeart("b");
+		Assert.Equal("b", Sent("CS_GIVEFRIENDHEART").Single().String("RecieverFB"));
+		Assert.False(friends.mFriends["b"].mIsSendHeart);
+		Assert.StartsWith("b,", LocalSaved.Instance.FriendsSend);
+		TestGame.Receive(TestGame.Message("SC_GIVEFRIENDHEART", "SenderFB", "b"));
+		Assert.True(friends.mFriends["b"].mIsReceiveHeart);
+
+		// The invite's answer, which the game writes to the log, names the friends it went to.
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		rankPanel.FriendIvite.OnClick();
+		PlayerLoop.Frame();
+		Console.SetOut(console);
+		Assert.Contains("\"to\":[\"a\",\"b\"]", log.ToString());
+		Assert.Empty(PlayerLoop.Errors);
 	}
 
 	[Fact]
@@ -256,11 +266,10 @@ public class SocialJobTests
 	}
 
 	/// <summary>
-	/// Sharing and liking pay only a player signed in to Facebook, which the stand-in never has: they
-	/// start a sign-in that fails, and pay nothing.
+	/// Sharing and liking pay a player signed in to Facebook (by the test, on the Facebook stand-in).
 	/// </summary>
 	[Fact]
-	public void TheRateRewardIsPaidOnRatingAndShareAndLikePayNothingWithoutFacebook()
+	public void TheRateShareAndLikeRewardsArePaidOnce()
 	{
 		Town town = Login();
 		TestGame.Receive(TestGame.Message("SC_GEMTIPSSHOW", "Res", 0));
@@ -279,16 +288,23 @@ public class SocialJobTests
 		Assert.Equal(crystals + 10, (int)town.CrystalNumber);
 		Assert.Equal(new[] { (int)ERecordAction.Rate + ",0", (int)ERecordAction.Rate + ",1" }, TestGame.Records());
 
+		FB.TestSignIn("me", "Me");
 		bool? shared = null;
 		GameApp.ActivitiesSystem.Share(EShareType.PalaceUpgrade, string.Empty, result => shared = result);
+		TestGame.RunUntil(() => shared != null);
+		Assert.True(shared);
+		Assert.Equal(crystals + 10 + SocialShareTemplate.GetTemplate((int)EShareType.PalaceUpgrade).Crystal, (int)town.CrystalNumber);
+
+		// The like pays as the page opens, and its view hides so that it cannot be pressed again.
+		crystals = town.CrystalNumber;
 		LikeMeInfo like = View<LikeMeInfo>();
 		PlayerLoop.Frame();
 		like.ButtonLike.OnClick();
-		TestGame.RunUntil(() => !FBController.isConnect);
-		Assert.Null(shared);
-		Assert.False(town.mIsLike);
-		Assert.Equal(crystals + 10, (int)town.CrystalNumber);
-		Assert.Equal(2, TestGame.Records().Length);
+		Assert.True(town.mIsLike);
+		Assert.False(like.gameObject.activeSelf);
+		Assert.Equal(crystals + GameWorld.GetFBLikeCrystal(), (int)town.CrystalNumber);
+		Assert.Equal(new[] { (int)ERecordAction.BEHAVIOUR_SOCIALSHARE + "," + (int)EShareType.PalaceUpgrade, ((int)ERecordAction.LikeFB).ToString() },
+			TestGame.Records().Skip(2));
 		Assert.Empty(PlayerLoop.Errors);
 	}
 }

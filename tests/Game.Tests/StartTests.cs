@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,10 +11,13 @@ using Xunit;
 [Collection("Engine")]
 public class StartTests
 {
+	/// <summary>
+	/// The notice list comes from the server's web side on port 5500, where the game asks.
+	/// </summary>
 	[Fact]
-	public void TheSceneInitialisesEverySystemAndConnectsToTheServer()
+	public void TheSceneInitialisesEverySystemConnectsToTheServerAndShowsItsNotices()
 	{
-		using (TestGame.StartServer())
+		using (TestGame.StartServer(5500))
 		{
 			TestGame.Start(loadData: false);
 			GameObject app = GameObject.Find("GameApp");
@@ -21,6 +27,12 @@ public class StartTests
 			Assert.Same(app.GetComponent<ResLoader>(), GameApp.ResLoader);
 			Assert.Same(app.GetComponent<Pay>(), GameApp.Pay);
 			TestGame.WaitFor(() => GameApp.ClientSocket.Connected);
+
+			// The announcements window shows the server's notices, each on a copy of its model.
+			NoticeInfo[] shown = null;
+			TestGame.WaitFor(() => (shown = GameApp.msInstance.WindowAnnouncements.GetComponentsInChildren<NoticeInfo>()).All(notice => notice.LabelContent.text.Length > 0));
+			Assert.Equal(new[] { "maintenance.txt", "feedback.txt" }.Select(notice => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Notices", notice))),
+				shown.Select(notice => notice.LabelContent.text));
 			GameApp.ClientSocket.Dispose();
 		}
 	}

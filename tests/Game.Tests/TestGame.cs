@@ -33,10 +33,12 @@ static class TestGame
 		PlayerLoop.Reset();
 		while (ShareBuffer.ReceiveList(ShareBuffer.Operate.PopFront, null) != null) { }
 		while (ShareBuffer.SendList(ShareBuffer.Operate.PopFront, null) != null) { }
-		// The game's and the analytics' statics that the last test may have left set.
+		// The game's, the analytics' and Facebook's statics that the last test may have left set.
 		GameApp.mIsNewVersion = false;
 		NGController.mIsNGing = false;
 		TalkingData.GetInstance().account = null;
+		FBController.Logout();
+		FBController.mFriends.Clear();
 		GameApp.GameSystemTime = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
@@ -77,11 +79,13 @@ static class TestGame
 	}
 
 	/// <summary>
-	/// What the main scene holds beside the Player's scene and the jobs need: the main camera, the PvE
-	/// map's manager and the guide's arrows and talk boxes.
+	/// What the main scene holds beside the Player's scene and the jobs need: the announcements window
+	/// that GameApp names (given before the notice list comes, a frame after the scene loaded), the
+	/// main camera, the PvE map's manager and the guide's arrows and talk boxes.
 	/// </summary>
 	public static void SceneObjects()
 	{
+		GameApp.msInstance.WindowAnnouncements = Widgets(new GameObject("WindowAnnouncements").AddComponent<WindowAnnouncements>());
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
@@ -218,14 +222,14 @@ static class TestGame
 	}
 
 	/// <summary>
-	/// The server stand-in on CommonSettings.Port, where the game connects, with its web side on a free
-	/// port; started.
+	/// The server stand-in on CommonSettings.Port, where the game connects, with its web side on
+	/// httpPort or a free port; started.
 	/// </summary>
-	public static server::GameServer.Server StartServer()
+	public static server::GameServer.Server StartServer(int httpPort = 0)
 	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		TcpListener free = new TcpListener(IPAddress.Loopback, httpPort);
 		free.Start();
-		int httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
+		httpPort = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		server::GameServer.Server gameServer = new server::GameServer.Server(CommonSettings.Port, httpPort);
 		gameServer.Start();

@@ -1,8 +1,13 @@
 // Stand-in for the Facebook SDK's FB class and FBResult. A sign-in service is not rebuilt: Init
-// completes, nobody is ever logged in, and every request answers with an error. As with the real
-// SDK, answers arrive on a later frame, never inside the call.
+// completes and nobody is signed in, so every request answers with an error, until a test's own
+// call (TestSignIn) signs a user in. While signed in, Login answers signed in, UserId is the user's
+// id, API answers /me, /me/picture (there are no pictures here: its url is empty) and /me/friends
+// from that user, Feed and AppRequest answer success with new ids, and Logout signs the user out.
+// As with the real SDK, answers arrive on a later frame, never inside the call.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
 using Facebook;
 using UnityEngine;
 
@@ -23,14 +28,31 @@ public static class FB
 {
 	private const string NotAvailable = "Facebook is not available here";
 
+	private static string msUserId;
+	private static string msUserName;
+	private static (string Id, string Name)[] msFriends;
+	/// <summary>The last id given to a post or a request.</summary>
+	private static int msLastId;
+
 	public static bool IsLoggedIn
 	{
-		get { return false; }
+		get { return msUserId != null; }
 	}
 
 	public static string UserId
 	{
-		get { return string.Empty; }
+		get { return msUserId ?? string.Empty; }
+	}
+
+	/// <summary>
+	/// FOR TESTS ONLY: signs this user, with these friends, in. Nothing in the game or the Player
+	/// calls it.
+	/// </summary>
+	public static void TestSignIn(string id, string name, params (string Id, string Name)[] friends)
+	{
+		msUserId = id;
+		msUserName = name;
+		msFriends = friends;
 	}
 
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
@@ -41,38 +63,77 @@ public static class FB
 
 	public static void Login(string scope = "", FacebookDelegate callback = null)
 	{
-		Fail("FB.Login " + scope, callback);
+		Reply("FB.Login " + scope, () => new { is_logged_in = true, user_id = msUserId }, callback);
 	}
 
 	public static void Logout()
 	{
-		Debug.Log("FB.Logout: nobody is logged in");
+		Debug.Log("FB.Logout " + UserId);
+		msUserId = null;
 	}
 
+	/// <summary>
+	/// The Graph paths of the signed-in user: /me, /me/picture and /me/friends; the query's fields
+	/// are not looked at.
+	/// </summary>
 	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
 	{
-		Fail("FB.API " + method + " " + query, callback);
+		string request = "FB.API " + method + " " + query;
+		object picture = new { data = new { url = string.Empty, is_silhouette = true } };
+		switch (query.Split('?')[0])
+		{
+			case "/me":
+				Reply(request, () => new { name = msUserName, id = msUserId }, callback);
+				break;
+			case "/me/picture":
+				Reply(request, () => picture, callback);
+				break;
+			case "/me/friends":
+				Reply(request, () => new { data = msFriends.Select(friend => new { name = friend.Name, id = friend.Id, picture }) }, callback);
+				break;
+			default:
+				Fail(request, "No such Graph path here", callback);
+				break;
+		}
 	}
 
 	public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "", string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", string reference = "", Dictionary<string, string[]> properties = null, FacebookDelegate callback = null)
 	{
-		Fail("FB.Feed " + link, callback);
+		Reply("FB.Feed " + link, () => new { id = msUserId + "_" + ++msLastId }, callback);
 	}
 
+	/// <summary>
+	/// Sent to the given ids, or, with none given, to every friend (no dialog picks them here).
+	/// </summary>
 	public static void AppRequest(string message, string[] to = null, string filters = "", string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
 	{
-		Fail("FB.AppRequest " + message, callback);
+		Reply("FB.AppRequest " + message, () => new { request = (++msLastId).ToString(), to = to ?? msFriends.Select(friend => friend.Id).ToArray() }, callback);
 	}
 
 	public static void GetDeepLink(FacebookDelegate callback)
 	{
-		Fail("FB.GetDeepLink", callback);
+		Fail("FB.GetDeepLink", NotAvailable, callback);
 	}
 
-	private static void Fail(string request, FacebookDelegate callback)
+	/// <summary>
+	/// The answer as JSON text for a signed-in user; an error when nobody is signed in.
+	/// </summary>
+	private static void Reply(string request, Func<object> answer, FacebookDelegate callback)
 	{
-		Debug.Log(request + ": " + NotAvailable);
-		if (callback != null) Answer(() => callback(new FBResult(null, NotAvailable)));
+		if (!IsLoggedIn)
+		{
+			Fail(request, NotAvailable, callback);
+			return;
+		}
+		string text = JsonSerializer.Serialize(answer());
+		Debug.Log(request);
+		if (callback != null) Answer(() => callback(new FBResult(text, null)));
+	}
+
+	private static void Fail(string request, string error, FacebookDelegate callback)
+	{
+		Debug.Log(request + ": " + error);
+		if (callback != null) Answer(() => callback(new FBResult(null, error)));
 	}
 
 	private static void Answer(Action answer)
