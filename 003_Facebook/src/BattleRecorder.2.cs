@@ -469,7 +469,8 @@ using System;
 
      public void SendSystemMail(XTable msg)
      {
-
+         msg["ProtoName"] = "CS_SENDSYSTEMMAIL";
+         GameApp.SendServerXtable(msg);
      }
 
      /// <summary>

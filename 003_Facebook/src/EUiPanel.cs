@@ -68,4 +68,5 @@ public enum EUiPanel
     WindowTwoButton,
     WindowUseCrystal,
     WindowUseHeroBlood,
+    Feedback,
 }

@@ -158,6 +158,10 @@ namespace GameServer
                     // A store's verification is not to be had here: every purchase is unpaid.
                     connection.Send(Reply("SC_PAYCHECK", "h", 0, "TradeInfo", message.String("TradeInfo"), "ProductId", message.Int("ProductId"), "Type", message.Int("Type")));
                 }
+                else if (protoName == "CS_SENDSYSTEMMAIL")
+                {
+                    SendSystemMail(message);
+                }
                 // Other messages (CS_BINDDEVICE, CS_PUSHCONTROL, CS_LEAVECASTLE, CS_RECEIVESYSTEMMAIL, the
                 // Facebook friend messages) are not waited on by the game and change nothing kept here.
             }
@@ -282,6 +286,21 @@ namespace GameServer
                 defender.Online.Send(mail);
             else
                 defender.Mails.Add(mail);
+        }
+
+        /// <summary>
+        /// The admin form's mail goes out as SC_MAIL with the form's sender, text and amounts: SendType 0
+        /// to the connected accounts whose ids Receivers lists (comma-separated), 1 and 2 to every
+        /// connected account.
+        /// </summary>
+        private void SendSystemMail(XTable message)
+        {
+            XTable mail = Reply("SC_MAIL", "y", ++mMailCount, "aq", Now);
+            foreach (string key in new[] { "ar", "ak", "al", "am", "an", "ao", "ap" })
+                mail[key] = message[key];
+            string[] receivers = message.String("aj").Split(',');
+            foreach (Account account in mAccounts.Values.Where(other => other.Online != null && (message.Int("ai") != 0 || receivers.Contains(other.Id.ToString()))))
+                account.Online.Send(mail);
         }
 
         /// <summary>The other stored towns in turn, so that "next" brings another one; null when alone.</summary>

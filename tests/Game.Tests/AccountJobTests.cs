@@ -170,7 +170,13 @@ public class AccountJobTests
 			});
 			listen.IsBackground = true;
 			listen.Start();
-			GameApp.WWWFileHandle.UploadFeedback("Anonymous", "0", "The gate sticks");
+			// The Feedback panel, opened through GameGui, posts what is typed into it.
+			FeedbackController feedback = TestGame.Panel<FeedbackController>(EUiPanel.Feedback);
+			GameApp.GameGui.OpenUI(EUiPanel.Feedback);
+			PlayerLoop.Frame();
+			Assert.Equal("Anonymous", feedback.PlayerName.text);
+			feedback.InputValue.value = "The gate sticks";
+			feedback.ButtonSend.OnClick();
 			TestGame.WaitFor(() => form != null);
 			Assert.Equal("Anonymous", form["Name"]);
 			Assert.Equal("0", form["Id"]);

@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +46,27 @@ public class SocialJobTests
 	static List<XTable> Sent(string protoName)
 	{
 		return TestGame.Sent().FindAll(message => message.String("ProtoName") == protoName);
+	}
+
+	/// <summary>
+	/// A message to the server on a plain connection, its keys short as the game's client sends them,
+	/// and the first answer of that name, its keys long again.
+	/// </summary>
+	static XTable Request(Stream stream, XTable message, string answer)
+	{
+		XTable wire = new XTable();
+		GameApp.ModifyNetKeyCS(ref wire, message);
+		byte[] pack = CastleProtocolParser.CreatePckStream(XDataExchange.Lua.GetString(wire));
+		stream.Write(pack, 0, pack.Length);
+		BinaryReader reader = new BinaryReader(stream);
+		XTable reply;
+		do
+		{
+			int length = reader.ReadInt32();
+			reply = TestGame.Messages(BitConverter.GetBytes(length).Concat(reader.ReadBytes(length)).ToArray()).Single();
+		}
+		while (reply.String("ProtoName") != answer);
+		return reply;
 	}
 
 	[Fact]
@@ -89,6 +114,37 @@ public class SocialJobTests
 		again.InitInfo(kept.mMails[1]);
 		Assert.False(again.ButtonGet.gameObject.activeSelf);
 		Assert.Empty(PlayerLoop.Errors);
+
+		// The admin form (SentMail) sends through the server stand-in: a second account, logged in on
+		// a plain connection beside the game, gets the form's mail.
+		using (TestGame.StartServer())
+		using (TcpClient other = new TcpClient())
+		{
+			TestGame.Start(registered: false);
+			GameApp.GameWorld.SendVerDesc();
+			GameApp.AccountSystem.RegistAccount("");
+			TestGame.WaitFor(() => GameApp.AccountSystem.IsRegistered());
+			other.Connect(IPAddress.Loopback, CommonSettings.Port);
+			other.ReceiveTimeout = 5000;
+			XTable account = Request(other.GetStream(), TestGame.Message("CS_NEWACCOUNT", "Identifer", "kay"), "SC_NEWACCOUNT");
+			Request(other.GetStream(), TestGame.Message("CS_LOGIN", "AccountId", account.Int("AccountId"), "CheckString", account.String("CheckString")), "SC_LOGIN");
+
+			SentMailController form = TestGame.Panel<SentMailController>(EUiPanel.SentMail);
+			GameApp.GameGui.OpenUI(EUiPanel.SentMail);
+			PlayerLoop.Frame();
+			form.Receiver.text = account.String("AccountId");
+			form.Title.text = "gift";
+			form.Gold.text = "30";
+			form.SendName.text = "GM";
+			form.ButtonSend.OnClick();
+			TestGame.WaitFor(() => ShareBuffer.SendList(ShareBuffer.Operate.GetFirst, null) == null);
+			XTable mail = Request(other.GetStream(), new XTable(), "SC_MAIL");
+			Assert.Equal("gift", mail.String("Title"));
+			Assert.Equal(30, mail.Int("Gold"));
+			Assert.Equal("GM", mail.String("Sender"));
+			Assert.NotEqual(0, mail.Int("IdNumber"));
+			GameApp.ClientSocket.Dispose();
+		}
 	}
 
 	[Fact]
