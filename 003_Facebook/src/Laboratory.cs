@@ -198,6 +198,7 @@ public class Laboratory : Building
                 }
 
                 panels.Add(EUIPanelBuildFunction.Research);
+                panels.Add(EUIPanelBuildFunction.Technology);
                 break;
 
             case EBuildingState.Upgrade:

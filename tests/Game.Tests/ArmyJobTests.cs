@@ -171,6 +171,22 @@ public class ArmyJobTests
 		laboratory.ResetTechnology();
 		Assert.Empty(laboratory.mTechnologies);
 		Assert.Equal(0, laboratory.mTechnologyPointUsed);
+
+		// A tap on the lab shows its function bar, whose Technology button opens the technology
+		// panel; there the magic shield's icon and Upgrade learn it.
+		BuildFunctionController bar = TestGame.Panel<BuildFunctionController>(EUiPanel.BuildFunction);
+		// The bar's prices sit on their buttons, as in its prefab.
+		bar.UpgradeFinishNowPrice.transform.parent = bar.UpgradeFinishNow.transform;
+		bar.FullNowPrice.transform.parent = bar.FullNow.transform;
+		TechnologyController panel = TestGame.Panel<TechnologyController>(EUiPanel.Technology);
+		GameApp.GameGui.SetCholiseFacilityActive(laboratory);
+		PlayerLoop.Frame();
+		Assert.True(bar.Technology.gameObject.activeSelf);
+		bar.Technology.OnClick();
+		PlayerLoop.Frame();
+		panel.IconMagicshield.ButtonIcon.OnClick();
+		panel.ButtonUpgrade.OnClick();
+		Assert.Equal(1, laboratory.mTechnologies[ETechlonogyType.MagicShield].Level);
 		Assert.Empty(PlayerLoop.Errors);
 	}
 
