@@ -842,8 +842,14 @@ public class GameApp : MonoBehaviour
     {
     }
 
+    private const string PushChannelName = "CastlePushChannel";
+
     private void InitPush()
     {
+        PushHandle = new WindowsPhonePush.PushHandle();
+        PushHandle.ReceiveChannelUri = ReceiveChannelURI;
+        PushHandle.PushErrorEvent = ErrorEvent;
+        PushHandle.InitPushChannel(PushChannelName);
     }
 
     //推送事件

@@ -3,6 +3,7 @@ extern alias server;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
@@ -148,6 +149,15 @@ public class AccountJobTests
 		Assert.Equal(0.25f, GameApp.msInstance.GetComponent<AudioSource>().volume);
 		List<XTable> sent = TestGame.Sent().FindAll(m => m.String("ProtoName") == "CS_PUSHCONTROL");
 		Assert.Equal(new[] { 0, 1 }, sent.ConvertAll(m => m.Int("isopen")));
+
+		// The push plug-in's channel address, as the phone hands it over, goes out as PushKey in the
+		// login that follows the version check.
+		WindowsPhonePush.PushHandle push = (WindowsPhonePush.PushHandle)typeof(GameApp).GetField("PushHandle", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		push.ReceiveChannelUri("https://push.local/channel/7");
+		TestGame.Receive(TestGame.Message("SC_VERDESC", "ReturnCode", 0));
+		TestGame.RunUntil(() => GameApp.mIsNewVersion);
+		GameApp.AccountSystem.LoginAccount();
+		Assert.Equal("https://push.local/channel/7", TestGame.Sent().Single(m => m.String("ProtoName") == "CS_LOGIN").String("PushKey"));
 
 		// Feedback goes to Config.dat's GetFeedBackUrl (port 5500), as a form.
 		using (HttpListener web = new HttpListener())
