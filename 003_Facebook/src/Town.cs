@@ -540,8 +540,7 @@ public class Town
     private List<SentryRoom> mSentryRooms;
     private bool mIsSentryRoomsChange = false;
     /// <summary>
-    /// Same rebuild-on-flag scheme as Barracks. GetRemainingSoldiers reads the backing field
-    /// mSentryRooms directly, so this getter must have been read at least once before that.
+    /// Same rebuild-on-flag scheme as Barracks.
     /// </summary>
     public List<SentryRoom> SentryRooms
     {
@@ -1823,7 +1822,7 @@ public class Town
     public string GetRemainingSoldiers()
     {
         string str = string.Empty;
-        foreach (SentryRoom sentryRoom in mSentryRooms)
+        foreach (SentryRoom sentryRoom in SentryRooms)
         {
             foreach (EMonsterType type in sentryRoom.mMonsters.Keys)
             {

@@ -202,6 +202,10 @@ public class BattleJobTests
 		using (server::GameServer.Server web = new server::GameServer.Server(0, 5500))
 		{
 			web.Start();
+			// The fight's panel, whose unit icons are toggles in its prefab, saves the fight as it goes.
+			CombatController combat = TestGame.Panel<CombatController>(EUiPanel.Combat);
+			combat.CombatButtonIconModel.gameObject.AddComponent<UIToggle>();
+			combat.CombatButtonHeroIconModel.gameObject.AddComponent<UIToggle>();
 			XTable town = Town("SC_REVENGE", "enemy", EnemyId);
 			town["RevengeId"] = "r1";
 			TestGame.Receive(town);
@@ -216,7 +220,13 @@ public class BattleJobTests
 			Assert.Equal(15, (int)player.Heroes[EHeroType.Duke].mExperience);
 			Assert.Equal(0, mail.Revenge);
 
-			XTable result = TestGame.Sent().Single(m => m.String("ProtoName") == "CS_SAVEREPLAY");
+			// The first part save, 5 s into the fight, tells the defender's remaining soldiers: with
+			// no sentry room, none.
+			List<XTable> sent = TestGame.Sent();
+			XTable part = sent.First(m => m.String("ProtoName") == "CS_SAVEREPLAYPART");
+			Assert.True(part.Contains("SurplusArmy"));
+			Assert.Equal("", part.String("SurplusArmy"));
+			XTable result = sent.Single(m => m.String("ProtoName") == "CS_SAVEREPLAY");
 			Assert.Equal(PlayerId, result.Int("AId"));
 			Assert.Equal(EnemyId, result.Int("DId"));
 			Assert.Equal(3, result.Int("AttackStar"));
