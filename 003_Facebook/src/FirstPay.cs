@@ -15,7 +15,9 @@ public class FirstPay
     public float FirstPayTimeLeft = 0;
 
     /// <summary>
-    /// Without PayId every field keeps its default: null strings and zero amounts.
+    /// Without PayId every field keeps its default: null strings and zero amounts. The offer runs
+    /// for its Time only while its product has no first purchase on record, which the town's
+    /// PrivateInfo gives, so it is read once the town is loaded.
     /// </summary>
     public FirstPay(XTable att)
     {
@@ -25,6 +27,10 @@ public class FirstPay
             PayAmount = att.String("PayAmount");
             PayCrystal = att.Int("PayCrystal");
             CrystalReward = att.Int("CrystalReward");
+            if (GameApp.ActivitiesSystem.PayManager.CanFirstPayed(PayId))
+            {
+                FirstPayTimeLeft = att.Int("Time");
+            }
         }
     }
 

@@ -169,6 +169,16 @@ public class PayJobTests
 			PayTemplate product = PayTemplate.PayListByType().Find(p => p.ProductId == "mc_store_1.99");
 			GoogleIAB.TestGrantPurchase(firstPay.ProductId);
 			GoogleIAB.TestGrantPurchase(product.ProductId);
+			// The first-purchase offer runs (Config.dat's FirstPay Time): its panel's Get chooses the
+			// offer's product and opens the pay window; the purchase takes the Android branch's call.
+			Assert.Equal(86400f, GameApp.ActivitiesSystem.FirstPay.FirstPayTimeLeft);
+			FirstPayController offer = TestGame.Panel<FirstPayController>(EUiPanel.FirstPay);
+			TestGame.Panel<WindowPayController>(EUiPanel.WindowPay);
+			GameApp.GameGui.OpenUI(EUiPanel.FirstPay);
+			PlayerLoop.Frame();
+			offer.ButtonGet.OnClick();
+			Assert.Same(firstPay, Pay.PurchaseProduct);
+			Assert.True(GameApp.GameGui.IsOpenUi(EUiPanel.WindowPay));
 			Buy(firstPay);
 			Buy(product);
 			List<XTable> checks = PayChecks(server, 2);
@@ -180,8 +190,9 @@ public class PayJobTests
 			TestGame.Receive(TestGame.Message("SC_PAYCHECK", "Result", 1, "TradeInfo", "dW5rbm93bg==", "CrystalNumber", 1000, "ProductId", firstPay.TemplateID, "Type", 3));
 			Assert.Equal(100, (int)town.CrystalNumber);
 			TestGame.Receive(paid);
-			// 50 bought, the product's first gift 5, the first-purchase offer's 50.
+			// 50 bought, the product's first gift 5, the first-purchase offer's 50; the offer ends.
 			Assert.Equal(205, (int)town.CrystalNumber);
+			Assert.Equal(0f, GameApp.ActivitiesSystem.FirstPay.FirstPayTimeLeft);
 			Assert.True(sProductback.ObjPurchaseSuccess.activeSelf);
 			// The same answer again finds its trade done; the product whose first purchase PrivateInfo
 			// records gets no first gift.
