@@ -50,7 +50,7 @@ public class SocialJobTests
 
 	/// <summary>
 	/// A message to the server on a plain connection, its keys short as the game's client sends them,
-	/// and the first answer of that name, its keys long again.
+	/// and the first answer of that name.
 	/// </summary>
 	static XTable Request(Stream stream, XTable message, string answer)
 	{
@@ -58,6 +58,14 @@ public class SocialJobTests
 		GameApp.ModifyNetKeyCS(ref wire, message);
 		byte[] pack = CastleProtocolParser.CreatePckStream(XDataExchange.Lua.GetString(wire));
 		stream.Write(pack, 0, pack.Length);
+		return Answer(stream, answer);
+	}
+
+	/// <summary>
+	/// The first message of that name the server sends on a plain connection, its keys long again.
+	/// </summary>
+	static XTable Answer(Stream stream, string answer)
+	{
 		BinaryReader reader = new BinaryReader(stream);
 		XTable reply;
 		do
@@ -138,7 +146,7 @@ public class SocialJobTests
 			form.SendName.text = "GM";
 			form.ButtonSend.OnClick();
 			TestGame.WaitFor(() => ShareBuffer.SendList(ShareBuffer.Operate.GetFirst, null) == null);
-			XTable mail = Request(other.GetStream(), new XTable(), "SC_MAIL");
+			XTable mail = Answer(other.GetStream(), "SC_MAIL");
 			Assert.Equal("gift", mail.String("Title"));
 			Assert.Equal(30, mail.Int("Gold"));
 			Assert.Equal("GM", mail.String("Sender"));
