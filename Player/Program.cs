@@ -3,7 +3,8 @@
 // empty world nodes that GameWorld.Init looks up (one root object per EGameWorldNode). Then it runs frames,
 // about 30 a second so that network replies arrive in real time, until Application.Quit or --frames N, and
 // prints the errors the player loop caught. --data DIR sets Application.persistentDataPath (default: a
-// "persistent" folder beside the program). The scene's UI (UI Root and its panels) is engine scene content,
+// "persistent" folder beside the program); --platform NAME sets Application.platform (a RuntimePlatform name,
+// default WindowsPlayer). The scene's UI (UI Root and its panels) is engine scene content,
 // which is not written: nothing of it is made here, so the game stops before its first screen (Loading).
 using System;
 using System.Threading;
@@ -23,6 +24,8 @@ namespace Player
                     frames = int.Parse(args[++i]);
                 else if (args[i] == "--data")
                     data = args[++i];
+                else if (args[i] == "--platform")
+                    Application.platform = Enum.Parse<RuntimePlatform>(args[++i]);
             }
             Application.persistentDataPath = data;
             Application.RegisterScene("main", BuildMainScene);

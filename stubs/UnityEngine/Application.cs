@@ -45,7 +45,8 @@ namespace UnityEngine
 			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
 		}
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+		// Host-settable; WindowsPlayer by default.
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
 
 		// Sets the length of a frame (PlayerLoop.cs); -1 (the default) means 1/30 s.
 		public static int targetFrameRate { get; set; } = -1;
@@ -70,6 +71,7 @@ namespace UnityEngine
 		{
 			msScenes.Clear();
 			msPersistentDataPath = null;
+			platform = RuntimePlatform.WindowsPlayer;
 			targetFrameRate = -1;
 		}
 	}

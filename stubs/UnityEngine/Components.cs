@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the built-in components and assets the game touches — renderers, materials,
 // shaders, textures, camera, animation, animator, audio, GUIText, colliders. Nothing is drawn or heard; each
-// keeps its state (an animation plays its clip for the clip's length, a material keeps its colour).
+// keeps its state (an animation plays its clip for the clip's length, a material keeps its colour, a box
+// collider is the box that raycasts test).
 using System;
 using System.Collections.Generic;
 
@@ -350,6 +351,33 @@ namespace UnityEngine
 		public bool enabled = true;
 	}
 
-	public class BoxCollider : Collider { }
+	// A box in its object's space: centre and size scaled, turned and moved by the object's transform.
+	public class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public Vector3 size = Vector3.one;
+
+		// Whether the ray, starting outside the box, enters it, and how far along the ray.
+		internal bool Entered(Ray ray, out float distance)
+		{
+			Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
+			Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - transform.InverseTransformPoint(ray.origin);
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			bool crosses = Slab(o.x, d.x, size.x, ref near, ref far) && Slab(o.y, d.y, size.y, ref near, ref far) && Slab(o.z, d.z, size.z, ref near, ref far);
+			distance = near;
+			return crosses && near >= 0f && near <= far;
+		}
+
+		// Narrows [near, far] to where the ray is between the two faces across one axis.
+		static bool Slab(float origin, float direction, float size, ref float near, ref float far)
+		{
+			float half = Math.Abs(size) / 2f;
+			if (Math.Abs(direction) < 1E-9f) return Math.Abs(origin) <= half;
+			float a = (-half - origin) / direction, b = (half - origin) / direction;
+			near = Math.Max(near, Math.Min(a, b));
+			far = Math.Min(far, Math.Max(a, b));
+			return true;
+		}
+	}
 	public class Rigidbody : Component { }
 }

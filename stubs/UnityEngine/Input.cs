@@ -1,7 +1,13 @@
 // Stand-in for the Unity engine: input, physics queries, GUI, screen and render settings, and Debug.
-// Headless: no touch, no key or mouse button is ever pressed, the mouse stays at (0, 0); there is no
-// physics engine, so a raycast hits nothing; GUI draws nothing; Debug writes to the console.
+// The pointer is what the host set (PlayerLoop.SetPointer), taken at the start of each frame: its position is
+// mousePosition; the left button goes down or up on the frame the pressed state changes (one-frame events,
+// as Unity has them); on a touch-screen platform (Android, WP8Player) the pointer is also one finger, counted
+// while it is down and on the frame it lifts. No key is ever pressed. There is no physics engine: a raycast
+// tests the enabled box colliders of the active objects on the mask's layers, nearest first. GUI draws nothing;
+// Debug writes to the console.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -15,16 +21,52 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static int touchCount { get { return 0; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		static Vector3 msSetPosition, msPosition, msLastPosition;
+		static bool msSetPressed, msPressed, msWasPressed;
+
+		// The host's pointer, for the frames from the next one on.
+		internal static void SetPointer(Vector2 position, bool pressed)
+		{
+			msSetPosition = position;
+			msSetPressed = pressed;
+		}
+
+		// At the start of a frame: what the host set is this frame's pointer.
+		internal static void NextFrame()
+		{
+			msLastPosition = msPosition;
+			msWasPressed = msPressed;
+			msPosition = msSetPosition;
+			msPressed = msSetPressed;
+		}
+
+		internal static void Reset()
+		{
+			msSetPosition = msPosition = msLastPosition = Vector3.zero;
+			msSetPressed = msPressed = msWasPressed = false;
+		}
+
+		static bool TouchScreen
+		{
+			get { return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WP8Player; }
+		}
+
+		public static int touchCount { get { return TouchScreen && (msPressed || msWasPressed) ? 1 : 0; } }
+		public static Vector3 mousePosition { get { return msPosition; } }
 
 		// As Unity, an index past touchCount is an error.
-		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+		public static Touch GetTouch(int index)
+		{
+			if (index < 0 || index >= touchCount) throw new ArgumentException("Index out of bounds.");
+			TouchPhase phase = !msWasPressed ? TouchPhase.Began : !msPressed ? TouchPhase.Ended
+				: msPosition == msLastPosition ? TouchPhase.Stationary : TouchPhase.Moved;
+			return new Touch { phase = phase };
+		}
 
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && msPressed && !msWasPressed; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && !msPressed && msWasPressed; }
 	}
 
 	public struct RaycastHit
@@ -36,15 +78,32 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, -1); }
+		// As Unity's default mask: every layer but Ignore Raycast (2).
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, ~(1 << 2)); }
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			RaycastHit[] hits = RaycastAll(ray, distance, layerMask);
+			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return new RaycastHit[0]; }
+		// As Unity, a collider the ray starts inside is not hit.
+		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
+		{
+			List<KeyValuePair<float, RaycastHit>> hits = new List<KeyValuePair<float, RaycastHit>>();
+			foreach (GameObject go in PlayerLoop.SceneObjects)
+			{
+				if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+				foreach (BoxCollider box in go.GetComponents<BoxCollider>())
+				{
+					float d;
+					if (box.enabled && box.Entered(ray, out d) && d <= distance)
+						hits.Add(new KeyValuePair<float, RaycastHit>(d, new RaycastHit { collider = box }));
+				}
+			}
+			return hits.OrderBy(h => h.Key).Select(h => h.Value).ToArray();
+		}
 	}
 
 	public static class GUI

@@ -5,23 +5,30 @@
 //   PlayerLoop.Run(int frames)          runs that many frames; stops early once Application.Quit was called.
 //   PlayerLoop.Pause(bool paused)       sends OnApplicationPause(paused) to every active behaviour.
 //   PlayerLoop.PassRealtime(float s)    real time passes with no frame (the app is in the background).
+//   PlayerLoop.SetPointer(Vector2 position, bool pressed)
+//                                       the player's pointer (screen pixels from the bottom left; the left
+//                                       button, or one finger on a touch screen, down or not) from the next
+//                                       frame on, as Input reports it.
 //   PlayerLoop.Quit()                   sends OnApplicationQuit to every active behaviour (once; Application.Quit
 //                                       only asks: the host calls this when it ends its loop).
 //   PlayerLoop.Reset()                  destroys every object at once (OnDestroy, as a scene unload); clears time, the quit
 //                                       flag, coroutines, invokes, pending destroys and level loads, registered
 //                                       scenes, the Resources cache and Errors; seeds Random with 0; sets
-//                                       Application's persistentDataPath and targetFrameRate back to their defaults.
+//                                       Application's persistentDataPath, platform and targetFrameRate back to their
+//                                       defaults; the pointer at (0, 0), up.
 //   PlayerLoop.QuitRequested            true once Application.Quit (or PlayerLoop.Quit) was called.
 //   PlayerLoop.Errors                   exceptions thrown by game code inside messages, coroutines and invokes
 //                                       since Reset; each is logged and the loop goes on, as in Unity.
 //   Application.RegisterScene(string name, System.Action build)   the builder that LoadLevel(name) runs.
 //   Application.persistentDataPath      settable.
+//   Application.platform                settable (WindowsPlayer by default).
 //
-// A frame: time moves one step — 1/Application.targetFrameRate when that is above 0, else 1/30 s.
-// Time.deltaTime is the step times Time.timeScale, and Time.time adds it; Time.realtimeSinceStartup adds the
-// unscaled step (so a headless run is repeatable). Then: Start for the behaviours not started yet, Update,
-// the Invokes that are due, the coroutines that can go on, LateUpdate; then the Destroys that are due, then
-// a level asked for by Application.LoadLevel (every object destroyed, then the scene's builder).
+// A frame: the pointer takes what the host set; time moves one step — 1/Application.targetFrameRate when that
+// is above 0, else 1/30 s. Time.deltaTime is the step times Time.timeScale, and Time.time adds it;
+// Time.realtimeSinceStartup adds the unscaled step (so a headless run is repeatable). Then: Start for the
+// behaviours not started yet, Update, the Invokes that are due, the coroutines that can go on, LateUpdate; then
+// the Destroys that are due, then a level asked for by Application.LoadLevel (every object destroyed, then the
+// scene's builder).
 // Awake runs when a component is added to an object active in the scene, else when the object first becomes
 // active; OnEnable/OnDisable follow the behaviour's enabled flag and its object's activeInHierarchy;
 // OnDestroy runs when a behaviour that had its Awake is destroyed. Messages are found by name on each
@@ -63,6 +70,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			FrameCount++;
+			Input.NextFrame();
 			float step = Step;
 			Time.msTime += step * Time.timeScale;
 			Time.msRealtime += step;
@@ -108,6 +116,8 @@ namespace UnityEngine
 
 		public static void PassRealtime(float seconds) { Time.msRealtime += seconds; }
 
+		public static void SetPointer(Vector2 position, bool pressed) { Input.SetPointer(position, pressed); }
+
 		public static void Quit()
 		{
 			QuitRequested = true;
@@ -139,6 +149,7 @@ namespace UnityEngine
 			Errors.Clear();
 			Resources.Clear();
 			Application.ResetSettings();
+			Input.Reset();
 			Random.Seed(0);
 		}
 

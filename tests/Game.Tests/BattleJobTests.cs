@@ -19,8 +19,8 @@ public class BattleJobTests
 	const int EnemyId = 200;
 
 	/// <summary>
-	/// The player's town: a level 2 palace (so the guide only hides its talk), Duke on his throne, ten
-	/// orcs and a goblin; level 1-2 of the campaign won with one star.
+	/// The player's town: a level 2 palace (so the guide only hides its talk), Duke on his throne, a magic
+	/// room with its four points, ten orcs and a goblin; level 1-2 of the campaign won with one star.
 	/// </summary>
 	internal static Town Login(int gold)
 	{
@@ -28,7 +28,7 @@ public class BattleJobTests
 		Panels();
 		return TestGame.Login(TestGame.Message("SC_TOWN", "Level", 1, "NickName", "player", "CastleLevel", 2, "PlayerId", PlayerId,
 			"Medal", 100, "HeartNumber", 5, "CrystalNumber", 100, "PveInfoes", "1,2+1,2,1", "Monsters", (int)EMonsterType.Orc + "/10*" + (int)EMonsterType.Goblin + "/1",
-			"Heroes", "2001/0//100/0/0/0/0/0/0", "Facilities", Facilities(TestGame.Facility(1, 3, 3, 0, "3/" + gold + "*4/1000"), TestGame.Facility(7, 233, 1, 1, hero: 2001))));
+			"Heroes", "2001/0//100/0/0/0/0/0/0", "Facilities", Facilities(TestGame.Facility(1, 3, 3, 0, "3/" + gold + "*4/1000"), TestGame.Facility(7, 233, 1, 1, hero: 2001), TestGame.Facility(8, 170, 1, 2, points: 4))));
 	}
 
 	/// <summary>
@@ -93,11 +93,16 @@ public class BattleJobTests
 	}
 
 	/// <summary>
-	/// Sends an orc, with the victory clip of its model.
+	/// Sends an orc, with the victory clip of its model: chosen as the Combat panel's icon chooses it, and
+	/// put down by a tap on the home base, left of the town.
 	/// </summary>
-	internal static void SendOrc(BattleSettlement settlement)
+	internal static void SendOrc()
 	{
-		Assert.True(settlement.SendAUnit(ECombatUnitType.Monster, MonsterTemplate.GetTemplate(1001), 1f));
+		GameApp.BattleSystem.Assist.SetChoseCombatUnit(ECombatUnitType.Monster, MonsterTemplate.GetTemplate(1001), null);
+		int count = Monster.Instances.Count;
+		TestGame.Tap(new Vector3(-30f, 10f, 0f));
+		Assert.Equal(count + 1, Monster.Instances.Count);
+		Assert.Equal(1001, Monster.Instances.Last().Template.TemplateID);
 		Monster.Instances.Last().animation.AddClip(new AnimationClip(), "Victory");
 	}
 
@@ -110,7 +115,7 @@ public class BattleJobTests
 		BattleSettlement settlement = player.BattleSettlement;
 		for (int i = 0; i < orcs; i++)
 		{
-			SendOrc(settlement);
+			SendOrc();
 			PlayerLoop.Run(5);
 		}
 		TestGame.RunUntil(() => GameApp.BattleSystem.CurrentStage.Name == BattleStageNames.Finish, 3000);
@@ -134,9 +139,15 @@ public class BattleJobTests
 		AttackTarget mine = castle.Facilities.Values.First(f => f.FacilityTemplate.TemplateID == 23).GameObject.GetComponent<AttackTarget>();
 		mine.PhysicalDefense = 4;
 		BattleSettlement settlement = player.BattleSettlement;
-		SendOrc(settlement);
+		SendOrc();
 		TestGame.RunUntil(() => mine.Health < 500);
 		Assert.Equal(500 - (MonsterTemplate.GetTemplate(1001).Damage - 4), mine.Health);
+
+		// A trap remover, chosen as the Combat panel's icon chooses it and aimed by a tap on the mine's
+		// room, takes one of the magic room's four points.
+		GameApp.BattleSystem.Assist.SetChoseCombatUnit(ECombatUnitType.Magic, null, MagicTemplate.GetTemplate(31));
+		TestGame.Tap(mine.transform.position + new Vector3(5f, 7f, 0f));
+		Assert.Equal(3, (int)player.MagicRoom.PointNumber);
 
 		Win(player, 7);
 		Assert.Equal(3, settlement.StarGrade);

@@ -17,7 +17,7 @@ public class BattleTests
 		BattleJobTests.Curtain(NextScene.BattleNpc, "TemplateId", 3);
 		BattleSystem battle = GameApp.BattleSystem;
 		TestGame.RunUntil(() => !GameApp.GameGui.IsOpenUi(EUiPanel.Curtain));
-		BattleJobTests.SendOrc(player.BattleSettlement);
+		BattleJobTests.SendOrc();
 		PlayerLoop.Run(10);
 		Assert.True(player.BattleSettlement.SendAUnit(ECombatUnitType.Monster, MonsterTemplate.GetTemplate(1041), 1f));
 		battle.ExitBattle();

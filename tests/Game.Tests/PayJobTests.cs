@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -122,16 +123,21 @@ public class PayJobTests
 		{
 			Town town = Login("");
 			PayTemplate product = PayTemplate.PayListByType().Find(p => p.ProductId == "mc_store_1.99");
+			// On Android the crystal shop's icon buys through Google Play.
+			Application.platform = RuntimePlatform.Android;
+			GameApp.GameGui.OpenUI(EUiPanel.ShopCrystal);
+			PlayerLoop.Run(2);
+			UIButton icon = TestGame.Panel<ShopCrystalController>(EUiPanel.ShopCrystal).GetComponentsInChildren<ShopCrystalIcon>().Single(i => i.Name.text == product.Name).ButtonIcon;
 			try
 			{
 				// Nothing is owned at login, and billing fails a purchase the test did not grant.
 				Assert.Empty(PayChecks(server, 2));
-				Buy(product);
+				icon.OnClick();
 				Assert.Empty(PayChecks(server, 2));
 				Assert.False(sWaiting.activeSelf);
 
 				GoogleIAB.TestGrantPurchase(product.ProductId);
-				Buy(product);
+				icon.OnClick();
 				List<XTable> checks = PayChecks(server, 4);
 				Assert.Equal(2, checks.Count);
 				Assert.True(sWaiting.activeSelf);

@@ -15,10 +15,11 @@ using Xunit;
 /// is played by putting its messages into the client's receive queue, where NetClient puts what it
 /// reads, and what the game sends is read back from the send queue, where packets wait while no
 /// server is connected; or by the server stand-in, started in-process (StartServer). Beside the
-/// Player's scene a test scene holds what the main scene has and the jobs need: the main camera, the
-/// PvE map's manager and, once a test asks for a panel, the UI Root with its panels on blank widgets
-/// (Panel). There is no art: Art gives a model what its prefab would carry. A town's Facilities text
-/// is built by Facility.
+/// Player's scene a test scene holds what the main scene has and the jobs need: the main camera with
+/// the world's input control, the PvE map's manager and, once a test asks for a panel, the UI Root with
+/// its panels on blank widgets (Panel). There is no art: Art gives a model what its prefab would carry.
+/// The player's taps and drags on the world go through the engine's pointer (Tap, Drag). A town's
+/// Facilities text is built by Facility.
 /// </summary>
 static class TestGame
 {
@@ -56,6 +57,13 @@ static class TestGame
 			foreach (FacilityTemplate facility in FacilityTemplate.msTemplates.Values)
 			{
 				Art(facility.Model);
+				// A building's model is at the scale of 10 that the town gives it and is tapped on its box: its
+				// cells, from its root.
+				GameObject model = Resources.Load<GameObject>(facility.Model);
+				model.transform.localScale = new Vector3(10f, 10f, 10f);
+				BoxCollider box = model.AddComponent<BoxCollider>();
+				box.center = new Vector3(facility.Tile / 2f, 0.7f, 0f);
+				box.size = new Vector3(facility.Tile, 1.4f, 1f);
 			}
 			foreach (MonsterTemplate monster in MonsterTemplate.msTemplates.Values)
 			{
@@ -71,20 +79,31 @@ static class TestGame
 			{
 				new GameObject(bar).transform.parent = blood.transform;
 			}
+			// A town's background carries its parallax layers, which follow the camera (Town.MoveBackGround).
+			for (int style = 0; style < 4; style++)
+			{
+				foreach (string layer in new[] { "Background1_S", "Background2_S", "Background3_S", "Sky1_S" })
+				{
+					new GameObject(layer + style).transform.parent = Resources.Load<GameObject>("Facilities/Background/Prefabs/Background" + style).transform;
+				}
+			}
 			// A unit's shadow is drawn by its prefab's renderer.
 			Resources.Load<GameObject>("Effect/Prefabs/Charactershadow").AddComponent<MeshRenderer>();
 		}
 	}
 
 	/// <summary>
-	/// What the main scene holds beside the Player's scene and the jobs need: the main camera, the PvE
-	/// map's manager and the guide's arrows and talk boxes.
+	/// What the main scene holds beside the Player's scene and the jobs need: the main camera (over the
+	/// town, in front of its buildings) with the world's input control, the PvE map's manager and the
+	/// guide's arrows and talk boxes.
 	/// </summary>
 	public static void SceneObjects()
 	{
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
+		camera.AddComponent<Camera>().orthographicSize = 40f;
+		camera.transform.position = new Vector3(25f, 28f, -500f);
+		camera.AddComponent<GameInputControl>();
 		// The PvE map's manager, switched off: its map and icons are scene UI, which is not written.
 		new GameObject("PveLevelManager").AddComponent<PveLevelManager>().enabled = false;
 		// The guide's arrows and talk boxes, which it hides when it ends (NGController.Update).
@@ -339,6 +358,30 @@ static class TestGame
 	/// The models the game loads besides the templates' own.
 	/// </summary>
 	static readonly string[] sModels = { "Monster/Farmer/Prefabs/Farmer", "Facilities/Castle/Prefabs/Bigdoor1", "Facilities/Background/Prefabs/Star1", "Effect/Prefabs/Latticegow2" };
+
+	/// <summary>
+	/// The player's pointer: pressed on the world point from, moved to to over a third of a second (so
+	/// that it is a drag, not a tap, when they differ), and lifted there.
+	/// </summary>
+	public static void Drag(Vector3 from, Vector3 to)
+	{
+		int frames = from == to ? 1 : 10;
+		for (int i = 0; i < frames; i++)
+		{
+			PlayerLoop.SetPointer(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, i / 9f)), true);
+			PlayerLoop.Frame();
+		}
+		PlayerLoop.SetPointer(Camera.main.WorldToScreenPoint(to), false);
+		PlayerLoop.Frame();
+	}
+
+	/// <summary>
+	/// A tap on the world point.
+	/// </summary>
+	public static void Tap(Vector3 at)
+	{
+		Drag(at, at);
+	}
 
 	public static void RunUntil(Func<bool> done, int frames = 900)
 	{

@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The town jobs: build, upgrade, finish now, cancel, collect from the mines, buy gold and meat with
-/// crystals, buy a shield. The town comes from SC_TOWN, the buildings are driven the way their panels
-/// drive them, the confirm windows are the game's own panels, clicked, and time passes on the
+/// The town jobs: build, move, upgrade, finish now, cancel, collect from the mines, buy gold and meat
+/// with crystals, buy a shield. The town comes from SC_TOWN, the buildings are tapped and dragged with
+/// the pointer and driven the way their panels drive them, the confirm windows are the game's own panels, clicked, and time passes on the
 /// engine's clock. What the jobs log goes out in the next CS_TOWN.
 /// </summary>
 [Collection("Engine")]
@@ -57,8 +57,17 @@ public class TownJobTests
 	/// </summary>
 	static Building Select(Building building)
 	{
-		GameApp.GameGui.SetCholiseFacilityActive(building);
+		TestGame.Tap(building.GetFacilityCenterPostion());
+		Assert.Same(building, GameApp.GameGui.ChoisedFacility);
 		return building;
+	}
+
+	/// <summary>
+	/// The middle of a room, where a one-room building stands.
+	/// </summary>
+	static Vector3 Middle(Town town, int row, int column)
+	{
+		return town.GetRoomByLocation(row, column).Position + new Vector3(5f, 7f, 0f);
 	}
 
 	static Building Find(Town town, int template)
@@ -76,10 +85,13 @@ public class TownJobTests
 		Assert.Null(GameApp.GameGui.ChoisedFacility);
 		Assert.Equal(10, town.Facilities.Count);
 
-		// A gold storage costs its 200 meat and the only worker.
+		// A gold storage, dragged from the first free room to one on the top floor, costs its 200 meat and
+		// the only worker.
 		town.CreateVirtualBuilding(BuildTemplate.GetTemplate(4));
+		TestGame.Drag(Middle(town, 0, 2), Middle(town, 3, 2));
 		town.ConfirmBuild();
 		Building storage = Find(town, 85);
+		Assert.Equal((3, 2), (storage.LocationRows, storage.LocationColumns));
 		Assert.Equal(EBuildingState.Upgrade, storage.BuildingState);
 		Assert.Equal(800, (int)town.MeatStockTotal);
 		Assert.Equal(0, (int)town.WorkerNumber);
@@ -101,6 +113,15 @@ public class TownJobTests
 		Assert.Equal(50, save.Int("CrystalNumber"));
 		Assert.Contains("~85~", save.String("Facilities"));
 		Assert.Contains("~106~", save.String("Facilities"));
+
+		// The gold mine, tapped, is dragged to a free room and stays; dragged onto the hut's room, it goes
+		// back at the next tap.
+		Building goldMine = Select((Building)town.GetFacilityByID(GoldMine));
+		TestGame.Drag(Middle(town, 0, 1), Middle(town, 1, 2));
+		TestGame.Drag(Middle(town, 1, 2), Middle(town, 1, 1));
+		TestGame.Tap(Middle(town, 1, 3));
+		Assert.Equal((1, 2), (goldMine.LocationRows, goldMine.LocationColumns));
+		Assert.Equal(town.GetRoomByLocation(1, 2).Position.x, goldMine.GameObject.transform.position.x);
 
 		PlayerLoop.PassRealtime(10);
 		PlayerLoop.Run(20);
