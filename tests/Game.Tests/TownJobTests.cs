@@ -5,8 +5,8 @@ using Xunit;
 /// <summary>
 /// The town jobs: build, move, upgrade, finish now, cancel, collect from the mines, buy gold and meat
 /// with crystals, buy a shield. The town comes from SC_TOWN, the buildings are tapped and dragged with
-/// the pointer and driven the way their panels drive them, the confirm windows are the game's own panels, clicked, and time passes on the
-/// engine's clock. What the jobs log goes out in the next CS_TOWN.
+/// the pointer and driven the way their panels drive them, the confirm windows are the game's own
+/// panels, clicked, and time passes on the engine's clock. What the jobs log goes out in the next CS_TOWN.
 /// </summary>
 [Collection("Engine")]
 public class TownJobTests
