@@ -50,13 +50,7 @@ public class NetworkTests
 
 	static XTable Request(string protoName, params object[] keysAndValues)
 	{
-		XTable message = new XTable();
-		message["ProtoName"] = protoName;
-		for (int i = 0; i < keysAndValues.Length; i += 2)
-		{
-			message[keysAndValues[i]] = keysAndValues[i + 1];
-		}
-		GameApp.SendServerXtable(message);
+		GameApp.SendServerXtable(TestGame.Message(protoName, keysAndValues));
 		return Receive();
 	}
 
