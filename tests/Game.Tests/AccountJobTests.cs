@@ -137,8 +137,25 @@ public class AccountJobTests
 	{
 		using (server::GameServer.Server gameServer = TestGame.StartServer())
 		{
-			// The first sign-in links the account (1) and loads the player's Facebook profile.
+			// Signed out, the sign-in comes back with nobody signed in: the cancel prompt takes the
+			// waiting cover's place, and its OK asks again.
 			Town first = FirstRun();
+			FBLoginCancel cancel = TestGame.Panel<FBLoginCancel>(EUiPanel.FBLoginCancel);
+			GameObject waiting = TestGame.Panel<BoxColliderWaittingController>(EUiPanel.BoxColliderWaitting).gameObject;
+			GameApp.GameGui.OpenUI(EUiPanel.BoxColliderWaitting);
+			SettingController settings = TestGame.Panel<SettingController>(EUiPanel.Setting);
+			GameApp.GameGui.OpenUI(EUiPanel.Setting);
+			PlayerLoop.Frame();
+			settings.ButtonFBLogin.OnClick();
+			TestGame.WaitFor(() => cancel.gameObject.activeSelf);
+			Assert.False(waiting.activeSelf);
+			PlayerLoop.Frame();
+			cancel.ButtonOk.OnClick();
+			Assert.True(FBController.isConnect);
+			TestGame.WaitFor(() => !FBController.isConnect);
+			Assert.True(cancel.gameObject.activeSelf);
+
+			// The first sign-in links the account (1) and loads the player's Facebook profile.
 			WindowLoginTipsController tips = FacebookLogin();
 			Assert.True(tips.Label1.gameObject.activeSelf);
 			TestGame.WaitFor(() => FBController.mMe?.mFBName == "Ann");

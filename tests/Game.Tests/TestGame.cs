@@ -128,14 +128,25 @@ static class TestGame
 	}
 
 	/// <summary>
-	/// One message from the server, handled in the next frame as GameApp handles what NetClient reads.
-	/// Long key names pass the client's key expansion unchanged.
+	/// One message from the server, handled as GameApp handles what NetClient reads: one queued packet
+	/// a frame, so frames run (a bounded number) until the packets before it, such as the connect's
+	/// result that NetClient queues whenever its connect ends, and it have been taken. Long key names
+	/// pass the client's key expansion unchanged.
 	/// </summary>
 	public static void Receive(XTable message)
 	{
 		string text = XDataExchange.Lua.GetString(message);
-		ShareBuffer.ReceiveList(ShareBuffer.Operate.PushBack, CastleProtocolParser.CreatePckStream(text));
-		PlayerLoop.Frame();
+		byte[] packet = CastleProtocolParser.CreatePckStream(text);
+		ShareBuffer.ReceiveList(ShareBuffer.Operate.PushBack, packet);
+		for (int i = 0; i < 100; i++)
+		{
+			bool next = ShareBuffer.ReceiveList(ShareBuffer.Operate.GetFirst, null) == packet;
+			PlayerLoop.Frame();
+			if (next)
+			{
+				break;
+			}
+		}
 	}
 
 	public static XTable Message(string protoName, params object[] fields)

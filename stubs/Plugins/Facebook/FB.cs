@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK's FB class and FBResult. A sign-in service is not rebuilt: Init
-// completes and nobody is signed in, so every request answers with an error, until a test's own
-// call (TestSignIn) signs a user in. While signed in, Login answers signed in, UserId is the user's
+// completes and nobody is signed in, so Login answers, with no error, that nobody signed in (as a
+// sign-in that the player does not finish), and every other request answers with an error, until
+// a test's own call (TestSignIn) signs a user in. While signed in, Login answers signed in, UserId is the user's
 // id, API answers /me, /me/picture (there are no pictures here: its url is empty) and /me/friends
 // from that user, Feed and AppRequest answer success with new ids, and Logout signs the user out.
 // As with the real SDK, answers arrive on a later frame, never inside the call.
@@ -61,8 +62,18 @@ public static class FB
 		if (onInitComplete != null) Answer(() => onInitComplete());
 	}
 
+	/// <summary>
+	/// Signed out, the answer is that of a sign-in that nobody completes: no error, not signed in.
+	/// </summary>
 	public static void Login(string scope = "", FacebookDelegate callback = null)
 	{
+		if (!IsLoggedIn)
+		{
+			Debug.Log("FB.Login " + scope + ": nobody signed in");
+			string text = JsonSerializer.Serialize(new { is_logged_in = false });
+			if (callback != null) Answer(() => callback(new FBResult(text, null)));
+			return;
+		}
 		Reply("FB.Login " + scope, () => new { is_logged_in = true, user_id = msUserId }, callback);
 	}
 
