@@ -68,12 +68,18 @@ public class AccountJobTests
 	{
 		FB.TestSignIn("fb1", "Ann");
 		WindowLoginTipsController tips = TestGame.Panel<WindowLoginTipsController>(EUiPanel.WindowLoginTips);
+		PressFacebookLogin();
+		TestGame.WaitFor(() => tips.gameObject.activeSelf);
+		return tips;
+	}
+
+	/// <summary>The player opens the settings and presses their Facebook login.</summary>
+	static void PressFacebookLogin()
+	{
 		SettingController settings = TestGame.Panel<SettingController>(EUiPanel.Setting);
 		GameApp.GameGui.OpenUI(EUiPanel.Setting);
 		PlayerLoop.Frame();
 		settings.ButtonFBLogin.OnClick();
-		TestGame.WaitFor(() => tips.gameObject.activeSelf);
-		return tips;
 	}
 
 	/// <summary>A network cut: the server stand-in closes its side of every connection.</summary>
@@ -143,10 +149,7 @@ public class AccountJobTests
 			FBLoginCancel cancel = TestGame.Panel<FBLoginCancel>(EUiPanel.FBLoginCancel);
 			GameObject waiting = TestGame.Panel<BoxColliderWaittingController>(EUiPanel.BoxColliderWaitting).gameObject;
 			GameApp.GameGui.OpenUI(EUiPanel.BoxColliderWaitting);
-			SettingController settings = TestGame.Panel<SettingController>(EUiPanel.Setting);
-			GameApp.GameGui.OpenUI(EUiPanel.Setting);
-			PlayerLoop.Frame();
-			settings.ButtonFBLogin.OnClick();
+			PressFacebookLogin();
 			TestGame.WaitFor(() => cancel.gameObject.activeSelf);
 			Assert.False(waiting.activeSelf);
 			PlayerLoop.Frame();

@@ -63,18 +63,11 @@ public static class FB
 	}
 
 	/// <summary>
-	/// Signed out, the answer is that of a sign-in that nobody completes: no error, not signed in.
+	/// Never an error: signed out, the answer is that of a sign-in that nobody completes, not signed in.
 	/// </summary>
 	public static void Login(string scope = "", FacebookDelegate callback = null)
 	{
-		if (!IsLoggedIn)
-		{
-			Debug.Log("FB.Login " + scope + ": nobody signed in");
-			string text = JsonSerializer.Serialize(new { is_logged_in = false });
-			if (callback != null) Answer(() => callback(new FBResult(text, null)));
-			return;
-		}
-		Reply("FB.Login " + scope, () => new { is_logged_in = true, user_id = msUserId }, callback);
+		Succeed("FB.Login " + scope, new { is_logged_in = IsLoggedIn, user_id = msUserId }, callback);
 	}
 
 	public static void Logout()
@@ -136,7 +129,12 @@ public static class FB
 			Fail(request, NotAvailable, callback);
 			return;
 		}
-		string text = JsonSerializer.Serialize(answer());
+		Succeed(request, answer(), callback);
+	}
+
+	private static void Succeed(string request, object answer, FacebookDelegate callback)
+	{
+		string text = JsonSerializer.Serialize(answer);
 		Debug.Log(request);
 		if (callback != null) Answer(() => callback(new FBResult(text, null)));
 	}
