@@ -270,6 +270,7 @@ public class AchievementSystem : KernelSystem
                 GameApp.GameWorld.PlayerTown.AddResources(ECurrencyType.Crystal, temp.Crystals, "achievement_reward");
                 GameApp.GameWorld.AddRecordAction(ERecordAction.ReceiveRewardAchievement, temp.TemplateID);
                 point.mReceiveLevel++;
+                mIsChanged = true;
                 // If the following tier is already reached, it is tipped at once, so the player
                 // can claim consecutive tiers.
                 if (AchievementTemplate.AchievementDic[point.mType].ContainsKey(point.mReceiveLevel + 1))
