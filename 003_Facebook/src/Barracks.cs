@@ -123,7 +123,7 @@ public class Barracks : Building
 		if (ProductingList.Count > 0) {
 			// This is the inverse of the load formula above; the int cast drops fractions of a
 			// second.
-			information.ProduceStartTime = GameApp.GameSystemTime - (int)CurrentProductingTimeLeft + GameWorld.GetMonsterTemplateByType (ProductingList [0],mTown).EnlistTime;
+			information.ProduceStartTime = GameApp.GameSystemTime + (int)CurrentProductingTimeLeft - GameWorld.GetMonsterTemplateByType (ProductingList [0],mTown).EnlistTime;
 		}
 	}
 	
@@ -319,11 +319,15 @@ public class Barracks : Building
 			MonstersProducting [type] --;
 			if (MonstersProducting [type] <= 0) {
 				MonstersProducting.Remove (type);
+				bool wasHead = ProductingList.IndexOf (type) == 0;
 				ProductingList.Remove (type);
-				if (ProductingList.Count > 0) {
-					// Only when a whole type leaves the queue is the next head's timer reset to
+				if (wasHead && ProductingList.Count > 0) {
+					// Only when the head type leaves the queue is the next head's timer reset to
 					// its full EnlistTime.
-					CurrentProductingTimeLeft = GameWorld.GetMonsterTemplateByType (ProductingList [0]).EnlistTime;
+					MonsterTemplate nextTemplate = GameWorld.GetMonsterTemplateByType (ProductingList [0]);
+					CurrentProductingTimeLeft = nextTemplate.EnlistTime;
+					mCurrentTrainFace = nextTemplate.Face;
+					mCurrentTrainTotalTime = nextTemplate.EnlistTime;
 				}
 			}
 				GameApp.GameWorld.CurrentTown.AddResources (template.EnlistCurrencyType, template.EnlistCosts, "cancel_train");
