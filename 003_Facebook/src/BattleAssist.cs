@@ -269,7 +269,10 @@ public class BattleAssist
                             int columns = palace.LocationColumns;
                             // Casts on the free room nearest the palace position.
                             Room room = FindFreeRoom(freeRooms, row, columns);
-                            GameApp.BattleSystem.CreatMagic(room.Position, MagicTemplate.GetTemplate(artillery), 0, false);
+                            if (room != null)
+                            {
+                                GameApp.BattleSystem.CreatMagic(room.Position, MagicTemplate.GetTemplate(artillery), 0, false);
+                            }
                             break;
                         case NpcDefenseRuleType.SendMonster:
                             List<Room> canBornRooms = GameApp.GameWorld.CurrentTown.CanBornRooms;
