@@ -143,16 +143,15 @@ public class BattleRecorder
 						int newValue = Coding.To10Coding(result2[i].Substring(1, 3)) - value + 200;
 						string newRecordTime = Coding.To62Coding(newValue);
 						// The shifted time is padded with '_' to three characters so Substring(1,
-						// 3) still reads the time field. The loop bound shrinks as the text grows,
-						// so a one-character time gets only one '_'.
+						// 3) still reads the time field.
 						if(newRecordTime.Length < 3)
 						{
-							for(int j = 0; j < 3 - newRecordTime.Length; j ++)
+							while(newRecordTime.Length < 3)
 							{
 								newRecordTime = "" +  newRecordTime + "_";
 							}
 						}
-						result2[i] = result2[i].Replace(str,newRecordTime);
+						result2[i] = result2[i].Substring(0, 1) + newRecordTime + result2[i].Substring(4);
 					}
 
 
@@ -266,16 +265,15 @@ public class BattleRecorder
 		{
 			if (originStrArray[i].Substring(1, 3) == originStrArray[i + 1].Substring(1, 3))
 			{
-				// Replace swaps every match of the time text in the entry, not only the field
-				// itself.
-				originStrArray[i + 1] = originStrArray[i + 1].Replace(originStrArray[i + 1].Substring(1, 3), originStrArray[i + 1].Substring(1, 3) + "<");
+				// The marker goes right after the time field.
+				originStrArray[i + 1] = originStrArray[i + 1].Insert(4, "<");
 			}
 		}
 		for (int i = 0; i < originStrArray.Length; i++)
 		{
 			if (originStrArray[i].Contains("<"))
 			{
-				originStrArray[i] = originStrArray[i].Replace(originStrArray[i].Substring(1, 3), string.Empty);
+				originStrArray[i] = originStrArray[i].Remove(1, 3);
 			}
 		}
 		mResult = string.Empty;
@@ -421,12 +419,11 @@ public class BattleRecorder
 		AddReplaceSign(Coding.To62Coding( T(mTimer)).Length,3);
 		mResult += Coding.To62Coding(template.TemplateID);
 		AddReplaceSign(Coding.To62Coding( template.TemplateID).Length,2);
-		// The cast applies before the multiply, so positions are truncated to whole units. For
-		// example, 2.7 is recorded as 200.
-		mResult += Coding.To62Coding((int)pos.x*100);
-		AddReplaceSign(Coding.To62Coding( (int)pos.x*100).Length,4);
-		mResult += Coding.To62Coding((int)pos.y*100);
-		AddReplaceSign(Coding.To62Coding( (int)pos.y*100).Length,4);
+		// Positions are stored in whole hundredths. For example, 2.7 is recorded as 270.
+		mResult += Coding.To62Coding((int)(pos.x*100));
+		AddReplaceSign(Coding.To62Coding( (int)(pos.x*100)).Length,4);
+		mResult += Coding.To62Coding((int)(pos.y*100));
+		AddReplaceSign(Coding.To62Coding( (int)(pos.y*100)).Length,4);
 		if(type == 1)
 		{
 			mResult += "1";
@@ -548,14 +545,14 @@ public class BattleRecorder
 		mResult += Coding.To62Coding(T(mTimer));
 		AddReplaceSign(Coding.To62Coding( T(mTimer)).Length,3);
 		mResult += agent.gameObject.GetInstanceID();
-		mResult += Coding.To62Coding( (int)agent.transform.position.x * 100);	
-		AddReplaceSign(Coding.To62Coding( (int)agent.transform.position.x * 100).Length,3);
+		mResult += Coding.To62Coding( (int)(agent.transform.position.x * 100));	
+		AddReplaceSign(Coding.To62Coding( (int)(agent.transform.position.x * 100)).Length,3);
 
 
-		mResult += Coding.To62Coding( (int)agent.transform.position.y *100);
-		AddReplaceSign(Coding.To62Coding( (int)agent.transform.position.y * 100).Length,3);
-		mResult += Coding.To62Coding( (int)agent.transform.position.z *100);
-		AddReplaceSign(Coding.To62Coding( (int)agent.transform.position.z * 100).Length,3);
+		mResult += Coding.To62Coding( (int)(agent.transform.position.y *100));
+		AddReplaceSign(Coding.To62Coding( (int)(agent.transform.position.y * 100)).Length,3);
+		mResult += Coding.To62Coding( (int)(agent.transform.position.z *100));
+		AddReplaceSign(Coding.To62Coding( (int)(agent.transform.position.z * 100)).Length,3);
 		mResult += '^';
 		
 		if(!mActors.ContainsKey(agent.gameObject.GetInstanceID()))
@@ -636,15 +633,14 @@ public class BattleRecorder
 		
 		mResult += "b";
 		// Spring attack entries are dated 300 hundredths earlier, but never earlier than 50.
-		// Padding is based on the current time, not the written time, so the time field may end up
-		// shorter than three characters.
+		// Padding is based on the written time, so the time field takes three characters.
 		if(T(mTimer) > 300)
 		{
 			mResult += Coding.To62Coding(T(mTimer) - 300);
 		}else{
 			mResult += Coding.To62Coding(50);
 		}		
-		AddReplaceSign(Coding.To62Coding( T(mTimer)).Length,3);
+		AddReplaceSign(Coding.To62Coding(T(mTimer) > 300 ? T(mTimer) - 300 : 50).Length,3);
 
 		for(int i = 0; i < attack.Count; i++)
 		{
