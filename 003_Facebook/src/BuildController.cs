@@ -300,9 +300,9 @@ public class BuildController : GuiController
 	/// </summary>
 	public int GetFacilityNextLevel(int palaceLevel, BuildTemplate buildTemplate)
 	{
-		// Unlike GetFacilityMaxNumber this has no range check; palaceLevel must be between 1 and
-		// the NumberMaxs count.
-		int max = buildTemplate.NumberMaxs[palaceLevel - 1];
+		// The current cap uses the same fallback as GetFacilityMaxNumber; palaceLevel must be at
+		// least 1.
+		int max = GetFacilityMaxNumber(palaceLevel, buildTemplate);
 		int next = palaceLevel;
 		for(int i = palaceLevel - 1; i < buildTemplate.NumberMaxs.Count;i++)	
 		{
