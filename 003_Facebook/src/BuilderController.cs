@@ -43,9 +43,9 @@ public class BuilderController : GuiController {
             foreach (Builder builder in builders)
             {
                 // BuildingId 0 means the hut is idle; the idle row hides its button, bar and time.
-                if (builder.WorkerHut.BuildingId != 0)
+                Building building = GameApp.GameWorld.CurrentTown.GetFacilityByID(builder.WorkerHut.BuildingId) as Building;
+                if (building != null && builder.WorkerHut.BuildingId != 0)
                 {
-                    Building building = GameApp.GameWorld.CurrentTown.GetFacilityByID(builder.WorkerHut.BuildingId) as Building;
                     builder.TimeBar.value = building.GetFinishUpgradeTimePercent();
                     builder.TimeValue.text = building.GetFinishUpgradeLeftTimeString();
                     int price = GameWorld.TimeCostCrystal(building.GetFinishUpgradeLeftTime());
