@@ -650,8 +650,8 @@ public class BuildingInfoController : GuiController
             icon.gameObject.SetActive(true);
             mMonsterIcons.Add(monsterType, icon);
         }
-        // Turns on the per-frame count refresh; it assumes the town's monster types stay the same
-        // while the panel is open, since a new key would not be found in the icon map.
+        // Turns on the per-frame count refresh; a monster type new to the town rebuilds the icon
+        // list on the next refresh.
         mUpdateType = UpdateIconListType.Monster;
         TableIcon.Reposition();
     }
@@ -661,6 +661,12 @@ public class BuildingInfoController : GuiController
         Dictionary<EMonsterType, int> monsterlist = GameApp.GameWorld.CurrentTown.Monsters;
         foreach (EMonsterType monsterType in monsterlist.Keys)
         {
+            if (!mMonsterIcons.ContainsKey(monsterType))
+            {
+                ClearIconList();
+                InitMonsterIconList();
+                return;
+            }
             mMonsterIcons[monsterType].UpdateNumber(monsterlist[monsterType]);
         }
     }
