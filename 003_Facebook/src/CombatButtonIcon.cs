@@ -94,9 +94,10 @@ public class CombatButtonIcon : MonoBehaviour
     {
         if (!mIsLock)
         {
-            // mdButtonIcon must be assigned. It receives the unit type, MonsterTemplate and null.
+            // mdButtonIcon must be assigned. It receives the unit type and the matching template, the other being null.
+            bool isMagic = mMonster.CombatUnitType == ECombatUnitType.Magic;
             mdButtonIcon(mMonster.CombatUnitType,
-            mMonster.MonsterTemplate, null);
+            isMagic ? null : mMonster.MonsterTemplate, isMagic ? mMonster.MagicTemplate : null);
         }
     }
 }
