@@ -120,6 +120,8 @@ public class CombatController : GuiController
         mDefenseTown = GameApp.GameWorld.CurrentTown;
         mBattleSettlement = GameApp.GameWorld.PlayerTown.BattleSettlement;
         mIsCanSendMonster = false;
+        mIsPlayQuit = false;
+        mStarNumber = 0;
         InitReady();
         if (GameApp.GameWorld.CurrentTown.mPrefabStar != null)
             GameApp.GameWorld.CurrentTown.mPrefabStar.SetActive(false);
@@ -277,11 +279,11 @@ public class CombatController : GuiController
                     break;
             }
         }
-        // The count is added up only from creature icons that the rules above have locked.
+        // The count is added up only from creature icons that the rules above have left unlocked.
         GameApp.BattleSystem.Assist.mCanSendMonsterCount = 0;
         foreach (var icon in ButtonIcons)
         {
-            if (icon.mIsLock)
+            if (!icon.mIsLock)
             {
                 GameApp.BattleSystem.Assist.mCanSendMonsterCount += icon.mMonster.Count;
                 Debug.Log("Add:"+icon.mMonster.Count);
