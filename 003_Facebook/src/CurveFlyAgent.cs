@@ -89,7 +89,7 @@ public class CurveFlyAgent
                     if (mBulletStartPointToTarget.x > 0)
                     {
                         // Asin needs p.magnitude <= mRadius; larger gives NaN.
-                        arc = Mathf.Asin(p.magnitude / mRadius);
+                        arc = Mathf.Asin(Mathf.Clamp(p.magnitude / mRadius, -1f, 1f));
                     }
                     else
                     {
@@ -97,7 +97,7 @@ public class CurveFlyAgent
                         // Leftward shots mirror the sprite on x.
                         locScale.x = -Mathf.Abs(locScale.x);
                         mFlyingObject.transform.localScale = locScale;
-                        arc = -Mathf.Asin(p.magnitude / mRadius);
+                        arc = -Mathf.Asin(Mathf.Clamp(p.magnitude / mRadius, -1f, 1f));
                     }
                     mFlyingObject.transform.rotation = Quaternion.AngleAxis(-arc * Mathf.Rad2Deg, new Vector3(0, 0, 1));
                 }
