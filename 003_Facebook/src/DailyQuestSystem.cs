@@ -104,6 +104,7 @@ public class DailyQuestSystem : KernelSystem
                 UpdateReward();
 
 
+                LocalSaved.Instance.DailyQuest = string.Empty;
                 LocalSaved.Instance.DailyQuestDate = QuestDate;
                 LocalSaved.Instance.SavedFile();
             }
