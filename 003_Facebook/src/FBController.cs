@@ -133,6 +133,7 @@ public class FBController
         {
             FB.Logout();
             mMe = null;
+            mFriends.Clear();
         }
     }
 
@@ -150,7 +151,7 @@ public class FBController
         if (!FB.IsLoggedIn)
             return;
 
-        // A filled list is reused without a new request, so friend data is fetched once per run.
+        // A filled list is reused without a new request, so friend data is fetched once per login.
         if (mFriends.Count > 0)
         {
             GameApp.FriendSystem.GetFriends();
