@@ -137,12 +137,13 @@ public class FriendSystem : KernelSystem
                     friend.mIsSendHeart = IsCanSend(fbid);
                     friend.mIsReceiveHeart = false;
 
-                    // A repeated id keeps the first entry, yet it is still added to the level list
-                    // below.
-                    if (!mFriends.ContainsKey(fbid))
+                    // A repeated id keeps the first entry and is not added to the level list
+                    // again.
+                    if (mFriends.ContainsKey(fbid))
                     {
-                        mFriends.Add(fbid, friend);
+                        continue;
                     }
+                    mFriends.Add(fbid, friend);
 
 
                     if (!mLevelDic.ContainsKey(friend.mLevelTemplateId))
@@ -268,9 +269,12 @@ public class FriendSystem : KernelSystem
             return;
         }
         string fbid = msg.String("SenderFB");
-        // Unlike the batch handler, the sender is not checked against mFriends first.
-        mFriends[fbid].mIsReceiveHeart = true;
-        mFriends[fbid].mActionReceiveHeart();
+        // Like the batch handler, a sender not in mFriends is skipped.
+        if (mFriends.ContainsKey(fbid))
+        {
+            mFriends[fbid].mIsReceiveHeart = true;
+            mFriends[fbid].mActionReceiveHeart();
+        }
     }
 
 
