@@ -442,9 +442,9 @@ public class GameApp : MonoBehaviour
             return null;
         }
 
-        // An empty groupName throws here, so a path without '/' reaches this line with "" and
-        // fails.
-        if (groupName[groupName.Length - 1] != '/')
+        // An empty groupName is left as it is, so a path without '/' loads from the Resources
+        // root.
+        if (groupName.Length > 0 && groupName[groupName.Length - 1] != '/')
         {
             groupName += "/";
         }
@@ -797,6 +797,8 @@ public class GameApp : MonoBehaviour
 
     IEnumerator BindingFBAccount()
     {
+        // Wait one frame so the current reply handling finishes before a new request starts.
+        yield return null;
         // Account id 0 means no login has completed yet; polling every 5 seconds waits for it.
         while (AccountSystem.mAccountId == 0)
         {
