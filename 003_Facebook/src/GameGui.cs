@@ -1085,9 +1085,10 @@ public class GameGui:KernelSystem
                     break;
             }
 
-           // Every branch that draws a marker leaves it in mRangeObject, which receives the
-           // GradCubage component here.
-           mRangeObject.AddComponent<GradCubage>();
+           // A branch that draws a marker leaves it in mRangeObject, which receives the
+           // GradCubage component here; branches that draw nothing leave it null.
+           if (mRangeObject != null)
+               mRangeObject.AddComponent<GradCubage>();
         }
     }
 
@@ -1137,8 +1138,8 @@ public class GameGui:KernelSystem
             Vector3 transformPosition = facility.GameObject.transform.position;
             float min_X = transformPosition.x - facility.FacilityTemplate.Range;
             float max_X = transformPosition.x + facility.FacilityTemplate.Range;
-            Room leftroom = GameApp.GameWorld.CurrentTown.GetRoomByLocation(ChoisedLocation.Rows,0);
-            Room rightroom = GameApp.GameWorld.CurrentTown.GetRoomByLocation(ChoisedLocation.Rows,Columns-1);
+            Room leftroom = GameApp.GameWorld.CurrentTown.GetRoomByLocation(facility.LocationRows,0);
+            Room rightroom = GameApp.GameWorld.CurrentTown.GetRoomByLocation(facility.LocationRows,Columns-1);
             if (min_X < leftroom.PointLT.x)
             {
                 min_X = leftroom.PointLT.x;
