@@ -394,6 +394,11 @@ public class GameWorld : KernelSystem
 	public void SendVerDesc()
 	{
 		// Sending arms the retry timer in Update, so each resend keeps the listener active.
+		if (!this.mIsStartLisenCheckVersion)
+		{
+			this.mLinsenCheckVersionCount = 0;
+			this.mLisenCheckVersionTimeLeft = 0f;
+		}
 		this.mIsStartLisenCheckVersion = true;
 		XTable xTable = new XTable();
 		xTable["ProtoName", new object[0]] = "CS_VERDESC";
