@@ -41,9 +41,9 @@ public class HandfulNpc
             GameApp.BattleSystem.CreateCombatUnit(unitType, mTemplate.TemplateID, mLevelTemplate, 1f);
             ++mSendedNumber;
 
-            // Equality, not >=: a count of 0 never marks the wave as sent over, so it keeps
-            // spawning every interval.
-            if (mSendedNumber == mNumbers)
+            // >=, not equality: a count of 0 or below still marks the wave as sent over, so it
+            // stops spawning.
+            if (mSendedNumber >= mNumbers)
             {
                 mIsSendOver = true;
             }
