@@ -323,7 +323,10 @@ public class Hero
         HeroEvolution evolution = CommonSettings.HeroEvolutions[mStar];
         GameApp.GameWorld.AddRecordAction(ERecordAction.BEHAVIOUR_UPGRADEHERO, mMonsterTemplate.TemplateID, evolution.Price);
         HeroThrone heroSation = GameApp.GameWorld.PlayerTown.GetHeroSationThrone(this);
-        heroSation.mTown.UpdateEvolutionTips();
+        if (heroSation != null)
+        {
+            heroSation.mTown.UpdateEvolutionTips();
+        }
         HeroEvolution.AddEvolutionLocal(mMonsterTemplate.HeroType, mStar);
     }
     /// <summary>
