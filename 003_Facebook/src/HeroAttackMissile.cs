@@ -79,10 +79,10 @@ public class HeroAttackMissile : HeroAttack
         this.GetComponent<AIAgent>().enabled = true;
         if (GameApp.BattleSystem.Context.Settlement.BattleType != EBattleType.Replay)
         {
-            for (int i = 0; i < mTemplate.MagicBulletNumber; i++)
+            for (int i = 0; i < mTemplate.MagicBulletNumber && targetList.Count > 0; i++)
             {
                 // Picks with repeats, so one enemy can take several missiles; an empty target list
-                // would throw here.
+                // yields no picks.
                 int tempNum = UnityEngine.Random.Range(0, targetList.Count);
                 tempList.Add(targetList[tempNum]);
             }
