@@ -542,8 +542,8 @@ public class HeroController : GuiController
 					para["Type"] = 1;
 					para["CurrencyType"] = (int)template.CurrencyType;
 					para["Name"] = string.Empty;
-					// This always computes the shortfall in gold, even when the price is in meat.
-					para["Number"] = GameApp.GameWorld.PlayerTown.ResourcesDvalue(ECurrencyType.Gold, template.Price);
+					// The shortfall is computed in the currency the price is in.
+					para["Number"] = GameApp.GameWorld.PlayerTown.ResourcesDvalue(template.CurrencyType, template.Price);
 					para["Action"] = 6;
 					para["TemplateId"] = 0;
 					GameApp.GameGui.OpenUI(EUiPanel.WindowUseCrystal, para, OnclickEvolution);
