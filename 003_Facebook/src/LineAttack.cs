@@ -115,7 +115,7 @@ public class LineAttack : AttackObject
                 //加载弹道特效加弹道飞行脚本
                 mFlyingEffect = CreateSelfPlayEffect(Template.BulletModel);
                 //怪物(巫妖除外)发出的弹道先隐藏.
-                if (mCaster.gameObject.GetComponent<BattleUnit>().Type == BattleUnitType.Monster
+                if (null != mFlyingEffect && mCaster.gameObject.GetComponent<BattleUnit>().Type == BattleUnitType.Monster
                     && (mCaster.gameObject.GetComponent<Monster>() as Monster).Template.MonsterType != EMonsterType.Hag)
                 {
                     // Hidden until the first fly step, where LineFlyAgent turns it back on for the
@@ -123,7 +123,7 @@ public class LineAttack : AttackObject
                     mFlyingEffect.SetActive(false);
                 }
 				
-				if(mCaster.gameObject.GetComponent<BattleUnit>().Type == BattleUnitType.Building)
+				if(null != mFlyingEffect && mCaster.gameObject.GetComponent<BattleUnit>().Type == BattleUnitType.Building)
 				{
 					// Building shots are hidden the same way and shown again once flight starts.
 					mFlyingEffect.SetActive(false);
