@@ -133,14 +133,13 @@ public class LineFlyAgent
             case ERotationType.Mirror:
                 if (posOffset.x > 0.0f)
                 {
-                    // Uses world scale magnitudes as the new local scale, so with a scaled parent
-                    // the visible size changes.
-                    go.transform.localScale = new Vector3(Mathf.Abs(go.transform.lossyScale.x), go.transform.lossyScale.y, go.transform.lossyScale.z);
+                    // Flips only the sign of the local x scale, so the visible size stays the same.
+                    go.transform.localScale = new Vector3(Mathf.Abs(go.transform.localScale.x), go.transform.localScale.y, go.transform.localScale.z);
                 }
                 else if (posOffset.x < 0.0f)
                 {
                     // A zero x offset keeps the previous facing.
-                    go.transform.localScale = new Vector3(-Mathf.Abs(go.transform.lossyScale.x), go.transform.lossyScale.y, go.transform.lossyScale.z);
+                    go.transform.localScale = new Vector3(-Mathf.Abs(go.transform.localScale.x), go.transform.localScale.y, go.transform.localScale.z);
                 }
 
                 break;
