@@ -403,10 +403,10 @@ public class Magic : MonoBehaviour
 						}
 						if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
 						{
-							// This lookup goes through building, which is null when the facility
-							// is not a Building.
+							// This lookup goes through the unit's own GameObject, so it works for any
+							// facility.
 							GameApp.TaskSystem.AddPoint(ETaskType.DestroyBuilding,
-				                            GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(building.GameObject.gameObject).FacilityTemplate.Type);
+				                            GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(bu.gameObject).FacilityTemplate.Type);
 						}
 						GameApp.BattleSystem.Plunder(at);
 						GameApp.BattleSystem.Context.AliveWightNum -= GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(at.gameObject).FacilityTemplate.DestroyWeight;
@@ -723,6 +723,11 @@ public class Magic : MonoBehaviour
 		Instances.Add(this);
 	}
 	
+	void OnDestroy()
+	{
+		Instances.Remove(this);
+	}
+	
 	void Start () {
 		
 	}
@@ -736,7 +741,7 @@ public class Magic : MonoBehaviour
 		for (int i = 0; i < Instances.Count; i++)
 		{
 			// This destroys every registered magic's GameObject. The list is cleared afterwards,
-			// because destroying an object does not remove it from the list.
+			// because Destroy is deferred and does not remove an object from the list right away.
 			Destroy(Instances[i].gameObject);
 		}
 		Instances.Clear();
