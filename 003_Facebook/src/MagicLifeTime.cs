@@ -29,6 +29,7 @@ public class MagicLifeTime : MonoBehaviour
             // on the 2.5 second coroutine started below.
             if (GetComponent<BattleUnit>().Type == BattleUnitType.Monster && GetComponent<AttackTarget>().Health == 0)
                 return;
+			float remainingBefore = LiftTime + TimeToDestory;
 			LiftTime -=Time.deltaTime;
 			// Health is set to zero here, so the check on the line above stops this block from
 			// running a second time.
@@ -43,7 +44,7 @@ public class MagicLifeTime : MonoBehaviour
 			}
 			// The unit is unfrozen only after the lifetime and the extra TimeToDestory have both
 			// run out. For example, 10 + 1.1 gives 11.1 seconds.
-			if(LiftTime +TimeToDestory<=0)
+			if(remainingBefore > 0 && LiftTime +TimeToDestory<=0)
 			{
 					// Building and non-summoned units take this path; the Destroy below only
 					// applies to summons.
@@ -88,7 +89,7 @@ public class MagicLifeTime : MonoBehaviour
                 }
                 // The restart of movement is recorded only for these battle types, the same set
                 // that records summon creation.
-                if ((GameApp.BattleSystem.Context.Settlement.BattleType ==default(EBattleType)   || GameApp.BattleSystem.Context.Settlement.BattleType ==  EBattleType.NpcDefense||GameApp.BattleSystem.Context.Settlement.BattleType ==  EBattleType.NpcAttack))
+                if (GameApp.BattleSystem.Context.Settlement != null && (GameApp.BattleSystem.Context.Settlement.BattleType ==default(EBattleType)   || GameApp.BattleSystem.Context.Settlement.BattleType ==  EBattleType.NpcDefense||GameApp.BattleSystem.Context.Settlement.BattleType ==  EBattleType.NpcAttack))
                 {
                            GameApp.BattleSystem.Recorder.Record_StartMove(at.GetComponent<MovementAgent>());
                 }
