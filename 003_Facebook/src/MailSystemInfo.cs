@@ -32,9 +32,9 @@ public class MailSystemInfo : MonoBehaviour {
         }
         else
         {
-            // Added on every fill, and OnclickGet refills the view, so any view filled again later
-            // still holds the earlier handler.
-            ButtonGet.onClick.Add(new EventDelegate(OnclickGet));
+            // Set on every fill, replacing any earlier handler, since OnclickGet refills the view
+            // and a view may be filled again later.
+            EventDelegate.Set(ButtonGet.onClick, OnclickGet);
         }
 
         Content.text = mMail.Content;

@@ -14,6 +14,15 @@ public class EventDelegate
 	}
 
 	/// <summary>
+	/// Makes the callback the only delegate of the list.
+	/// </summary>
+	public static void Set(List<EventDelegate> list, Callback callback)
+	{
+		list.Clear();
+		list.Add(new EventDelegate(callback));
+	}
+
+	/// <summary>
 	/// Runs every delegate of the list in order. The list is read by index, so a callback that
 	/// clears or extends the list does not break the loop.
 	/// </summary>
