@@ -474,7 +474,7 @@ public class Monster : MonoBehaviour
                 {
                     // Both row and column must differ for the unit to count as away. A unit on the
                     // home row but in another column is left as it is.
-                    if (barracks.LocationRows != BattleUnitComp.PosR && barracks.LocationColumns != BattleUnitComp.PosC)
+                    if (barracks.LocationRows != BattleUnitComp.PosR && barracks.LocationColumns != BattleUnitComp.PosC && mStatus != MonsterStatus.Death)
                     {
                         mStatus = MonsterStatus.FindHome;
                     }
