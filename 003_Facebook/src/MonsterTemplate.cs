@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -1168,11 +1169,11 @@ public class MonsterTemplate : IConfigTemplate
     }
 
     /// <summary>
-    /// Indexes the inner dictionary by level, not by position: with levels 1 to 5, Count - 1 = 4
-    /// returns level 4, and it throws if no row uses level Count - 1.
+    /// Returns the row with the highest level of the type, e.g. level 5 for levels 1 to 5; it
+    /// throws if the type has no entry.
     /// </summary>
     public static MonsterTemplate GetMonsterTemplateLevelMax(EMonsterType type)
     {
-        return MonsterDic[type][MonsterDic[type].Count - 1];
+        return MonsterDic[type][MonsterDic[type].Keys.Max()];
     }
 }
