@@ -196,7 +196,7 @@ public class MovementAgent : MonoBehaviour
                     //在第一层的时候
                     return GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(u.gameObject).FacilityTemplate.Tile + u.PosC - 1;
                 }
-                else if (u.PosR == GameApp.GameWorld.CurrentTown.RowsNumber)
+                else if (u.PosR == GameApp.GameWorld.CurrentTown.RowsNumber - 1)
                 {
                     //在最上层的时候
                     int stairCol = GameApp.GameWorld.CurrentTown.Stairs[GameApp.GameWorld.CurrentTown.RowsNumber - 2].LocationColumns;
@@ -660,6 +660,9 @@ public class MovementAgent : MonoBehaviour
                     this.mTransferStation.y += CommonSettings.FloorBaseHeight - UnityEngine.Random.Range(-0.2f, 1.5f);
                 else
                     this.mTransferStation.y += CommonSettings.FloorBaseHeight;
+                this.mTransferStation.z = this.transform.position.z;
+                this.mDestination = this.mTransferStation;
+                this.mStepCount = 0;
             }
             else
             {
