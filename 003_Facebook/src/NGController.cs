@@ -430,10 +430,11 @@ public class NGController : MonoBehaviour {
     //停止新手教程
     public void StopAll() {
         StopAllCoroutines();
-        // Begin calls NodeCheck first, and NodeCheck can replace this value based on the town's
-        // buildings.
+        // Begin calls NodeCheck first, which keeps this value because it is not below the node
+        // the town's buildings allow.
         LocalSaved.Instance.NG = 9;
         mMessage = null;
+        modes.Clear();
         StartNG();
     }
 
@@ -719,8 +720,9 @@ public class NGController : MonoBehaviour {
     /// This derives the resume node from the town's buildings so that a lost or stale save still
     /// lands on a step that matches the world. No town gives 0, the naming node. No autoballista
     /// gives 1, the defence build node. An autoballista without barracks gives 3, the barracks
-    /// node. An autoballista with barracks, or a palace above level 1, gives 9, the final node. The
-    /// saved file is written only when the derived value differs.
+    /// node. An autoballista with barracks, or a palace above level 1, gives 9, the final node. A
+    /// save at or above the lowest node that the buildings allow is kept instead. The saved file is
+    /// written only when the result differs.
     /// </summary>
     void NodeCheck() {
         int needNG = LocalSaved.Instance.NG;
@@ -749,21 +751,26 @@ public class NGController : MonoBehaviour {
             }
             if(hasPa) {
                 ng = 9;
+                ngh = 9;
             } else if (hasAu) {
                 if (hasBa) {
                     ng = 9;
+                    ngh = 4;
                 } else {
                     ng = 3;
+                    ngh = 2;
                 }
             } else {
                 ng = 1;
+                ngh = 1;
             }
         } else {
             ng = 0;
         }
-        // The result always replaces the saved value. For example, a save of 5 with an
-        // autoballista and barracks becomes 9, which skips the battle and hero nodes.
-        ngh = ng;
+        // A saved value at or above the lowest node the buildings allow is kept. Otherwise the
+        // derived value replaces it. For example, a save of 0 with an autoballista and barracks
+        // becomes 9.
+        ngh = (needNG > 0 && needNG >= ngh) ? needNG : ng;
         if (ngh != needNG) {
             LocalSaved.Instance.NG = ngh;
             LocalSaved.Instance.SavedFile();
