@@ -265,6 +265,10 @@ public class NpcManager
             mNpcProcess[mCurrentLevel.Levels[0]][mCurrentLevel.Levels[1]] = star;
             mIsChanged = true;
         }
+        else
+        {
+            SetReward(star, mNpcProcess[mCurrentLevel.Levels[0]][mCurrentLevel.Levels[1]]);
+        }
         // The pass task counts every winning run, even when the star record does not improve.
         GameApp.TaskSystem.AddPoint(ETaskType.PassPVELevel, mCurrentLevel.TemplateID, 1);
         
