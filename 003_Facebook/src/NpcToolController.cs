@@ -109,11 +109,11 @@ public class NpcToolController : GuiController
         mNameList.Clear();
         IsHero.value = monster.mTemplate.IsItHero;      
         UpdateName(IsHero.value);
+        // This overrides the first-entry name UpdateName just set, so the levels and the form show
+        // the edited monster rather than the list head.
+        CurrentMosterName.text = monster.mTemplate.Names[0];
         UpdateLevel();       
         Face.spriteName = monster.mTemplate.Face;
-        // This overrides the first-entry name UpdateName just set, so the form shows the edited
-        // monster rather than the list head.
-        CurrentMosterName.text = monster.mTemplate.Names[0];
         CurrentLevel.text = monster.mTemplate.Level + "";
         MonsterNumber.text = monster.mNumbers + "";
         SendStartTime.text = monster.mStartTime + "";
@@ -255,9 +255,17 @@ public class NpcToolController : GuiController
         UnityEngine.Object.Destroy(mChoiseIcon.gameObject);
         mIcons.Remove(mChoiseIcon);
         TableIcon.Reposition();
-        // Selection falls back to the first saved icon, or to the temporary slot, which may be
-        // null after a confirm.
+        // Selection falls back to the first saved icon, or to the temporary slot, which is made
+        // anew when none remains.
+        if (mTemporaryIcon == mChoiseIcon)
+        {
+            mTemporaryIcon = null;
+        }
         mChoiseIcon = mIcons.Count > 0 ? mIcons[0] : mTemporaryIcon;
+        if (mChoiseIcon == null)
+        {
+            InitTemporaryIcon();
+        }
     }
     /// <summary>
     /// 导入
@@ -265,6 +273,18 @@ public class NpcToolController : GuiController
     private void OnclickButtonImport()
     {
         //先销毁已有的
+        if (mIcons.Contains(mChoiseIcon))
+        {
+            if (mTemporaryIcon == null)
+            {
+                InitTemporaryIcon();
+            }
+            else
+            {
+                mChoiseIcon = mTemporaryIcon;
+                RefreshChoiseIcon();
+            }
+        }
         foreach (NpcToolIcon icon in mIcons)
         {
             icon.transform.parent = null;
@@ -313,19 +333,24 @@ public class NpcToolController : GuiController
         print(InfoString.text);
 
         PointTimeString.text = string.Empty;
-        // Each time label must parse as an integer; zero or negative points are skipped, so
-        // "30,0,60,0,0" exports as "30,60".
-        PointTimeString.text += int.Parse(TimePoint_1.text) > 0 ? (TimePoint_1.text + ",") : string.Empty;
-        PointTimeString.text += int.Parse(TimePoint_2.text) > 0 ? (TimePoint_2.text + ",") : string.Empty;
-        PointTimeString.text += int.Parse(TimePoint_3.text) > 0 ? (TimePoint_3.text + ",") : string.Empty;
-        PointTimeString.text += int.Parse(TimePoint_4.text) > 0 ? (TimePoint_4.text + ",") : string.Empty;
-        PointTimeString.text += int.Parse(TimePoint_5.text) > 0 ? (TimePoint_5.text + ",") : string.Empty;
+        // Each non-empty time label must parse as an integer; empty, zero or negative points are
+        // skipped, so "30,0,60,0,0" exports as "30,60".
+        PointTimeString.text += ParsePoint(TimePoint_1.text) > 0 ? (TimePoint_1.text + ",") : string.Empty;
+        PointTimeString.text += ParsePoint(TimePoint_2.text) > 0 ? (TimePoint_2.text + ",") : string.Empty;
+        PointTimeString.text += ParsePoint(TimePoint_3.text) > 0 ? (TimePoint_3.text + ",") : string.Empty;
+        PointTimeString.text += ParsePoint(TimePoint_4.text) > 0 ? (TimePoint_4.text + ",") : string.Empty;
+        PointTimeString.text += ParsePoint(TimePoint_5.text) > 0 ? (TimePoint_5.text + ",") : string.Empty;
         // Drops the trailing comma; with no positive points the text stays empty.
         if (PointTimeString.text.Length > 1)
         {
             PointTimeString.text = PointTimeString.text.Substring(0, PointTimeString.text.Length - 1);
         }
         print(PointTimeString.text);
+    }
+
+    private static int ParsePoint(string text)
+    {
+        return string.IsNullOrEmpty(text) ? 0 : int.Parse(text);
     }
 
     private List<HandfulMonster> StringToObject(string infoStr)
