@@ -139,8 +139,8 @@ class ParabolaAttack : AttackObject
 					this.mFlyAgent = new ParabolaFlyAgent(bulge, targetHight, totalHightFlyTime, totalFlyTime, offset, target, this.mFlyingEffect);
                 }
 
-                // Moves to Fly even without a BattleUnit, where DoFly would then use a null agent.
-                GoToStage(AttackStage.Fly);
+                // Moves to Fly only with a BattleUnit; otherwise there is no agent and the attack ends.
+                GoToStage(null != casterUnit ? AttackStage.Fly : AttackStage.End);
             }
         }
         else if (message.StartsWith(AnimationController.AnimEventType.AnimAudio.ToString()))
