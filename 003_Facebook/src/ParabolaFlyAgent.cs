@@ -61,8 +61,8 @@ class ParabolaFlyAgent
         float totalHightFlyTime = Mathf.Sqrt(2.0f * targetHight / k);
 
         mBulge = bulge;
-        // Keeps dy's sign, so a downward target lowers total height, unlike the other constructor.
-        mTotalHight = startToTarget.y + bulge;
+        // Uses abs(dy), so total height matches the height the fly time was computed from.
+        mTotalHight = targetHight;
         mTimeFlyElapse = 0.0f;
         mTotalHightFlyTime = totalHightFlyTime;
         mTotalFlyTime = totalFlyTime;
