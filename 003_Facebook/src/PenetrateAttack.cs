@@ -129,10 +129,10 @@ internal class PenetrateAttack : AttackObject
                         // 10 and acceleration 5 give 2 seconds.
                         accelerationTime = speed / acceleration;
                         // Solves for the total travel time from the distance; e.g. distance 20,
-                        // acceleration 5, accelerationTime 2 gives 8 - 4 = 4.
-                        float delta = 2 * vec.magnitude / acceleration - accelerationTime * accelerationTime;
-                        // Square root of delta minus accelerationTime; with the numbers above, 2 -
-                        // 2 = 0 added to the start time. A negative delta yields NaN.
+                        // acceleration 5, accelerationTime 2 gives 8 + 4 = 12.
+                        float delta = 2 * vec.magnitude / acceleration + accelerationTime * accelerationTime;
+                        // Square root of delta minus accelerationTime; with the numbers above,
+                        // sqrt(12) - 2 is added to the start time. delta is never negative here.
                         decelerationStartTime = Mathf.Sqrt(delta) - accelerationTime;
                     }
 
