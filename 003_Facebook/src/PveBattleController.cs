@@ -76,7 +76,7 @@ public class PveBattleController : GuiController
         ObjStar1.SetActive(star >= 1 ? true : false);
         ObjStar2.SetActive(star >= 2 ? true : false);
         ObjStar3.SetActive(star >= 3 ? true : false);
-        LabelLevelName.text = LevelTemplate.LevelNameKey(mTempalte.Levels[0]) + "." + mTempalte.Levels[1];
+        LabelLevelName.text = Localization.Get(LevelTemplate.LevelNameKey(mTempalte.Levels[0])) + "." + mTempalte.Levels[1];
 
         InitReward();
         InitRules();            
