@@ -462,6 +462,12 @@ public class PveLevelManager : MonoBehaviour
                 obj.transform.Find("Open").gameObject.SetActive(true);
                 obj.transform.Find("complete").gameObject.SetActive(false);
             }
+            else
+            {
+                obj.transform.Find("End").gameObject.SetActive(true);
+                obj.transform.Find("Open").gameObject.SetActive(false);
+                obj.transform.Find("complete").gameObject.SetActive(false);
+            }
             if(mLevel.IsReceive[0]&&mLevel.IsReceive[1]&&mLevel.IsReceive[2])
             {
                 obj.transform.Find("End").gameObject.SetActive(false);
