@@ -24,7 +24,7 @@ public class ReplayController : GuiController
     }
 
     /// <summary>
-    /// Listener added on every show; repeated opens add more handlers to the home button.
+    /// Listener added on show; repeated opens keep a single handler on the home button.
     /// </summary>
     public override void BeforeShow()
     {
@@ -35,7 +35,7 @@ public class ReplayController : GuiController
 
         GameApp.PlayMusic("Music_Combat", true);
 
-	    ButtonGoHome.onClick.Add(new EventDelegate(OnclickGoHome));
+	    EventDelegate.Add(ButtonGoHome.onClick, OnclickGoHome);
 	    ButtonGoHome.gameObject.SetActive(false);
 	    
 	    GameApp.GameWorld.CurrentTown.WorkerRun();

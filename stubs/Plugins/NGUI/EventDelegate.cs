@@ -14,6 +14,18 @@ public class EventDelegate
 	}
 
 	/// <summary>
+	/// Adds the callback unless the list already holds it.
+	/// </summary>
+	public static void Add(List<EventDelegate> list, Callback callback)
+	{
+		foreach (EventDelegate del in list)
+		{
+			if (del.mCallback == callback) return;
+		}
+		list.Add(new EventDelegate(callback));
+	}
+
+	/// <summary>
 	/// Makes the callback the only delegate of the list.
 	/// </summary>
 	public static void Set(List<EventDelegate> list, Callback callback)
