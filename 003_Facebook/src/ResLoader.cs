@@ -145,7 +145,7 @@ public class ResLoader : MonoBehaviour
                 ainfo.AssetType = EStreamingAssetType.Datasheet;
                 ainfo.Compressed = true;
                 ainfo.ServerURI = basic + ainfo.FileName;
-                if (mAssetsInfo[ainfo.FileName].CrcValue != ainfo.CrcValue) {
+                if (!mAssetsInfo.ContainsKey(ainfo.FileName) || mAssetsInfo[ainfo.FileName].CrcValue != ainfo.CrcValue) {
                     mAssetsInfo[ainfo.FileName] = ainfo;
                 }
             }
@@ -161,7 +161,7 @@ public class ResLoader : MonoBehaviour
                 ainfo.AssetType = EStreamingAssetType.Lua;
                 ainfo.Compressed = true;
                 ainfo.ServerURI = basic + ainfo.FileName;
-                if (mAssetsInfo[ainfo.FileName].CrcValue != ainfo.CrcValue) {
+                if (!mAssetsInfo.ContainsKey(ainfo.FileName) || mAssetsInfo[ainfo.FileName].CrcValue != ainfo.CrcValue) {
                     mAssetsInfo[ainfo.FileName] = ainfo;
                 }
             }
