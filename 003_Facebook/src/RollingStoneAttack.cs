@@ -188,9 +188,12 @@ internal class RollingStoneAttack : AttackObject
                 DamageOnTarget(hurtTargets[i], point);
                 //播放攻击效果
                 mHitEffectObject = CreateSelfPlayEffect(Template.HitEffect, mFlyingEffect.transform.position);
-                Vector3 pos = mHitEffectObject.transform.position;
-                pos.z = -360f;
-                mHitEffectObject.transform.position = pos;
+                if (mHitEffectObject != null)
+                {
+                    Vector3 pos = mHitEffectObject.transform.position;
+                    pos.z = -360f;
+                    mHitEffectObject.transform.position = pos;
+                }
                 // mMaxHitNum is never assigned here, so it stays 0 and this check never matches
                 // after a hit; rolling ends only when movement stops.
                 if (mHurtTargets.Count == mMaxHitNum)
