@@ -289,8 +289,9 @@ class SpringAttack : AttackObject
                 DamageOnTarget(mTempBounceTargets[i]);
             }
 
-            this.GoToStage(AttackStage.Hit);
         }
+        if (isAllFinished)
+            this.GoToStage(AttackStage.Hit);
     }
 
     /// <summary>
