@@ -21,12 +21,14 @@ public class StaticAttackerAI : AIAgent
         
         // Targets are checked at most once every mReActionInterval seconds, whatever the time
         // counter below shows.
-        if (Time.time - mLastActionTime < mReActionInterval)
-            return;
-        mLastActionTime = Time.time;
+        bool recheck = Time.time - mLastActionTime >= mReActionInterval;
+        if (recheck)
+        {
+            mLastActionTime = Time.time;
+            time = time - 0.02f;
+        }
 
-		time = time - 0.02f;
-		if(time <= 0)
+		if(recheck && time <= 0)
 		{
 	        ReduceAttackTargets(delegate(AttackTarget target)
 	        {
