@@ -1369,6 +1369,8 @@ public class StoryController : MonoBehaviour
     /// </summary>
     public void StartStory(int storyId)
     {
+        mIsRunOver = false ;
+
         PveLevelManager.Instances.CloseRayHit();
 
         NPCTalk.SetActive(true);
