@@ -313,14 +313,15 @@ public class TechnologyController : GuiController
     }
 
     /// <summary>
-    /// Calls InitDirection afterwards, which reads mChoiseIcon, so an icon must have been chosen
-    /// first.
+    /// Calls InitDirection afterwards only when an icon has been chosen, since it reads
+    /// mChoiseIcon.
     /// </summary>
     private void OnlickReset()
     {
         mLaboratory.ResetTechnology();
         UpdateIcons();
-        InitDirection();
+        if (mChoiseIcon != null)
+            InitDirection();
     }
 
     private void OnlickUpgrade()
