@@ -56,6 +56,10 @@ public class TimingController : GuiController
         // Hooked after mIsInit is set, because OnMoveCamera returns early until init is done.
         GameApp.GameGui.OnMoveCamera += new OnMoveCamera(OnMoveCamera);
     }
+    private void OnDestroy()
+    {
+        GameApp.GameGui.OnMoveCamera -= new OnMoveCamera(OnMoveCamera);
+    }
     /// <summary>
     /// Re-projects and shows every overlay on open; mIsMoving is reset so PresentData resumes
     /// updating.
@@ -473,7 +477,7 @@ public class TimingController : GuiController
         }
 
         Laboratory lab = GameApp.GameWorld.PlayerTown.Laboratory;
-        if (lab != null && lab.LevelUpTimeLeft > 0)
+        if (lab != null && lab.LevelUpTimeLeft > 0 && MonsterTimeBar != null)
         {
             //计算物体的屏幕坐标
             Vector3 screenPos = Camera.main.WorldToScreenPoint(lab.GetFacilityCenterPostion());
