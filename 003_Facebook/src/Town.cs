@@ -680,7 +680,10 @@ public class Town
     {
         // This builds up even before Init and during battles. Init hands it to UpdateActive, which
         // resets it to 0.
-        mExpeditionsTimeLeft += elapsed;
+        if (!mIsInitOver || IsExpeditions || !mIsControlAnimation)
+        {
+            mExpeditionsTimeLeft += elapsed;
+        }
         if (!mIsInitOver)
         {
             return;
@@ -1527,13 +1530,13 @@ public class Town
             {
                 if (row == toRows)
                 {
-                    GetFloorRooms(row, Stairs[row].LocationColumns, toColumns, rooms);
+                    GetFloorRooms(row, Stairs[row - 1].LocationColumns, toColumns, rooms);
                 }
                 else if (row == fromRows)
                 {
-                    if (Stairs[fromRows - 1].LocationColumns != fromColumns)
+                    if (Stairs[row].LocationColumns != fromColumns)
                     {
-                        GetFloorRooms(row, fromColumns, Stairs[fromRows - 1].LocationColumns, rooms);
+                        GetFloorRooms(row, fromColumns, Stairs[row].LocationColumns, rooms);
                     }
                 }
                 else
@@ -1556,14 +1559,14 @@ public class Town
     {
         if (fromColumns > toColumns)
         {
-            for (int i = toColumns; i >= fromColumns - toColumns; i--)
+            for (int i = fromColumns; i >= toColumns; i--)
             {
                 rooms.Add(GetRoomByLocation(rows, i));
             }
         }
         else if (fromColumns < toColumns)
         {
-            for (int i = fromColumns; i <= toColumns - fromColumns; i++)
+            for (int i = fromColumns; i <= toColumns; i++)
             {
                 rooms.Add(GetRoomByLocation(rows, i));
             }
