@@ -4,8 +4,8 @@ using System.Collections;
 public class WWWFileHandle : MonoBehaviour
 {
 	/// <summary>
-	/// Set before each download. Every download coroutine invokes it once and then clears it, so
-	/// downloads in flight at the same time share one callback.
+	/// Set before each download. Every download coroutine keeps the callback set when it starts,
+	/// invokes it once and then clears this field.
 	/// </summary>
 	public ResponseMessage ResponseMessage;
 
@@ -34,6 +34,7 @@ public class WWWFileHandle : MonoBehaviour
 
 		IEnumerator DownloadFileCo (string value)
 		{
+				var callback = ResponseMessage;
 				string downloadURL = (string)GameApp.InvokeFunction ("GetDownloadUrl");
 				Debug.Log (downloadURL + value);
 				WWW upload = new WWW (downloadURL + value);
@@ -48,10 +49,10 @@ public class WWWFileHandle : MonoBehaviour
 				// A body of "-1" signals failure: the callback gets "-1" and null. Success passes
 				// an empty string and the parsed table.
 				if (upload.text.Equals ("-1")) {
-						ResponseMessage.Invoke ("-1", null);
+						callback.Invoke ("-1", null);
 				} else {
 						Debug.Log ("下载录像" + XDataExchange.Lua.GetTable (upload.text));
-						ResponseMessage.Invoke (string.Empty, XDataExchange.Lua.GetTable (upload.text));
+						callback.Invoke (string.Empty, XDataExchange.Lua.GetTable (upload.text));
 				}
 				ResponseMessage = null;
 		}
@@ -93,6 +94,7 @@ public class WWWFileHandle : MonoBehaviour
 
 		IEnumerator DownloadFile (string url)
 		{
+				var callback = ResponseMessage;
 				Debug.Log ("URL : "+url);
 				WWW upload = new WWW (url);
 				
@@ -102,13 +104,13 @@ public class WWWFileHandle : MonoBehaviour
 				}
 				
 				if (upload.text.Equals ("-1")) {
-						ResponseMessage.Invoke ("-1", null);
+						callback.Invoke ("-1", null);
 				} else {
 						// Notice and privacy text reach the callback wrapped in a table under
 						// "Content".
 						XTable xt = new XTable();
             				xt["Content"] = upload.text;
-						ResponseMessage.Invoke (string.Empty, xt);
+						callback.Invoke (string.Empty, xt);
 				}
 				ResponseMessage = null;
 		} 
