@@ -366,7 +366,7 @@ public class CombatEndController : GuiController
                     }
                     // Levels is indexed at 0 and 1, so the current level must carry at least two
                     // entries or this throws while the screen opens.
-                    mLevelName = LevelTemplate.LevelNameKey(lv.Levels[0]) + "." + lv.Levels[1];
+                    mLevelName = Localization.Get(LevelTemplate.LevelNameKey(lv.Levels[0])) + "." + lv.Levels[1];
                 }
             }
             else
