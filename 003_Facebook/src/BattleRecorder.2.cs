@@ -541,11 +541,12 @@ using System;
      }
 
      /// <summary>
-     /// Adds every friend plus the player and ranks them. mRankList is not cleared first, so
-     /// entries build up if this runs again.
+     /// Adds every friend plus the player and ranks them. mRankList is cleared first, so a later
+     /// run rebuilds it.
      /// </summary>
      public void LoadRankFriend()
      {
+         mRankList.Clear();
          foreach (var variable in GameApp.FriendSystem.mFriends.Values)
          {
              mRankList.Add(LoadRankFriendKid(variable));
