@@ -108,6 +108,23 @@ public class ArmyJobTests
 	}
 
 	[Fact]
+	public void ATroopTakenOffBehindTheHeadLeavesItsTimeWhichTheSaveCarriesAsItsStart()
+	{
+		// Two orcs in training, the head started 2 seconds ago of its 5, and a goblin behind them.
+		Start();
+		Town town = Login(0, 0, 0, "", TestGame.Facility(4, Barracks1, 0, 3, producing: "1/2*3/1", produceStart: GameApp.GameSystemTime - 2));
+		Barracks barracks = town.Barracks[0];
+		barracks.DeleteOneProducting(GameWorld.GetMonsterTemplateByType(EMonsterType.Goblin));
+		Assert.Equal(new[] { EMonsterType.Orc }, barracks.ProductingList);
+		Assert.InRange(barracks.CurrentProductingTimeLeft, 2, 3);
+
+		// The save gives the head's start back, whole seconds down.
+		string[] saved = TestGame.Save().String("Facilities").Split('+').Single(facility => facility.StartsWith("4~")).Split('~');
+		Assert.InRange(int.Parse(saved[14]), GameApp.GameSystemTime - 3, GameApp.GameSystemTime - 2);
+		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
 	public void TroopAndSpellLevelsAreResearchedInTheLaboratory()
 	{
 		Start();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -18,7 +19,10 @@ public class BattleTests
 		BattleSystem battle = GameApp.BattleSystem;
 		TestGame.RunUntil(() => !GameApp.GameGui.IsOpenUi(EUiPanel.Curtain));
 		BattleJobTests.SendOrc();
+		// A lightning storm cast between whole units, as a tap on the field casts it, and over.
+		Assert.Equal(0, player.BattleSettlement.StartMagic(MagicTemplate.GetTemplate(11), new Vector3(12.5f, 7.25f, 0f)));
 		PlayerLoop.Run(10);
+		TestGame.RunUntil(() => Magic.Instances.Count == 0);
 		Assert.True(player.BattleSettlement.SendAUnit(ECombatUnitType.Monster, MonsterTemplate.GetTemplate(1041), 1f));
 		battle.ExitBattle();
 		TestGame.RunUntil(() => battle.CurrentStage.Name == BattleStageNames.Finish);
@@ -32,8 +36,10 @@ public class BattleTests
 
 		Assert.True(battle.Player.Begin(record));
 		List<Monster> replayed = new List<Monster>();
+		List<Vector2> spells = new List<Vector2>();
 		TestGame.RunUntil(() =>
 		{
+			spells.AddRange(Magic.Instances.ConvertAll(magic => magic.mPostion).FindAll(position => !spells.Contains(position)));
 			foreach (Monster monster in Monster.Instances)
 			{
 				if (!replayed.Contains(monster))
@@ -47,6 +53,7 @@ public class BattleTests
 		Assert.Equal("NPCCastle_1", GameApp.GameWorld.CurrentTown.NickName);
 		Assert.Equal(new[] { 1001, 1041 }, replayed.ConvertAll(monster => monster.Template.TemplateID));
 		Assert.All(replayed, monster => Assert.Equal(BattleUnitSide.sideB, monster.BattleUnitComp.Side));
+		Assert.Equal(new[] { 12.5f, 7.25f }, new[] { spells.Single().x, spells.Single().y });
 		Assert.Empty(PlayerLoop.Errors);
 	}
 }

@@ -212,6 +212,9 @@ public class SocialJobTests
 		TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,"));
 		Assert.Single(Sent("CS_GETNOTRECEIVEFRIENDSINFO"));
 		Assert.Equal(new[] { "a", "b" }, friends.mFriends.Keys);
+		// The list asked again, as the rank asks it once more: each friend still stands once on the map.
+		TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,"));
+		Assert.Single(friends.mLevelDic[LevelTemplate.LevelDic[1][1].TemplateID]);
 		// A friend is shown at the level after the last one passed; one with no level at the first.
 		Assert.Equal(LevelTemplate.LevelDic[1][1].NextLevel().TemplateID, friends.mFriends["a"].mLevelTemplateId);
 		Assert.Equal(LevelTemplate.LevelDic[1][1].TemplateID, friends.mFriends["b"].mLevelTemplateId);
@@ -298,6 +301,10 @@ public class SocialJobTests
 		Assert.Equal(EDailyQuestState.WasGet, daily.Reward_1.State);
 		TestGame.Receive(TestGame.Message("SC_DAILYQUESTSEND", "Quests", "1,2,3,4,5,6", "QuestDate", 101, "RefreshTimeLeft", 86400));
 		Assert.Equal(0, daily.FinishCount);
+		Assert.Equal(EDailyQuestState.UnFinish, daily.Reward_1.State);
+		// A restart that new day does not bring the old day's progress back.
+		TestGame.Receive(TestGame.Message("SC_DAILYQUESTSEND", "Quests", "1,2,3,4,5,6", "QuestDate", 101, "RefreshTimeLeft", 80000));
+		Assert.Equal(0, daily.DailyQuestList[2].mValue);
 		Assert.Equal(EDailyQuestState.UnFinish, daily.Reward_1.State);
 		Assert.Empty(PlayerLoop.Errors);
 	}
