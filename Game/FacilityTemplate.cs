@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -747,9 +748,7 @@ public class FacilityTemplate : IConfigTemplate
     }
 
     /// <summary>
-    /// Looks up the key Count - 1, assuming levels are numbered from 0 with no gaps; with levels 0
-    /// to 4 it reads key 4. If levels start at 1, keys 1 to 5 give Count 5 and key 4, and a missing
-    /// key throws KeyNotFoundException.
+    /// The building row with the highest level of the type, e.g. level 5 for levels 1 to 5.
     /// </summary>
     public FacilityTemplate LevelMaxTemplate
     {
@@ -757,7 +756,7 @@ public class FacilityTemplate : IConfigTemplate
         {
             if (FacilityCase == EFacilityCase.Building)
             {
-                return BuildingDic[BuildType][BuildingDic[BuildType].Count - 1];
+                return BuildingDic[BuildType][BuildingDic[BuildType].Keys.Max()];
             }
             return null;
         }
