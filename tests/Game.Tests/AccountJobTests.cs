@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The account jobs (JOBS.md §2 A 2-7) through the game as GameApp joins it, against the server
+/// The account jobs through the game as GameApp joins it, against the server
 /// stand-in on loopback at CommonSettings.Port. There is no Loading panel here: the tests call what
 /// it calls (the version check once connected, then the tutorial for a new player or the login for a
 /// registered one).
