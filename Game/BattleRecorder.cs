@@ -139,17 +139,13 @@ public class BattleRecorder
 				{
 					for(int i = 1; i < result2.Length; i++)
 					{
-						string str  = result2[i].Substring(1, 3);
 						int newValue = Coding.To10Coding(result2[i].Substring(1, 3)) - value + 200;
 						string newRecordTime = Coding.To62Coding(newValue);
 						// The shifted time is padded with '_' to three characters so Substring(1,
 						// 3) still reads the time field.
-						if(newRecordTime.Length < 3)
+						while(newRecordTime.Length < 3)
 						{
-							while(newRecordTime.Length < 3)
-							{
-								newRecordTime = "" +  newRecordTime + "_";
-							}
+							newRecordTime = "" +  newRecordTime + "_";
 						}
 						result2[i] = result2[i].Substring(0, 1) + newRecordTime + result2[i].Substring(4);
 					}
@@ -634,13 +630,9 @@ public class BattleRecorder
 		mResult += "b";
 		// Spring attack entries are dated 300 hundredths earlier, but never earlier than 50.
 		// Padding is based on the written time, so the time field takes three characters.
-		if(T(mTimer) > 300)
-		{
-			mResult += Coding.To62Coding(T(mTimer) - 300);
-		}else{
-			mResult += Coding.To62Coding(50);
-		}		
-		AddReplaceSign(Coding.To62Coding(T(mTimer) > 300 ? T(mTimer) - 300 : 50).Length,3);
+		int springTime = T(mTimer) > 300 ? T(mTimer) - 300 : 50;
+		mResult += Coding.To62Coding(springTime);
+		AddReplaceSign(Coding.To62Coding(springTime).Length,3);
 
 		for(int i = 0; i < attack.Count; i++)
 		{

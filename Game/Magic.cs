@@ -403,10 +403,8 @@ public class Magic : MonoBehaviour
 						}
 						if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online)
 						{
-							// This lookup goes through the unit's own GameObject, so it works for any
-							// facility.
-							GameApp.TaskSystem.AddPoint(ETaskType.DestroyBuilding,
-				                            GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(bu.gameObject).FacilityTemplate.Type);
+							// The facility found above, so this works for any facility, not only a Building.
+							GameApp.TaskSystem.AddPoint(ETaskType.DestroyBuilding, facility.FacilityTemplate.Type);
 						}
 						GameApp.BattleSystem.Plunder(at);
 						GameApp.BattleSystem.Context.AliveWightNum -= GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(at.gameObject).FacilityTemplate.DestroyWeight;
