@@ -209,11 +209,12 @@ public class SocialJobTests
 		XTable friendsInfo = Sent("CS_FRIENDSINFO").Single();
 		Assert.Equal("me", friendsInfo.String("myFBId"));
 		Assert.Equal("a;b", friendsInfo.String("friendList"));
-		TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,"));
+		XTable friendsInfoReply = TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,");
+		TestGame.Receive(friendsInfoReply);
 		Assert.Single(Sent("CS_GETNOTRECEIVEFRIENDSINFO"));
 		Assert.Equal(new[] { "a", "b" }, friends.mFriends.Keys);
 		// The list asked again, as the rank asks it once more: each friend still stands once on the map.
-		TestGame.Receive(TestGame.Message("SC_FRIENDSINFO", "result", "1000;a,11,ann,4,r1,900,1,1;b,12,bob,2,r1,100,"));
+		TestGame.Receive(friendsInfoReply);
 		Assert.Single(friends.mLevelDic[LevelTemplate.LevelDic[1][1].TemplateID]);
 		// A friend is shown at the level after the last one passed; one with no level at the first.
 		Assert.Equal(LevelTemplate.LevelDic[1][1].NextLevel().TemplateID, friends.mFriends["a"].mLevelTemplateId);
