@@ -244,7 +244,7 @@ public class AchievementController : GuiController
 
         // Daily quests need a quest list and a palace at level 3 or higher. The unlock hint shows
         // that same 3.
-        if (GameApp.DailyQuestSystem.mIsHasQuest && GameApp.GameWorld.PlayerTown.PalaceLevel >= 3)
+        if (GameApp.DailyQuestSystem.mIsHasQuest && GameApp.GameWorld.PlayerTown.PalaceLevel >= CommonSettings.DailyQuestLevel)
         {
             this.LocalizeUnlock.gameObject.SetActive(false);
             this.LableRefreshTimeLeft.parent.gameObject.SetActive(true);
@@ -290,7 +290,7 @@ public class AchievementController : GuiController
         else
         {
             this.LocalizeUnlock.gameObject.SetActive(true);
-            this.LocalizeUnlock.SetKey("DailyQuestLoukLevel", 3 + "");
+            this.LocalizeUnlock.SetKey("DailyQuestLoukLevel", CommonSettings.DailyQuestLevel + "");
             this.LableRefreshTimeLeft.parent.gameObject.SetActive(false);
             ObjRewards.SetActive(false);
         }

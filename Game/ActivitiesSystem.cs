@@ -180,7 +180,7 @@ public class CastleIntrude
         {
             // The event lasts 86400 seconds from StartTime, and the value turns negative after it
             // ends. For example, start 1000 and now 50000 give 37400.
-            return mStartTime + 86400 - GameApp.GameSystemTime;
+            return mStartTime + CommonSettings.SecondByOneDay - GameApp.GameSystemTime;
         }
     }
 
@@ -209,7 +209,7 @@ public class CastleIntrude
         mCurrentLevel = msg.Int("CurrLevel");
         mMaxLevel = msg.Int("MaxLevel");
         // This is evaluated only when the message arrives. mRemainingTime gives the live value.
-        mIsOpen = (GameApp.GameSystemTime - mStartTime) >= 86400 ? false : true;
+        mIsOpen = (GameApp.GameSystemTime - mStartTime) >= CommonSettings.SecondByOneDay ? false : true;
     }
 
     /// <summary>

@@ -82,14 +82,14 @@ public class AttackController : GuiController
             return;
         // Above five hearts the overflow shows as " +N" instead of a timer, e.g. 7 hearts shows "
         // +2".
-        if (town.HeartNumber > 5)
+        if (town.HeartNumber > CommonSettings.HeartMax)
         {
             ExtraHeart.gameObject.SetActive(true);
             TextMax.gameObject.SetActive(false);
             TimeLeft.gameObject.SetActive(false);
-            ExtraHeart.text = " +" + (town.HeartNumber - 5);
+            ExtraHeart.text = " +" + (town.HeartNumber - CommonSettings.HeartMax);
         }
-        else if (town.HeartNumber == 5)
+        else if (town.HeartNumber == CommonSettings.HeartMax)
         {
             ExtraHeart.gameObject.SetActive(false);
             TextMax.gameObject.SetActive(true);

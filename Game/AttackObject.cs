@@ -230,7 +230,7 @@ public class AttackObject
     protected GameObject CreateSelfPlayEffect(string effectName, Vector3 position)
     {
         // Effects are forced to z = -360, in front of bullets placed at -350.
-        position.z = -360;
+        position.z = CommonSettings.ZDepthBulletHit;
         GameObject go = CreateSelfPlayEffect(effectName);
         if (go == null)
         {
@@ -318,7 +318,7 @@ public class AttackObject
         // 最远边境内随机一个点
         float x = UnityEngine.Random.Range(battleUnit.LeftTopPoint.transform.position.x, battleUnit.RightBottomPoint.transform.position.x);
         float y = UnityEngine.Random.Range(battleUnit.RightBottomPoint.transform.position.y, battleUnit.LeftTopPoint.transform.position.y);
-        return new Vector3(x, y, -350);
+        return new Vector3(x, y, CommonSettings.ZDepthBullet);
     }
 
 

@@ -188,7 +188,7 @@ public class Barracks : Building
 			ECurrencyType cType = monsterTemplate.EnlistCurrencyType;
 			int cCosts = monsterTemplate.EnlistCosts;
 			XTable o = new XTable();
-	        o["Type"] = 1;
+	        o["Type"] = (int)BuyCrystalType.StockNotEnough;
 	        o["CurrencyType"] = (int)cType;
 	        o["Name"] = monsterTemplate.Names[1];
 	        o["Number"] = GameApp.GameWorld.CurrentTown.ResourcesDvalue(cType,cCosts);

@@ -682,7 +682,7 @@ public class BuildFunctionController : GuiController
     public  void  OnclickUpgradeCancel()
     {
         // Cancel is only passed on when BuidingCase is 1.
-        if (facility.FacilityTemplate.BuidingCase == 1)
+        if (facility.FacilityTemplate.BuidingCase == (int)EFacilityCase.Building)
         {
             GameApp.GameWorld.CurrentTown.CancelGradeBuilding(facility as Building);
         }

@@ -357,7 +357,7 @@ public abstract class Building : Facility
         }
 
         // Puts the model on layer 8, the layer this code always uses for building models.
-        gameObject.layer = 8;
+        gameObject.layer = CommonSettings.LayerFacility;
 
         // The new model takes over the old one's position, and the old one is unregistered from
         // the town before it is destroyed.

@@ -369,7 +369,7 @@ public class BuildingInfoController : GuiController
             {
                 // Projects the next level's hourly output as 3600 / ProductionTime *
                 // ProductionRate and shows only the gain over the current output.
-                addValue = (int)(3600 / nextLevel.ProductionTime * nextLevel.ProductionRate - value);
+                addValue = (int)(CommonSettings.SecondByOneHour / nextLevel.ProductionTime * nextLevel.ProductionRate - value);
             }
 
             SetValue(GoldPerHour, value, addValue);
@@ -430,14 +430,14 @@ public class BuildingInfoController : GuiController
 
         // Hourly meat output is worked out here from the template rather than from the mine, e.g.
         // a ProductionTime of 60 and a ProductionRate of 5 give 3600 / 60 * 5 = 300.
-        int value = (int)(3600 / meatMine.FacilityTemplate.ProductionTime * meatMine.FacilityTemplate.ProductionRate);
+        int value = (int)(CommonSettings.SecondByOneHour / meatMine.FacilityTemplate.ProductionTime * meatMine.FacilityTemplate.ProductionRate);
         if (mIsUpgrade == true)
         {
             int addValue = 0;
             FacilityTemplate nextLevel = meatMine.FacilityTemplate.LevelNextTemplate;
             if (nextLevel != null)
             {
-                addValue = (int)(3600 / nextLevel.ProductionTime * nextLevel.ProductionRate - value);
+                addValue = (int)(CommonSettings.SecondByOneHour / nextLevel.ProductionTime * nextLevel.ProductionRate - value);
             }
 
             SetValue(MeatPerHour, value, addValue);

@@ -15,7 +15,7 @@ class CannonAttack : ParabolaAttack
         BattleUnit battleUnit = target.gameObject.GetComponent<BattleUnit>();
         if (battleUnit == null) { return target.transform.position; }
         Vector3 standPoint = battleUnit.StandPoint.transform.position;
-        standPoint.z = -350;
+        standPoint.z = CommonSettings.ZDepthBullet;
         return standPoint;
     }
     /// <summary>

@@ -27,7 +27,7 @@ using System.Text;
 
         public byte[] GetBytes()
         {
-            byte[] CastleMessageHeaderBytes = new byte[4];
+            byte[] CastleMessageHeaderBytes = new byte[HeaderSize];
             byte[] lengthBytes = BitConverter.GetBytes(MessageLength);
             Array.Copy(lengthBytes, 0, CastleMessageHeaderBytes, 0, lengthBytes.Length);
             return CastleMessageHeaderBytes;

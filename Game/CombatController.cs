@@ -1064,9 +1064,9 @@ public class CombatController : GuiController
                     XTable table = new XTable();
                     table["BattleType"] = (int)NextScene.CombatToMain;
                     if (mBattleSettlement.BattleType == EBattleType.NpcAttack || mBattleSettlement.BattleType == EBattleType.NpcDefense || mBattleSettlement.BattleType == EBattleType.CastleIntrude)
-                        table["BackType"] = 2;
+                        table["BackType"] = (int)EUiPanel.BattleSelect;
                     else
-                        table["BackType"] = 1;
+                        table["BackType"] = (int)EUiPanel.CastleInfoPanel;
                     GameApp.GameGui.OpenUI(EUiPanel.Curtain, table);
                 }
                 break;
@@ -1086,9 +1086,9 @@ public class CombatController : GuiController
                     XTable tableLeave = new XTable();
                     tableLeave["BattleType"] = (int)NextScene.CombatToMain;
                     if (mBattleSettlement.BattleType == EBattleType.NpcAttack || mBattleSettlement.BattleType == EBattleType.NpcDefense || mBattleSettlement.BattleType == EBattleType.CastleIntrude)
-                        tableLeave["BackType"] = 2;
+                        tableLeave["BackType"] = (int)EUiPanel.BattleSelect;
                     else
-                        tableLeave["BackType"] = 1;
+                        tableLeave["BackType"] = (int)EUiPanel.CastleInfoPanel;
                     GameApp.GameGui.OpenUI(EUiPanel.Curtain, tableLeave);
                 }
                 break;
@@ -1132,13 +1132,13 @@ public class CombatController : GuiController
 		else
 		{
 			XTable table = new XTable();
-			table["Type"] = 1;
+			table["Type"] = (int)BuyCrystalType.StockNotEnough;
 			table["CurrencyType"] = ECurrencyType.Gold;
 			table["Name"] = string.Empty;
 			// The crystal window is given only the missing amount of gold. On confirm it goes on
 			// to SureFind.
 			table["Number"] = GameApp.GameWorld.PlayerTown.ResourcesDvalue(ECurrencyType.Gold, needGold);
-			table["Action"] = 1;
+			table["Action"] = (int)RechargeSuccessAction.BuyGold;
 			table["TemplateId"] = 0;
 			GameApp.GameGui.OpenUI(EUiPanel.WindowUseCrystal, table, SureFind);
 		}

@@ -25,59 +25,59 @@ public class CurtainController : GuiController
         // CompleteOthers queues "Close" after any clip already playing, so the curtain finishes
         // closing before it reopens.
         animation.PlayQueued("Close", QueueMode.CompleteOthers);
-        if (type == 1)
+        if (type == (int)NextScene.BattleMatch)
         {
             StartCoroutine("LoadBattleOnline");
         }
-        else if (type == 2)
+        else if (type == (int)NextScene.BattleNpc)
         {
             StartCoroutine("LoadBattleNpc");
         }
-        else if (type == 3)
+        else if (type == (int)NextScene.CombatToMain)
         {
             StartCoroutine("LoadCombatGoHome");
         }
-        else if (type == 4)
+        else if (type == (int)NextScene.CombatEndToMain)
         {
             StartCoroutine("LoadCombatEndGoHome");
         }
-        else if (type == 5)
+        else if (type == (int)NextScene.BattleReplay)
         {
             StartCoroutine("LoadReplay");
         }
-        else if (type == 6)
+        else if (type == (int)NextScene.Main)
         {
             StartCoroutine("LoadReplayEndNow");
         }
-        else if (type == 7)
+        else if (type == (int)NextScene.ReplayEndToMain)
         {
             StartCoroutine("LoadReplayEnd");
         }
-        else if (type == 8)
+        else if (type == (int)NextScene.BattleReplayNow)
         {
             StartCoroutine("LoadReplayNow");
         }
-        else if (type == 9)
+        else if (type == (int)NextScene.BattleNGDefense)
         {
             StartCoroutine("LoadBattleNGDefense");
         }
-        else if (type == 10)
+        else if (type == (int)NextScene.BattleNGAttack)
         {
             StartCoroutine("LoadBattleNGAttack");
         }
-        else if (type == 11)
+        else if (type == (int)NextScene.Visit)
         {
             StartCoroutine("LoadVisit");
         }
-        else if (type == 12)
+        else if (type == (int)NextScene.VisitToMain)
         {
             StartCoroutine("LoadVisitGoHome");
         }
-        else if (type == 13)
+        else if (type == (int)NextScene.Revenge)
         {
             StartCoroutine("LoadRevenge");
         }
-        else if (type == 14)
+        else if (type == (int)NextScene.CastleIntrude)
         {
             StartCoroutine("LoadCastleIntrude");
         }
@@ -287,7 +287,7 @@ public class CurtainController : GuiController
         // any other value returns to the PvE menu and level.
         GameApp.BattleSystem.ExitBattle();
         int BackType = Attribute.Int("BackType");
-        if (BackType == 1)
+        if (BackType == (int)EUiPanel.CastleInfoPanel)
         {
             GameApp.GameGui.OpenUI(EUiPanel.MainMenu);
         }
@@ -312,7 +312,7 @@ public class CurtainController : GuiController
             yield return new WaitForSeconds(0.1f);
         }
         GameApp.GameGui.CloseUI(EUiPanel.Curtain);
-        if (BackType == 1)
+        if (BackType == (int)EUiPanel.CastleInfoPanel)
         {
             // The dynamic panel is opened only after the curtain has closed.
             GameApp.GameGui.OpenDynamicPanel();
@@ -333,7 +333,7 @@ public class CurtainController : GuiController
         GameApp.GameGui.CloseUI(EUiPanel.CombatEnd);
 
         int BackType = Attribute.Int("BackType");
-        if (BackType == 1)
+        if (BackType == (int)EUiPanel.CastleInfoPanel)
         {
             GameApp.GameGui.OpenUI(EUiPanel.MainMenu);
         }
@@ -361,7 +361,7 @@ public class CurtainController : GuiController
             yield return new WaitForSeconds(0.1f);
         }
         GameApp.GameGui.CloseUI(EUiPanel.Curtain);
-        if (BackType == 1)
+        if (BackType == (int)EUiPanel.CastleInfoPanel)
         {
             GameApp.GameGui.OpenDynamicPanel();
         }
@@ -565,7 +565,7 @@ public class CurtainController : GuiController
         {
             GameApp.GameWorld.RequestVisitFriend(Attribute.Int("PlayerId"),Attribute.String("RegionName"));
         }
-        else if(visitType == 2)
+        else if(visitType == (int)EVisitType.Personal)
         {
             GameApp.GameWorld.RequestVisitStranger(Attribute.Int("PlayerId"), Attribute.String("RegionName"));
         }

@@ -90,7 +90,7 @@ class CurveAttack : AttackObject
                     mFlyingEffect = new GameObject("Invisible bullet");
                 }
                 Vector3 bulletStartPoint = battleUnit.AttackPoint.transform.position;
-                bulletStartPoint.z = -350;
+                bulletStartPoint.z = CommonSettings.ZDepthBullet;
                 float speed = AttackParam.Float("Speed");
                 float acceleration = AttackParam.Float("Acceleration");
                 float radius = AttackParam.Float("Radius");

@@ -117,8 +117,8 @@ public class CurveFlyAgent
 
     public static Vector3 GetCenter(Vector3 bulletStart, Vector3 bulletEnd, float radius)
     {
-        bulletEnd.z = -350;
-        bulletStart.z = -350;
+        bulletEnd.z = CommonSettings.ZDepthBullet;
+        bulletStart.z = CommonSettings.ZDepthBullet;
         Vector3 midPoint = bulletEnd - bulletStart;
         float halfBulletLength = midPoint.magnitude;
         halfBulletLength = halfBulletLength / 2;
@@ -129,7 +129,7 @@ public class CurveFlyAgent
         // Offset is perpendicular to the chord, side chosen by x direction, so the arc bows the
         // same way for left and right shots.
         center += Quaternion.AngleAxis(-Mathf.Sign(midPoint.x) * 90.0f, new Vector3(0, 0, 1)) * midPoint.normalized * maxHeight;
-        center.z = -350;
+        center.z = CommonSettings.ZDepthBullet;
         return center;
     }
 }

@@ -213,7 +213,7 @@ public class DailyQuestSystem : KernelSystem
     public void AddPoint(ETaskType type, int targetUnit, int targetNumber)
     {
         // Daily quest progress counts only from palace level 3 up.
-        if (GameApp.GameWorld.PlayerTown.PalaceLevel < 3)//每日任务3本开放
+        if (GameApp.GameWorld.PlayerTown.PalaceLevel < CommonSettings.DailyQuestLevel)//每日任务3本开放
         {
             return;
         }

@@ -178,7 +178,7 @@ public class Facility
     {
         // Case 1 builds its own model; others load a prefab, and stairs on the top row use a
         // different prefab.
-        if (FacilityTemplate.BuidingCase == 1)
+        if (FacilityTemplate.BuidingCase == (int)EFacilityCase.Building)
         {
             var building = (Building)this;
             building.CreateGameobjctWithNewModel(true);
@@ -200,7 +200,7 @@ public class Facility
             {
                 GameObject = GameApp.InstantiatePrefab(FacilityTemplate.Model);
             }
-            GameObject.layer = 8;
+            GameObject.layer = CommonSettings.LayerFacility;
 
             GameApp.GameWorld.SetNode(GameObject, EGameWorldNode.Town);
             GameObject.name += LocationRows;

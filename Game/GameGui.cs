@@ -451,7 +451,7 @@ public class GameGui:KernelSystem
         {
             // Layer 8 holds the clickable buildings. The hit is kept so OnPressUp can tell a tap
             // on the same object from a drag that ended elsewhere.
-            mClickBeforObject = RayCastALL(8);
+            mClickBeforObject = RayCastALL(CommonSettings.LayerFacility);
             //只有选择了建筑且点击的是被选中的建筑才可以拖动;描述建筑
             if (mClickBeforObject != null && ChoisedFacility != null && mClickBeforObject == ChoisedFacility.GameObject)
             {
@@ -487,7 +487,7 @@ public class GameGui:KernelSystem
     {
         if (inOnlickTime && GameApp.GameWorld.IsPlayersTown&&GameApp.BattleSystem.CurrentStage == null)
         {
-            GameObject _cliclObj = RayCastALL(8);
+            GameObject _cliclObj = RayCastALL(CommonSettings.LayerFacility);
             if (NGController.mIsNGing)
             {
                 GameApp.msInstance.gameObject.GetComponent<NGController>().mClickGameObject = _cliclObj;
@@ -535,7 +535,7 @@ public class GameGui:KernelSystem
         if ((inOnlickTime && GameApp.GameWorld.IsPlayersTown && GameApp.BattleSystem.CurrentStage != null))
         {
 
-            GameObject _cliclObj = RayCastWithOutChoisedLocation(8);
+            GameObject _cliclObj = RayCastWithOutChoisedLocation(CommonSettings.LayerFacility);
             if (_cliclObj != null)
             {
                 Facility _tempFacility = GameApp.GameWorld.CurrentTown.GetFacilityByGameObject(_cliclObj);
@@ -702,7 +702,7 @@ public class GameGui:KernelSystem
     private void OnChoiseFacility()
     {
         //描述:点击人物则选中人物
-        GameObject clickObj = RayCastWithOutChoisedLocation(8);
+        GameObject clickObj = RayCastWithOutChoisedLocation(CommonSettings.LayerFacility);
         if (clickObj != null)
         {
             // Tapping the building that is already selected keeps the current selection.
@@ -909,7 +909,7 @@ public class GameGui:KernelSystem
         // Only layer 8 is tested, up to 1000 units.
         LayerMask mask = 1 << layer;
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-        RaycastHit[] hits = Physics.RaycastAll(ray, 1000.0f, mask.value);
+        RaycastHit[] hits = Physics.RaycastAll(ray, CommonSettings.RayDistance, mask.value);
         if (hits != null)
         {
             if (hits.Length > 1)
@@ -938,7 +938,7 @@ public class GameGui:KernelSystem
         LayerMask mask = 1 << layer;
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hitInfo = new RaycastHit();
-        if (Physics.Raycast(ray, out hitInfo, 1000.0f, mask.value))
+        if (Physics.Raycast(ray, out hitInfo, CommonSettings.RayDistance, mask.value))
         {
             return hitInfo.collider.gameObject;
         }

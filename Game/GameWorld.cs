@@ -968,10 +968,10 @@ public class GameWorld : KernelSystem
 		// Splits seconds into days, hours, minutes and seconds, and only the two largest nonzero
 		// units are shown. For example, 90061 s is 1 day, 1 hour, 1 minute and 1 second, which
 		// shows as 1 day and 1 hour.
-		int num = leftTime / 86400;
-		int num2 = (leftTime - num * 86400) / 3600;
-		int num3 = (leftTime - num * 86400 - num2 * 3600) / 60;
-		int num4 = leftTime - num * 86400 - num2 * 3600 - num3 * 60;
+		int num = leftTime / CommonSettings.SecondByOneDay;
+		int num2 = (leftTime - num * CommonSettings.SecondByOneDay) / CommonSettings.SecondByOneHour;
+		int num3 = (leftTime - num * CommonSettings.SecondByOneDay - num2 * CommonSettings.SecondByOneHour) / CommonSettings.SecondByOneMinute;
+		int num4 = leftTime - num * CommonSettings.SecondByOneDay - num2 * CommonSettings.SecondByOneHour - num3 * CommonSettings.SecondByOneMinute;
 		if (num > 0)
 		{
 			return string.Concat(new object[]

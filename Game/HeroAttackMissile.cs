@@ -100,8 +100,8 @@ public class HeroAttackMissile : HeroAttack
             TweenPosition moveTween = movingObj.AddComponent<TweenPosition>();
             moveTween.duration = 0.7f;
             // Both ends share one fixed depth so every missile draws on the same layer.
-            moveTween.from = new Vector3(movingObj.transform.position.x, movingObj.transform.position.y, 10980.0f - 11330);
-            moveTween.to = new Vector3(tempList[i].transform.position.x, tempList[i].transform.position.y, 10980.0f - 11330);
+            moveTween.from = new Vector3(movingObj.transform.position.x, movingObj.transform.position.y, CommonSettings.ZDepthBullet);
+            moveTween.to = new Vector3(tempList[i].transform.position.x, tempList[i].transform.position.y, CommonSettings.ZDepthBullet);
             // Each finished tween removes index 0 from targets and Effects, which only matches the
             // right missile because every flight lasts the same 0.7 s and launches are 0.3 s
             // apart, so they land in launch order.

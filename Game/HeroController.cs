@@ -539,7 +539,7 @@ public class HeroController : GuiController
 				if (template.CurrencyType == ECurrencyType.Gold || template.CurrencyType == ECurrencyType.Meat)
 				{
 					XTable para = new XTable();
-					para["Type"] = 1;
+					para["Type"] = (int)BuyCrystalType.StockNotEnough;
 					para["CurrencyType"] = (int)template.CurrencyType;
 					para["Name"] = string.Empty;
 					// The shortfall is computed in the currency the price is in.

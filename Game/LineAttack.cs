@@ -146,7 +146,7 @@ public class LineAttack : AttackObject
                 Vector3 startPoint = casterUnit.AttackPoint.transform.position;
                 // Fixed depth places every bullet on the same layer regardless of the attack
                 // point's z.
-                startPoint.z = -350.0f;
+                startPoint.z = CommonSettings.ZDepthBullet;
                 mFlyingEffect.transform.position = startPoint;
 				
                 //目标的受击点

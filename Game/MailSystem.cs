@@ -325,7 +325,7 @@ using System;
                  mSystemMails.Add(mail.Id);
                  // Each list keeps at most 40 ids. At the 41st, the oldest (index 0) leaves the
                  // list and so is left out of the next save.
-                 if (mSystemMails.Count > 40)
+                 if (mSystemMails.Count > CommonSettings.MailMaxNumber)
                  {
                      mSystemMails.RemoveAt(0);
                  }
@@ -370,7 +370,7 @@ using System;
              {
                  mMails.Add(mail.Id, mail);
                  mDefenseMails.Add(mail.Id);
-                 if (mDefenseMails.Count > 40)
+                 if (mDefenseMails.Count > CommonSettings.MailMaxNumber)
                  {
                      mDefenseMails.RemoveAt(0);
                  }
@@ -410,7 +410,7 @@ using System;
              {
                  mMails.Add(mail.Id, mail);
                  mAttackMails.Add(mail.Id);
-                 if (mAttackMails.Count > 40)
+                 if (mAttackMails.Count > CommonSettings.MailMaxNumber)
                  {
                      mAttackMails.RemoveAt(0);
                  }

@@ -311,13 +311,13 @@ public class MainMenuController : GuiController
             else//gold不够
             {
                 XTable args = new XTable();
-                args["Type"] = 1;
-                args["CurrencyType"] = 3;
+                args["Type"] = (int)BuyCrystalType.StockNotEnough;
+                args["CurrencyType"] = (int)ECurrencyType.Gold;
                 args["Name"] = string.Empty;
                 // Asks the crystal dialog to cover the gold shortfall; SureFind runs after it is
                 // accepted.
                 args["Number"] = GameApp.GameWorld.PlayerTown.ResourcesDvalue(ECurrencyType.Gold, cost);
-                args["Action"] = 1;
+                args["Action"] = (int)RechargeSuccessAction.BuyGold;
                 args["TemplateId"] = 0;
                 GameApp.GameGui.OpenUI(EUiPanel.WindowUseCrystal, args, SureFind);
             }
@@ -353,8 +353,8 @@ public class MainMenuController : GuiController
         if (GameApp.GameWorld.PlayerTown.GoldMax.Value != GameApp.GameWorld.PlayerTown.GoldStockTotal.Value)
         {
             XTable args = new XTable();
-            args["Type"] = 1;
-            args["CurrencyType"] = 3;
+            args["Type"] = (int)BuyCrystalType.StockNotEnough;
+            args["CurrencyType"] = (int)ECurrencyType.Gold;
             args["Name"] = string.Empty;
             args["Number"] = GameApp.GameWorld.PlayerTown.ResourcesDvalue(ECurrencyType.Gold, (int)GameApp.GameWorld.PlayerTown.GoldMax);
             // Action 7 marks a top-up purchase, where the search path above uses 1.
@@ -374,8 +374,8 @@ public class MainMenuController : GuiController
         if (GameApp.GameWorld.PlayerTown.MeatMax.Value != GameApp.GameWorld.PlayerTown.MeatStockTotal.Value)
         {
             XTable args = new XTable();
-            args["Type"] = 1;
-            args["CurrencyType"] = 4;
+            args["Type"] = (int)BuyCrystalType.StockNotEnough;
+            args["CurrencyType"] = (int)ECurrencyType.Meat;
             args["Name"] = string.Empty;
             args["Number"] = GameApp.GameWorld.PlayerTown.ResourcesDvalue(ECurrencyType.Meat, (int)GameApp.GameWorld.PlayerTown.MeatMax);
             args["Action"] = 7;     //Add

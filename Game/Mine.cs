@@ -230,13 +230,13 @@ public class Mine : Building
     {
         // 3600 / ProductionTime is integer division if ProductionTime is an int, e.g. 3600/7 gives
         // 514 before the rate.
-        return (int)(3600 / FacilityTemplate.ProductionTime * FacilityTemplate.ProductionRate);
+        return (int)(CommonSettings.SecondByOneHour / FacilityTemplate.ProductionTime * FacilityTemplate.ProductionRate);
     }
 
     public int CountProductHourMax()
     {
         // Unlike CountProductHour this divides by row + 1 as well.
-        return (int)(3600 / (FacilityTemplate.LevelMaxTemplate.ProductionTime * (LocationRows + 1)) * 
+        return (int)(CommonSettings.SecondByOneHour / (FacilityTemplate.LevelMaxTemplate.ProductionTime * (LocationRows + 1)) * 
             FacilityTemplate.LevelMaxTemplate.ProductionRate);
     }
 
@@ -251,7 +251,7 @@ public class Mine : Building
         {
             // The panel needs at least 100 in stock, and then either leftover from a partial
             // collect or room in the town.
-            if(GoldStock >= 100)
+            if(GoldStock >= CommonSettings.MineShowCollectPanelMin)
             {
                 if(mIsCanShowPanle){
                     return true;
@@ -266,7 +266,7 @@ public class Mine : Building
         }
         else if (FacilityTemplate.ProductCurrencyType == ECurrencyType.Meat)
         {
-            if (MeatStock >= 100)
+            if (MeatStock >= CommonSettings.MineShowCollectPanelMin)
             {
                 if (mIsCanShowPanle)
                 {

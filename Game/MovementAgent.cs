@@ -542,8 +542,7 @@ public class MovementAgent : MonoBehaviour
         {
             // When the waypoint lies straight above or below, the facing is toggled instead of
             // kept.
-            int ort = (int)orientation == 0 ? 1 : 0;
-            orientation = (Orientation)ort;
+            orientation = orientation == Orientation.Left ? Orientation.Right : Orientation.Left;
         }
     }
 

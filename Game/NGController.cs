@@ -179,7 +179,7 @@ public class NGController : MonoBehaviour {
                     // space. The main camera projects the target to the screen, and the UI camera
                     // maps that back into UI world space. The pointer keeps its own z, so it stays
                     // on its UI plane.
-                    if (mn_m_tgo.layer != 8) {
+                    if (mn_m_tgo.layer != CommonSettings.LayerFacility) {
                         // For UI targets the offset is added directly in world units. For example,
                         // an offset of (0, 0.4, 0) puts the arrow 0.4 units above the button.
                         mn_m_go.transform.position = mn_m_tgo.transform.position + mn_m_tPos;

@@ -92,7 +92,7 @@ class ParabolaAttack : AttackObject
                     //将弹道的起始位置设置成 攻击点AttackPoint的位置
                     Vector3 startPoint = casterUnit.AttackPoint.transform.position;
                     // Same fixed bullet depth as line attacks.
-                    startPoint.z = -350.0f;
+                    startPoint.z = CommonSettings.ZDepthBullet;
 
                     //飞行时长
                     float minFlyTime = this.AttackParam.Float("MinFlyTime");

@@ -92,7 +92,7 @@ internal class PenetrateAttack : AttackObject
                     Vector3 attackPoint = caster.AttackPoint.transform.position;
                     // Fixed depth keeps the bullet in front of the scene; hit effects use -360 to
                     // draw in front of it.
-                    attackPoint.z = -350f;
+                    attackPoint.z = CommonSettings.ZDepthBullet;
 
                     mFlyingEffect.transform.position = attackPoint;
                     
@@ -306,7 +306,7 @@ internal class PenetrateAttack : AttackObject
 
                 mHurtTargets.Add(hurtTargets[i]);
                 //播放攻击效果
-                nextPoint.z = -360; //特效优先显示firstGrid
+                nextPoint.z = CommonSettings.ZDepthBulletHit; //特效优先显示firstGrid
 
                 if (GameApp.msInstance.fps > CommonSettings.FpsOptimizationValue)
                 {

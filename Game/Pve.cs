@@ -24,16 +24,16 @@ public class Pve
         cityHall.ColumnPosition                                 = 1;
         cityHall.TemplateId                                     = 512;
         cityHall.Id                                             = 1;
-        cityHall.State                                          = 1;
+        cityHall.State                                          = (int)EFacilityState.Free;
 
         CS_Town.ResourceInformation cityGold                    = new CS_Town.ResourceInformation();
         // Resource type 3 is gold and 4 is meat, the same codes the main menu uses for
         // CurrencyType.
-        cityGold.ResourceType                                   = 3;
+        cityGold.ResourceType                                   = (int)EResourceType.Gold_Coin;
         // Both stocks are set to 999999999, which still fits in a 32-bit int.
         cityGold.Number                                         = 999999999;
         CS_Town.ResourceInformation cityMeat                    = new CS_Town.ResourceInformation();
-        cityMeat.ResourceType                                   = 4;
+        cityMeat.ResourceType                                   = (int)EResourceType.Meat;
         cityMeat.Number                                         = 999999999;
 
         cityHall.Resources.Add(cityGold);
@@ -84,7 +84,7 @@ public class Pve
 
         // Each tower and cannon carries a small stock, 200 each except 600 on archerTowel2.
         CS_Town.ResourceInformation archerTowelGold             = new CS_Town.ResourceInformation();
-        archerTowelGold.ResourceType                            = 3;
+        archerTowelGold.ResourceType                            = (int)EResourceType.Gold_Coin;
         archerTowelGold.Number                                  = 200;
         archerTowel.Resources.Add(archerTowelGold);
 
@@ -95,7 +95,7 @@ public class Pve
         archerTowel1.Id                                         = 9;
 
         CS_Town.ResourceInformation archerTowel1Gold            = new CS_Town.ResourceInformation();
-        archerTowel1Gold.ResourceType                           = 3;
+        archerTowel1Gold.ResourceType                           = (int)EResourceType.Gold_Coin;
         archerTowel1Gold.Number                                 = 200;
         archerTowel1.Resources.Add(archerTowel1Gold);
 
@@ -106,7 +106,7 @@ public class Pve
         archerTowel2.Id                                         = 10;
 
         CS_Town.ResourceInformation archerTowel2Gold            = new CS_Town.ResourceInformation();
-        archerTowel2Gold.ResourceType                           = 3;
+        archerTowel2Gold.ResourceType                           = (int)EResourceType.Gold_Coin;
         archerTowel2Gold.Number                                 = 600;
         archerTowel2.Resources.Add(archerTowel2Gold);
 
@@ -117,7 +117,7 @@ public class Pve
         archerTowel3.Id                                         = 11;
 
         CS_Town.ResourceInformation archerTowel3Gold            = new CS_Town.ResourceInformation();
-        archerTowel3Gold.ResourceType                           = 3;
+        archerTowel3Gold.ResourceType                           = (int)EResourceType.Gold_Coin;
         archerTowel3Gold.Number                                 = 200;
         archerTowel3.Resources.Add(archerTowel3Gold);
 
@@ -129,7 +129,7 @@ public class Pve
         cannon.Id                                               = 12;
 
         CS_Town.ResourceInformation cannonMeat                  = new CS_Town.ResourceInformation();
-        cannonMeat.ResourceType                                 = 4;
+        cannonMeat.ResourceType                                 = (int)EResourceType.Meat;
         cannonMeat.Number                                       = 200;
         cannon.Resources.Add(cannonMeat);
 
@@ -140,7 +140,7 @@ public class Pve
         cannon1.Id                                              = 13;
 
         CS_Town.ResourceInformation cannon1Meat                 = new CS_Town.ResourceInformation();
-        cannon1Meat.ResourceType                                = 4;
+        cannon1Meat.ResourceType                                = (int)EResourceType.Meat;
         cannon1Meat.Number                                      = 200;
         cannon1.Resources.Add(cannon1Meat);
 

@@ -178,17 +178,17 @@ public class PveMenuController : GuiController
         }
 
         // 体力
-        if (town.HeartNumber > 5)
+        if (town.HeartNumber > CommonSettings.HeartMax)
         {
             ExtraHeart.gameObject.SetActive(true);
             TextMax.gameObject.SetActive(false);
             TimeLeft.gameObject.SetActive(false);
             // For example 7 hearts shows " +2".
-            ExtraHeart.text = " +" + (town.HeartNumber - 5);
+            ExtraHeart.text = " +" + (town.HeartNumber - CommonSettings.HeartMax);
         }
         else
         {
-            if (town.HeartNumber == 5)
+            if (town.HeartNumber == CommonSettings.HeartMax)
             {
                 ExtraHeart.gameObject.SetActive(false);
                 TextMax.gameObject.SetActive(true);

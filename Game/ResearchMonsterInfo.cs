@@ -333,7 +333,7 @@ public class ResearchMonsterInfo : MonoBehaviour
 				templateId = -mMagicTemplate.TemplateID;
 			}
 			XTable xt = new XTable();
-			xt["Type"] = 1;
+			xt["Type"] = (int)BuyCrystalType.StockNotEnough;
 			xt["CurrencyType"] = currency;
 			xt["Name"] = name;
 			// Number is the shortfall the crystal purchase has to cover.

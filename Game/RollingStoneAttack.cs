@@ -72,7 +72,7 @@ internal class RollingStoneAttack : AttackObject
 
 
                 Vector3 attackPoint = caster.AttackPoint.transform.position;
-                attackPoint.z = -350f;
+                attackPoint.z = CommonSettings.ZDepthBullet;
                 mFlyingEffect.transform.position = attackPoint;
                 mStartRollingRoom = GetMoveTowardRoom(caster);
                 mStoneMovementAgent = mFlyingEffect.AddComponent<MovementAgent>();
@@ -80,7 +80,7 @@ internal class RollingStoneAttack : AttackObject
                 // The stone first flies to a standing point in the caster's room, then rolls from
                 // there.
                 Vector3 stoneRollingStartPoint = mStoneMovementAgent.StandAt(mStartRollingRoom.Rows, mStartRollingRoom.Columns, 75f);
-                stoneRollingStartPoint.z = -350f;
+                stoneRollingStartPoint.z = CommonSettings.ZDepthBullet;
                 mFlyAgent = new LineFlyAgent(
                     Time.time, 
                     attackPoint, 
@@ -177,7 +177,7 @@ internal class RollingStoneAttack : AttackObject
                 Vector3 point = Vector3.zero;
                 // The damage source is put one unit behind the target on the side the stone comes
                 // from, based on its orientation.
-                if ((int)mStoneMovementAgent.orientation == 0)
+                if (mStoneMovementAgent.orientation == MovementAgent.Orientation.Left)
                 {
                     point = new Vector3(hurtTargets[i].transform.position.x + 1, hurtTargets[i].transform.position.y, 0);
                 }
@@ -191,7 +191,7 @@ internal class RollingStoneAttack : AttackObject
                 if (mHitEffectObject != null)
                 {
                     Vector3 pos = mHitEffectObject.transform.position;
-                    pos.z = -360f;
+                    pos.z = CommonSettings.ZDepthBulletHit;
                     mHitEffectObject.transform.position = pos;
                 }
                 // mMaxHitNum is never assigned here, so it stays 0 and this check never matches

@@ -712,7 +712,7 @@ public class Town
 
         // A heart is refilled every 1200 s (20 minutes) while there are fewer than 5. Rewards may
         // push the count above 5 (AddHeart with canOverMax), and then no refill happens.
-        if (HeartNumber < 5)
+        if (HeartNumber < CommonSettings.HeartMax)
         {
             mHeartTimeLeft -= elapsed;
             if (mHeartTimeLeft <= 0)
@@ -720,7 +720,7 @@ public class Town
                 HeartNumber++;
                 // The negative overshoot is carried into the next period so time is not lost. For
                 // example, -0.3 becomes 1199.7.
-                mHeartTimeLeft = 1200f + mHeartTimeLeft;
+                mHeartTimeLeft = CommonSettings.HeartTime + mHeartTimeLeft;
                 HeartStartTime = GameApp.GameSystemTime;
             }
         }
@@ -728,7 +728,7 @@ public class Town
         {
             // While the hearts are full, the period is held at a fresh 1200 s and the start time
             // follows the clock. The first heart spent then starts a full 20-minute wait.
-            mHeartTimeLeft = 1200f;
+            mHeartTimeLeft = CommonSettings.HeartTime;
             HeartStartTime = GameApp.GameSystemTime;
         }
 
@@ -1208,7 +1208,7 @@ public class Town
         {
             mHeartTimeLeft = 0;
         }
-        else if (HeartNumber < 5)
+        else if (HeartNumber < CommonSettings.HeartMax)
         {
             int currentTime = GameApp.GameSystemTime;
             int dt = currentTime - HeartStartTime;
@@ -1245,9 +1245,9 @@ public class Town
         }
         else
         {
-            if (HeartNumber + number > 5)
+            if (HeartNumber + number > CommonSettings.HeartMax)
             {
-                HeartNumber = 5;
+                HeartNumber = CommonSettings.HeartMax;
             }
             else
             {
@@ -1451,9 +1451,9 @@ public class Town
     /// </summary>
     public void MoveBackGround(Vector3 cameraTrance)
     {
-        mBackGround2.Translate(new Vector3(cameraTrance.x * 0.2f, 0, cameraTrance.y * 0.2f));
-        mBackGround3.Translate(new Vector3(cameraTrance.x * 0.3f, 0, cameraTrance.y * 0.3f));
-        mPrefabSky.Translate(new Vector3(cameraTrance.x * 0.5f, 0, cameraTrance.y * 0.5f));
+        mBackGround2.Translate(new Vector3(cameraTrance.x * CommonSettings.BackGround2XTrance, 0, cameraTrance.y * CommonSettings.BackGround2ZTrance));
+        mBackGround3.Translate(new Vector3(cameraTrance.x * CommonSettings.BackGround3XTrance, 0, cameraTrance.y * CommonSettings.BackGround3ZTrance));
+        mPrefabSky.Translate(new Vector3(cameraTrance.x * CommonSettings.SkyXTrance, 0, cameraTrance.y * CommonSettings.SkyZTrance));
         if (mBackGroundStyle == 0)
         {
             mPrefabStar.transform.Translate(new Vector3(cameraTrance.x * 0.5f, 0, cameraTrance.y * 0.5f));
@@ -2257,7 +2257,7 @@ public class Town
             // Medal is changed through its setter, so its flag is raised. The medal task and
             // achievement are then given the new total, not the amount gained.
             Medal += (int)BattleSettlement.AttackMedal;
-            GameApp.TaskSystem.AddPoint(ETaskType.StorageResources, 14, (int)Medal);
+            GameApp.TaskSystem.AddPoint(ETaskType.StorageResources, (int)ECurrencyType.Medal, (int)Medal);
             AddResources(ECurrencyType.Gold, (int)BattleSettlement.AcquireGold, "pvp_loot");
             AddResources(ECurrencyType.Meat, (int)BattleSettlement.AcquireMeat, "pvp_loot");
             GameApp.GameWorld.AddRecordAction(ERecordAction.PVPBattle, new object[] { BattleSettlement.AcquireGold, BattleSettlement.AcquireMeat });
@@ -2705,7 +2705,7 @@ public class Town
         foreach (Facility facility in Facilities.Values)
         {
             if (facility.FacilityTemplate.FacilityCase == EFacilityCase.Building
-                && facility.FacilityTemplate.Type == 6)
+                && facility.FacilityTemplate.Type == (int)EBuildingType.Worker)
             {
                 WorkerHut workerHut = (WorkerHut)facility;
                 if (workerHut.BuildingId == 0)
@@ -2728,7 +2728,7 @@ public class Town
         foreach (Facility facility in Facilities.Values)
         {
             if (facility.FacilityTemplate.FacilityCase == EFacilityCase.Building
-                && facility.FacilityTemplate.Type == 6)
+                && facility.FacilityTemplate.Type == (int)EBuildingType.Worker)
             {
                 WorkerHut workerHut = (WorkerHut)facility;
                 if (workerHut.BuildingId == FacilityId)
@@ -2755,16 +2755,16 @@ public class Town
             {
                 switch (facility.FacilityTemplate.Type)
                 {
-                    case 1:
+                    case (int)EBuildingType.Palace:
                         Palace palace = (Palace)facility;
                         gold += (int)palace.GoldStock;
                         meat += (int)palace.MeatStock;
                         break;
-                    case 5:
+                    case (int)EBuildingType.GoldStorage:
                         Storage goldStock = (Storage)facility;
                         gold += (int)goldStock.GoldStock;
                         break;
-                    case 4:
+                    case (int)EBuildingType.MeatStorage:
                         Storage meatStock = (Storage)facility;
                         meat += (int)meatStock.MeatStock;
                         break;
@@ -2791,14 +2791,14 @@ public class Town
             {
                 switch (facility.FacilityTemplate.Type)
                 {
-                    case 1:
+                    case (int)EBuildingType.Palace:
                         gold += facility.FacilityTemplate.CapacityGold;
                         meat += facility.FacilityTemplate.CapacityMeat;
                         break;
-                    case 5:
+                    case (int)EBuildingType.GoldStorage:
                         gold += facility.FacilityTemplate.CapacityGold;
                         break;
-                    case 4:
+                    case (int)EBuildingType.MeatStorage:
                         meat += facility.FacilityTemplate.CapacityMeat;
                         break;
                     default:
@@ -3006,7 +3006,7 @@ public class Town
                 {
                     mGoldStockTotal = GoldMax;
                 }
-                GameApp.TaskSystem.AddPoint(ETaskType.StorageResources, 3, mGoldStockTotal);
+                GameApp.TaskSystem.AddPoint(ETaskType.StorageResources, (int)ECurrencyType.Gold, mGoldStockTotal);
                 AllotGold(mGoldStockTotal);
                 break;
             case ECurrencyType.Meat:
@@ -3015,7 +3015,7 @@ public class Town
                 {
                     mMeatStockTotal = MeatMax;
                 }
-                GameApp.TaskSystem.AddPoint(ETaskType.StorageResources, 4, mMeatStockTotal);
+                GameApp.TaskSystem.AddPoint(ETaskType.StorageResources, (int)ECurrencyType.Meat, mMeatStockTotal);
                 AllotMeat(mMeatStockTotal);
                 break;
             case ECurrencyType.Blood1:
@@ -3053,10 +3053,10 @@ public class Town
             {
                 switch (facility.FacilityTemplate.Type)
                 {
-                    case 1:
+                    case (int)EBuildingType.Palace:
                         goldStocks.Add(facility);
                         break;
-                    case 5:
+                    case (int)EBuildingType.GoldStorage:
                         goldStocks.Add(facility);
                         break;
                     default:
@@ -3089,7 +3089,7 @@ public class Town
         {
             switch (facility.FacilityTemplate.Type)
             {
-                case 1:
+                case (int)EBuildingType.Palace:
                     if (average > facility.FacilityTemplate.CapacityGold)
                     {
                         Palace palace = (Palace)facility;
@@ -3099,7 +3099,7 @@ public class Town
                         isOver = true;
                     }
                     break;
-                case 5:
+                case (int)EBuildingType.GoldStorage:
                     if (average > facility.FacilityTemplate.CapacityGold)
                     {
                         Storage goldStock = (Storage)facility;
@@ -3131,11 +3131,11 @@ public class Town
                 {
                     switch (facility.FacilityTemplate.Type)
                     {
-                        case 1:
+                        case (int)EBuildingType.Palace:
                             Palace palace = (Palace)facility;
                             palace.GoldStock = average;
                             break;
-                        case 5:
+                        case (int)EBuildingType.GoldStorage:
                             Storage goldStock = (Storage)facility;
                             goldStock.GoldStock = average;
                             break;
@@ -3158,10 +3158,10 @@ public class Town
             {
                 switch (facility.FacilityTemplate.Type)
                 {
-                    case 1:
+                    case (int)EBuildingType.Palace:
                         meatStocks.Add(facility);
                         break;
-                    case 4:
+                    case (int)EBuildingType.MeatStorage:
                         meatStocks.Add(facility);
                         break;
                     default:
@@ -3188,7 +3188,7 @@ public class Town
         {
             switch (facility.FacilityTemplate.Type)
             {
-                case 1:
+                case (int)EBuildingType.Palace:
                     if (average > facility.FacilityTemplate.CapacityMeat)
                     {
                         Palace palace = (Palace)facility;
@@ -3198,7 +3198,7 @@ public class Town
                         isOver = true;
                     }
                     break;
-                case 4:
+                case (int)EBuildingType.MeatStorage:
                     if (average > facility.FacilityTemplate.CapacityMeat)
                     {
                         Storage meatStock = (Storage)facility;
@@ -3230,11 +3230,11 @@ public class Town
                 {
                     switch (facility.FacilityTemplate.Type)
                     {
-                        case 1:
+                        case (int)EBuildingType.Palace:
                             Palace palace = (Palace)facility;
                             palace.MeatStock = average;
                             break;
-                        case 4:
+                        case (int)EBuildingType.MeatStorage:
                             Storage meatStock = (Storage)facility;
                             meatStock.MeatStock = average;
                             break;
@@ -3566,7 +3566,7 @@ public class Town
                 else
                 {
                     XTable table = new XTable();
-                    table["Type"] = 1;
+                    table["Type"] = (int)BuyCrystalType.StockNotEnough;
                     table["CurrencyType"] = (int)currencyType;
                     table["Name"] = building.FacilityTemplate.Names[1];
                     table["Number"] = ResourcesDvalue(currencyType, value);
@@ -3654,7 +3654,7 @@ public class Town
             return;
         }
         // The refund is half the cost, truncated. Example: 999 gives 499.
-        AddResources(building.FacilityTemplate.UpGradeCurrencyType, (int)(building.FacilityTemplate.UpgradeCosts * 0.5f), "cancel_upgrade_building");
+        AddResources(building.FacilityTemplate.UpGradeCurrencyType, (int)(building.FacilityTemplate.UpgradeCosts * CommonSettings.CancelUpGradePersent), "cancel_upgrade_building");
         GameApp.GameWorld.AddRecordAction(ERecordAction.CancelUpgrade, new object[] { building.FacilityTemplate.TemplateID });
         if (UpGradeBuildings.Contains(building))
         {
@@ -3682,7 +3682,7 @@ public class Town
         {
             return;
         }
-        AddResources(building.FacilityTemplate.UpGradeCurrencyType, (int)(building.FacilityTemplate.UpgradeCosts * 0.5f), "cancel_build_building");
+        AddResources(building.FacilityTemplate.UpGradeCurrencyType, (int)(building.FacilityTemplate.UpgradeCosts * CommonSettings.CancelUpGradePersent), "cancel_build_building");
         GameApp.GameWorld.AddRecordAction(ERecordAction.CancelBuild, new object[] { building.FacilityTemplate.TemplateID,building.FacilityId });
         if (UpGradeBuildings.Contains(building))
         {
@@ -3853,7 +3853,7 @@ public class Town
             else
             {
                 XTable table = new XTable();
-                table["Type"] = 1;
+                table["Type"] = (int)BuyCrystalType.StockNotEnough;
                 table["CurrencyType"] = (int)buildTemplate.CurrencyType;
                 table["Name"] = facility.FacilityTemplate.Names[1];
                 table["Number"] = ResourcesDvalue(currencyType, value);

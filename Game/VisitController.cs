@@ -31,7 +31,7 @@ public class VisitController : GuiController
         Medal.text = town.Medal + string.Empty;
         // Visit type 2 hides facilities whose template marks them as not visible.
         int visitType = Attribute.Int("VisitType");
-        if (visitType == 2)
+        if (visitType == (int)EVisitType.Personal)
         {
             foreach (Facility facility in town.Facilities.Values)
             {

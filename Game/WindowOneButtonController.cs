@@ -83,7 +83,7 @@ public class WindowOneButtonController : GuiController
             GameApp.ClientSocket.Dispose();
 
         }
-        else if (mType == 5)
+        else if (mType == (int)EWindowOneButton.ReplayExist)
         {
             TextReplayBroken.SetActive(true);
         }else if (mType==6)
@@ -153,7 +153,7 @@ public class WindowOneButtonController : GuiController
         {
             GameApp.ReloadLevel();
         }
-        else if(mType==5)
+        else if(mType==(int)EWindowOneButton.ReplayExist)
         {
             GameApp.GameGui.CloseUI(EUiPanel.WindowOneButton);
         }else if (mType == 6)

@@ -69,7 +69,7 @@ public class WindowUseCrystalController : GuiController
 		TextUnlockHero.SetActive(false);
 
 		mType = Attribute.Int ("Type");
-		if (1 == mType) {
+		if ((int)BuyCrystalType.StockNotEnough == mType) {
 			// 你需要更多
 			InitNeedMore ();
 		} else if (2 == mType) {
@@ -81,13 +81,13 @@ public class WindowUseCrystalController : GuiController
 		} else if (4 == mType) {
 			//完成科技研究
 			InitFinishResearch ();
-		} else if (5 == mType) {
+		} else if ((int)ECrystalUsingType.Lab == mType) {
 			//立即完成点兵
 			InitFinishPoint();
 		} else if (6 == mType) {
 			//立即完成进化
 			InitFinishiEvolution();
-		} else if (7 == mType) {
+		} else if ((int)EUseCrystal.CureHero == mType) {
 			//立即完成治疗
 			InitFinishiHealthHero();
 		} else if (8 == mType) {
@@ -209,7 +209,7 @@ public class WindowUseCrystalController : GuiController
 	}
 	void OnclickYes ()
 	{
-		if (1 == mType) {
+		if ((int)BuyCrystalType.StockNotEnough == mType) {
 			// Refuses a purchase that would take the stock above its maximum, before any crystals
 			// are spent.
 			if ((ECurrencyType.Gold == mCurrencyType && mResourceDvalue + GameApp.GameWorld.PlayerTown.GoldStockTotal > GameApp.GameWorld.PlayerTown.GoldMax) || (ECurrencyType.Meat == mCurrencyType && mResourceDvalue + GameApp.GameWorld.PlayerTown.MeatStockTotal > GameApp.GameWorld.PlayerTown.MeatMax)) {
@@ -281,7 +281,7 @@ public class WindowUseCrystalController : GuiController
 			} else {
 				GameApp.GameGui.OpenUI (EUiPanel.WindowGetCrystal);
 			}
-		}else if (5 == mType) {
+		}else if ((int)ECrystalUsingType.Lab == mType) {
 			if (GameApp.GameWorld.PlayerTown.IsEnoughCurrency (ECurrencyType.Crystal, mCrystal)) {
 				if (OnClickYes != null) {
 					OnClickYes ();
@@ -297,7 +297,7 @@ public class WindowUseCrystalController : GuiController
 			} else {
 				GameApp.GameGui.OpenUI (EUiPanel.WindowGetCrystal);
 			}
-		}else if (7 == mType) {
+		}else if ((int)EUseCrystal.CureHero == mType) {
 			if (GameApp.GameWorld.PlayerTown.IsEnoughCurrency (ECurrencyType.Crystal, mCrystal)) {
 				if (OnClickYes != null) {
 					OnClickYes ();

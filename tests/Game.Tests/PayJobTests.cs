@@ -49,9 +49,9 @@ public class PayJobTests
 				byte[] buffer = new byte[mClient.Available];
 				mBytes.AddRange(new ArraySegment<byte>(buffer, 0, mClient.GetStream().Read(buffer, 0, buffer.Length)));
 			}
-			while (mBytes.Count >= 4 && mBytes.Count >= 4 + BitConverter.ToInt32(mBytes.ToArray(), 0))
+			while (mBytes.Count >= NetworkSeparatorHeader.HeaderSize && mBytes.Count >= NetworkSeparatorHeader.HeaderSize + BitConverter.ToInt32(mBytes.ToArray(), 0))
 			{
-				byte[] pack = mBytes.GetRange(0, 4 + BitConverter.ToInt32(mBytes.ToArray(), 0)).ToArray();
+				byte[] pack = mBytes.GetRange(0, NetworkSeparatorHeader.HeaderSize + BitConverter.ToInt32(mBytes.ToArray(), 0)).ToArray();
 				mBytes.RemoveRange(0, pack.Length);
 				messages.AddRange(TestGame.Messages(pack));
 			}
@@ -189,9 +189,9 @@ public class PayJobTests
 			string firstPayTrade = checks.Find(m => m.Int("ProductId") == firstPay.TemplateID).String("TradeInfo");
 			string productTrade = checks.Find(m => m.Int("ProductId") == product.TemplateID).String("TradeInfo");
 
-			XTable paid = TestGame.Message("SC_PAYCHECK", "Result", 1, "TradeInfo", firstPayTrade, "CrystalNumber", firstPay.Crystal, "ProductId", firstPay.TemplateID, "Type", 3);
+			XTable paid = TestGame.Message("SC_PAYCHECK", "Result", 1, "TradeInfo", firstPayTrade, "CrystalNumber", firstPay.Crystal, "ProductId", firstPay.TemplateID, "Type", (int)EPaymentType.GooglePlay);
 			// A paid answer for a trade the game never sent is ignored.
-			TestGame.Receive(TestGame.Message("SC_PAYCHECK", "Result", 1, "TradeInfo", "dW5rbm93bg==", "CrystalNumber", 1000, "ProductId", firstPay.TemplateID, "Type", 3));
+			TestGame.Receive(TestGame.Message("SC_PAYCHECK", "Result", 1, "TradeInfo", "dW5rbm93bg==", "CrystalNumber", 1000, "ProductId", firstPay.TemplateID, "Type", (int)EPaymentType.GooglePlay));
 			Assert.Equal(100, (int)town.CrystalNumber);
 			TestGame.Receive(paid);
 			// 50 bought, the product's first gift 5, the first-purchase offer's 50; the offer ends.
@@ -202,7 +202,7 @@ public class PayJobTests
 			// records gets no first gift.
 			TestGame.Receive(paid);
 			Assert.Equal(205, (int)town.CrystalNumber);
-			TestGame.Receive(TestGame.Message("SC_PAYCHECK", "Result", 1, "TradeInfo", productTrade, "CrystalNumber", product.Crystal, "ProductId", product.TemplateID, "Type", 3));
+			TestGame.Receive(TestGame.Message("SC_PAYCHECK", "Result", 1, "TradeInfo", productTrade, "CrystalNumber", product.Crystal, "ProductId", product.TemplateID, "Type", (int)EPaymentType.GooglePlay));
 			Assert.Equal(315, (int)town.CrystalNumber);
 
 			// The town saves that follow carry the crystals and the first-purchase record.
@@ -214,7 +214,7 @@ public class PayJobTests
 				saves.AddRange(server.Read().FindAll(m => m.String("ProtoName") == "CS_TOWN"));
 			}
 			Assert.Equal(315, saves.FindLast(m => m.Contains("CrystalNumber")).Int("CrystalNumber"));
-			Assert.Contains(saves, m => m.String("RecordAction").Contains((int)ERecordAction.FirstPay + ",50,3"));
+			Assert.Contains(saves, m => m.String("RecordAction").Contains((int)ERecordAction.FirstPay + ",50," + (int)EPaymentType.GooglePlay));
 			Assert.Empty(PlayerLoop.Errors);
 		}
 	}
