@@ -358,7 +358,7 @@ public class AchievementController : GuiController
             {
                  ButtonShare.gameObject.SetActive(false);
             }
-        }, ((UILabel) Name.transform.GetComponent<UILabel>()).text);
+        }, Name.transform.GetComponent<UILabel>().text);
     }
 
     private void OnclickGet()

@@ -223,8 +223,7 @@ public class AttackObject
 
     public GameObject CreateSelfPlayEffect(string effectName)
     {
-        GameObject go = GameApp.InstantiatePrefab("Effect/Prefabs", PickRandomName(effectName));
-        return go;
+        return GameApp.InstantiatePrefab("Effect/Prefabs", PickRandomName(effectName));
     }
 
     protected GameObject CreateSelfPlayEffect(string effectName, Vector3 position)

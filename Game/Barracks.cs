@@ -544,10 +544,9 @@ public class Barracks : Building
 		GameApp.TaskSystem.AddPoint (ETaskType.TrainingMonster, (int)monsterType,1);
 		
 		
-		int number;
 		// Whole types leave the queue only when their count hits zero, so the same head runs again
 		// for the next unit.
-		if ((number = --MonstersProducting [monsterType]) <= 0) {
+		if (--MonstersProducting [monsterType] <= 0) {
 			MonstersProducting.Remove (monsterType);
 			ProductingList.RemoveAt (0);				
 			

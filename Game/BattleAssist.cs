@@ -323,7 +323,7 @@ public class BattleAssist
         Town currentTown = GameApp.GameWorld.CurrentTown;
         foreach (Room room in rooms)
         {
-            int c = currentTown.GetRoomsDistanceCount((int)room.Rows, (int)room.Columns, row, columns);
+            int c = currentTown.GetRoomsDistanceCount(room.Rows, room.Columns, row, columns);
             if (c < count)
             {
                 resultRoom = room;

@@ -281,8 +281,7 @@ public class BattlePlayer
         mActors.TryGetValue(instanceId, out battleUnit);
         if (battleUnit == null) return null;
 
-        T component = battleUnit.GetComponent<T>();
-        return component;
+        return battleUnit.GetComponent<T>();
     }
 
     /// <summary>
@@ -706,7 +705,7 @@ public class BattlePlayer
     private void Play_Damage(string keyframe)
     {
         int instanceId = Coding.To10Coding(keyframe.Substring(4, 2));
-        float damage = (float)Coding.To10Coding(keyframe.Substring(6, keyframe.Length - 6));
+        float damage = Coding.To10Coding(keyframe.Substring(6, keyframe.Length - 6));
 
         AttackTarget agent = SelectActor<AttackTarget>(instanceId);
         if (agent != null)

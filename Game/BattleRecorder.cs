@@ -305,10 +305,7 @@ public class BattleRecorder
 
 		byte[] compress = CLZF2.Compress(uncompressed);
 
-		string str1 = System.Convert.ToBase64String(compress);
-		
-		mResult = string.Empty;
-		mResult = str1;
+		mResult = System.Convert.ToBase64String(compress);
 
 		return mResult;
 	}

@@ -453,9 +453,7 @@ public class BattleSettlement
 			{
 				if (item.BeforeCount - (int)item.Count > 0)
 				{
-					int templateID = 0;
-					templateID = item.MonsterTemplate.TemplateID;
-					units += (int)item.CombatUnitType + "-" + templateID + "-" + (item.BeforeCount - (int)item.Count) + "+";
+					units += (int)item.CombatUnitType + "-" + item.MonsterTemplate.TemplateID + "-" + (item.BeforeCount - (int)item.Count) + "+";
 				}
 			}
 		}

@@ -94,8 +94,7 @@ public class ExpeditionaryRewardTemplate : IConfigTemplate
         {
             return new NpcReward();
         }
-        NpcReward npcReward = new NpcReward(reward);
-        return npcReward;
+        return new NpcReward(reward);
 
     }
 }

@@ -209,7 +209,7 @@ public class GameGui:KernelSystem
         {
             return null;
         }
-        GuiController guiController = ui.GetComponent<GuiController>() as GuiController;
+        GuiController guiController = ui.GetComponent<GuiController>();
         if (guiController == null)
         {
             return null;
@@ -227,7 +227,7 @@ public class GameGui:KernelSystem
     public GameObject OpenUI(EUiPanel uiPanel, XTable attr, System.Object obj)
     {
         GameObject ui = FindUI(uiPanel);
-        GuiController guiController = ui.GetComponent<GuiController>() as GuiController;
+        GuiController guiController = ui.GetComponent<GuiController>();
         if (guiController == null)
         {
             return null;
@@ -253,7 +253,7 @@ public class GameGui:KernelSystem
     public void ReOpen(EUiPanel uiPanel)
     {
         GameObject ui = FindUI(uiPanel);
-        GuiController guiController = ui.GetComponent<GuiController>() as GuiController;
+        GuiController guiController = ui.GetComponent<GuiController>();
         if (guiController == null)
         {
             return;
@@ -280,7 +280,7 @@ public class GameGui:KernelSystem
         {
             return;
         }
-        GuiController guiController = ui.GetComponent<GuiController>() as GuiController;
+        GuiController guiController = ui.GetComponent<GuiController>();
         if (guiController != null)
         {
             guiController.Close();
@@ -326,7 +326,7 @@ public class GameGui:KernelSystem
     public void SendPanelMessage(EUiPanel uiPanel, XTable panelMsg)
     {
         GameObject ui = FindUI(uiPanel);
-        GuiController guiController = ui.GetComponent<GuiController>() as GuiController;
+        GuiController guiController = ui.GetComponent<GuiController>();
         if (guiController == null)
         {
             return;
@@ -336,7 +336,7 @@ public class GameGui:KernelSystem
     public void ExcuteEvent(EUiPanel uiPanel)
     {
         GameObject ui = FindUI(uiPanel);
-        GuiController guiController = ui.GetComponent<GuiController>() as GuiController;
+        GuiController guiController = ui.GetComponent<GuiController>();
         if (guiController == null)
         {
             return;
@@ -352,8 +352,7 @@ public class GameGui:KernelSystem
     /// </summary>
     private GameObject FindUI(EUiPanel uiPanel)
     {
-        GameObject ui = XUtility.FindGameObjectInChildrenRecursively(mPanelContainer, uiPanel.ToString());
-        return ui;
+        return XUtility.FindGameObjectInChildrenRecursively(mPanelContainer, uiPanel.ToString());
     }
     private EUiPanel FindUIPanel(GameObject ui)
     {

@@ -131,8 +131,7 @@ public class GameWorld : KernelSystem
 			return;
 		}
 		Town town = new Town();
-		CS_Town sCTownByXTable = Town.GetSCTownByXTable(message);
-		town.LoadTownInfo(sCTownByXTable, true);
+		town.LoadTownInfo(Town.GetSCTownByXTable(message), true);
 		this.SetPlayerTown(town);
 		GameApp.GameGui.CloseUI(EUiPanel.Loading);
 		GameApp.GameGui.OpenUI(EUiPanel.MainMenu);
@@ -183,8 +182,7 @@ public class GameWorld : KernelSystem
 			return;
 		}
 		Town town = new Town();
-		CS_Town sCTownByXTable = Town.GetSCTownByXTable(message);
-		town.LoadTownInfo(sCTownByXTable);
+		town.LoadTownInfo(Town.GetSCTownByXTable(message));
 		// The enemy town is only stored here; it is not made the current town.
 		this.mEnemyTown = town;
 	}
@@ -230,8 +228,7 @@ public class GameWorld : KernelSystem
 			xTable["BattleType", new object[0]] = (int)NextScene.Revenge;
 			GameApp.GameGui.OpenUI(EUiPanel.Curtain, xTable);
 			Town town = new Town();
-			CS_Town sCTownByXTable = Town.GetSCTownByXTable(message);
-			town.LoadTownInfo(sCTownByXTable);
+			town.LoadTownInfo(Town.GetSCTownByXTable(message));
 			town.mRevengeId = message.String("RevengeId", new object[0]);
 			this.mEnemyTown = town;
 		}
@@ -253,8 +250,7 @@ public class GameWorld : KernelSystem
 			return;
 		}
 		Town town = new Town();
-		CS_Town sCTownByXTable = Town.GetSCTownByXTable(message);
-		town.LoadTownInfo(sCTownByXTable);
+		town.LoadTownInfo(Town.GetSCTownByXTable(message));
 		// A friend's town becomes current immediately, unlike a stranger's or enemy town, which is
 		// only stored.
 		GameApp.GameWorld.SetCurrentTown(town);
@@ -276,8 +272,7 @@ public class GameWorld : KernelSystem
 			return;
 		}
 		Town town = new Town();
-		CS_Town sCTownByXTable = Town.GetSCTownByXTable(message);
-		town.LoadTownInfo(sCTownByXTable);
+		town.LoadTownInfo(Town.GetSCTownByXTable(message));
 		this.mEnemyTown = town;
 	}
 
@@ -402,8 +397,7 @@ public class GameWorld : KernelSystem
 		this.mIsStartLisenCheckVersion = true;
 		XTable xTable = new XTable();
 		xTable["ProtoName", new object[0]] = "CS_VERDESC";
-		int value = 3;
-		xTable["Platform", new object[0]] = value;
+		xTable["Platform", new object[0]] = 3;
 		xTable["VerDesc", new object[0]] = CommonSettings.ClientVer;
 		GameApp.SendServerXtable(xTable);
 	}
@@ -909,8 +903,7 @@ public class GameWorld : KernelSystem
 		// Seconds are rounded up to whole minutes, then cost is ceil(0.9 * minutes^0.78). For
 		// example, 90 s becomes 2 minutes, 2^0.78 is about 1.717, times 0.9 is about 1.55, so the
 		// cost is 2. Zero or negative time costs 0.
-		int result = (int)Math.Ceiling(0.8999999761581421 * Math.Pow(Math.Ceiling((double)(timeSecend / 60f)), 0.78));
-		return result;
+		return (int)Math.Ceiling(0.8999999761581421 * Math.Pow(Math.Ceiling((double)(timeSecend / 60f)), 0.78));
 	}
 
 	public static int ResourceCostCrystal(int resource)
@@ -926,8 +919,7 @@ public class GameWorld : KernelSystem
 	{
 		if (UserTemplate.msTemplates.ContainsKey(level))
 		{
-			UserTemplate userTemplate = UserTemplate.msTemplates[level];
-			return userTemplate.Experience;
+			return UserTemplate.msTemplates[level].Experience;
 		}
 		return 0;
 	}
@@ -1095,8 +1087,7 @@ public class GameWorld : KernelSystem
 		// The base maximum is 2 * (pointMax + 1), so pointMax 4 gives 10 before the buff bonus is
 		// added.
 		int num = (pointMax + 1) * 2;
-		int resValue_ManaMaxNum = BufferManager.GetInstance().GetResValue_ManaMaxNum();
-		return num + resValue_ManaMaxNum;
+		return num + BufferManager.GetInstance().GetResValue_ManaMaxNum();
 	}
 
 	public static int GetPointRecoverTime()

@@ -381,8 +381,7 @@ public class Hero
         HeroEvolution heroEvolution = CommonSettings.HeroEvolutions[mStar];
         // The result is negative once the duration has passed. Update finishes the evolution as
         // soon as this is 0 or below.
-        int timeLeft = heroEvolution.Time - (GameApp.GameSystemTime - EvolutionStartTime);
-        return timeLeft;
+        return heroEvolution.Time - (GameApp.GameSystemTime - EvolutionStartTime);
     }
 
     /// <summary>

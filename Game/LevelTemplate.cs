@@ -232,8 +232,7 @@ public class LevelTemplate : IConfigTemplate
         {
             return new NpcReward();
         }
-        NpcReward reward = new NpcReward(str);
-        return reward;
+        return new NpcReward(str);
     }
 
     public LevelTemplate NextLevel()

@@ -67,7 +67,7 @@ public class LineAttack : AttackObject
             Vector3 offset = this.Target.transform.position - roration.transform.position;
             offset.z = 0.0f;
 
-            Vector3 forwardVec = (this.Caster as MonoBehaviour).transform.forward;
+            Vector3 forwardVec = this.Caster.transform.forward;
             // Negated caster forward as the up hint keeps the rotated part from rolling around its
             // aim axis.
             roration.transform.rotation = Quaternion.LookRotation(offset, -forwardVec);
@@ -116,7 +116,7 @@ public class LineAttack : AttackObject
                 mFlyingEffect = CreateSelfPlayEffect(Template.BulletModel);
                 //怪物(巫妖除外)发出的弹道先隐藏.
                 if (null != mFlyingEffect && mCaster.gameObject.GetComponent<BattleUnit>().Type == BattleUnitType.Monster
-                    && (mCaster.gameObject.GetComponent<Monster>() as Monster).Template.MonsterType != EMonsterType.Hag)
+                    && mCaster.gameObject.GetComponent<Monster>().Template.MonsterType != EMonsterType.Hag)
                 {
                     // Hidden until the first fly step, where LineFlyAgent turns it back on for the
                     // same caster types.

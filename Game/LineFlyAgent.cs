@@ -109,7 +109,7 @@ public class LineFlyAgent
 		if(Caster != null) {
 	        // Restores bullets hidden at launch; runs every step but SetActive(true) is
 	        // idempotent.
-	        if (Caster.GetComponent<BattleUnit>().Type == BattleUnitType.Monster && (Caster.GetComponent<Monster>() as Monster).Template.MonsterType != EMonsterType.Hag)
+	        if (Caster.GetComponent<BattleUnit>().Type == BattleUnitType.Monster && Caster.GetComponent<Monster>().Template.MonsterType != EMonsterType.Hag)
 	        {
 	            this.mFlyingObject.SetActive(true);
 	        }

@@ -145,8 +145,7 @@ public class MovementAgent : MonoBehaviour
         get
         {
             // Facing is stored as the sign of localScale.x. A scale of zero reads as Right.
-            int ort = transform.localScale.x >= 0 ? (int)Orientation.Right : (int)Orientation.Left;
-            return (Orientation)ort;
+            return transform.localScale.x >= 0 ? Orientation.Right : Orientation.Left;
         }
         set
         {

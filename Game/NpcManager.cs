@@ -486,9 +486,7 @@ public class NpcManager
         int star = GameApp.GameWorld.PlayerTown.mNpcManager.GetStar(bigLevel, smallLevel);
         LevelTemplate level = LevelTemplate.LevelDic[bigLevel][smallLevel];
         // Always 0 at present, so every crystal total built on it is 0.
-        int count = 0;
-
-        return count;
+        return 0;
     }
 
 

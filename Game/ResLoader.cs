@@ -278,9 +278,7 @@ public class ResLoader : MonoBehaviour
 
     public string GetAssetUrl(string fileName, EStreamingAssetType assetType)
     {
-        string fileUrl = string.Empty;
-        fileUrl = Path.Combine(Application.streamingAssetsPath, fileName);
-        return fileUrl;
+        return Path.Combine(Application.streamingAssetsPath, fileName);
     }
 
     #endregion

@@ -111,7 +111,7 @@ public class ShopShieldController : GuiController
         {
             ShieldCDInfo temp = new ShieldCDInfo();
             temp.mId = icon.mTemplate.TemplateID;
-            temp.mStartTime = (int)GameApp.GameSystemTime;
+            temp.mStartTime = GameApp.GameSystemTime;
             temp.mTime = icon.mTemplate.CoolingTime;
 
             mCDs.Add(icon.mTemplate.TemplateID, temp);

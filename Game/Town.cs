@@ -4782,7 +4782,7 @@ public class Town
             }
         }
         CountNews();
-        LocalSaved.Instance.PalaceLevel = (int)PalaceLevel;
+        LocalSaved.Instance.PalaceLevel = PalaceLevel;
         LocalSaved.Instance.BuildNews = BuildNewsToString();
         LocalSaved.Instance.SavedFile();
     }
@@ -4793,7 +4793,7 @@ public class Town
         {
             mBuildNews.Remove(template);
             CountNews();
-            LocalSaved.Instance.PalaceLevel = (int)PalaceLevel;
+            LocalSaved.Instance.PalaceLevel = PalaceLevel;
             LocalSaved.Instance.BuildNews = BuildNewsToString();
             LocalSaved.Instance.SavedFile();
         }
