@@ -680,16 +680,16 @@ public class AIAgent : MonoBehaviour
         Vector2 my = this.transform.position;
         Vector2 her = target.transform.position;
 
-        BattleUnit hBurBattleUnit = target.GetComponent<BattleUnit>();
-        if (hBurBattleUnit == null || hBurBattleUnit.LeftTopPoint == null || hBurBattleUnit.RightBottomPoint == null)
+        BattleUnit targetUnit = target.GetComponent<BattleUnit>();
+        if (targetUnit == null || targetUnit.LeftTopPoint == null || targetUnit.RightBottomPoint == null)
         {
             float dis = (my - her).magnitude;
             return Mathf.Abs(dis);
         }
         else
         {
-            Vector2 a = hBurBattleUnit.LeftTopPoint.transform.position;
-            Vector2 b = hBurBattleUnit.RightBottomPoint.transform.position;
+            Vector2 a = targetUnit.LeftTopPoint.transform.position;
+            Vector2 b = targetUnit.RightBottomPoint.transform.position;
             float dis = (my - her).magnitude - (a - b).magnitude * 0.5f;
             return Mathf.Abs(dis);
         }

@@ -9,7 +9,7 @@ public class AccountSystem : KernelSystem
 {
     public int mAccountId;	// 账号Id
     public string mCheckString;	// 验证信息
-    float mCurrentFrame;	// 每帧的时间计数
+    float mSaveTimer;	// 每帧的时间计数
     public int mNameUsedTips = 0;	// 起名字的时候提示该名字被占用，原因-1  正常的名字是*开头
     private bool mIsSendName = false;	// 防止连续点击按钮 发多条协议
     private bool mIsHasBattleSave = false;
@@ -40,12 +40,12 @@ public class AccountSystem : KernelSystem
     public void Update(float elapsed)
     {
 
-        mCurrentFrame += elapsed;
+        mSaveTimer += elapsed;
 
         //存数据
-        if (mCurrentFrame >= 5f)
+        if (mSaveTimer >= 5f)
         {
-            mCurrentFrame = 0;
+            mSaveTimer = 0;
 
             if (GameApp.BattleSystem.CurrentStage == null || GameApp.BattleSystem.CurrentStage.Context.Settlement.BattleType == EBattleType.NpcDefense)
             {

@@ -123,11 +123,11 @@ public class AchievementSystem : KernelSystem
             string[] allAchievement = achievementInfo.Split(";".ToCharArray());
             for (int i = 0; i < allAchievement.Length; i++)
             {
-                string[] type = allAchievement[i].Split(",".ToCharArray());
+                string[] fields = allAchievement[i].Split(",".ToCharArray());
                 AchievementPoint point = new AchievementPoint();
-                point.mType = (EAchievementType)int.Parse(type[0]);
-                point.mPoint = int.Parse(type[1]);
-                point.mReceiveLevel = int.Parse(type[2]);
+                point.mType = (EAchievementType)int.Parse(fields[0]);
+                point.mPoint = int.Parse(fields[1]);
+                point.mReceiveLevel = int.Parse(fields[2]);
                 mAchievementPointList.Add(point.mType, point);
             }
         }

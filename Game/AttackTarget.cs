@@ -392,11 +392,11 @@ public class AttackTarget : MonoBehaviour
     {
         if (this.mBloodbar != null)
         {
-            Vector3 tmpPos = this.mBloodbar.transform.localScale;
+            Vector3 barScale = this.mBloodbar.transform.localScale;
             // Keeps the bar's x scale sign matched to the unit's so a flipped unit does not mirror
             // the bar twice.
-            tmpPos.x = (transform.localScale.x >= 0) ? Mathf.Abs(tmpPos.x) : -Mathf.Abs(tmpPos.x);
-            this.mBloodbar.transform.localScale = tmpPos;
+            barScale.x = (transform.localScale.x >= 0) ? Mathf.Abs(barScale.x) : -Mathf.Abs(barScale.x);
+            this.mBloodbar.transform.localScale = barScale;
         }
     }
     void OnDestroy()

@@ -231,9 +231,9 @@ public class BattlePlayer
             // due. A jump in time plays every overdue frame in order within one call.
             foreach (var frame in mFramesStart)
             {
-                float intKeyframe = Coding.To10Coding(frame.Substring(1, 3)) / 100f;
+                float keyframeTime = Coding.To10Coding(frame.Substring(1, 3)) / 100f;
 
-                if (intKeyframe < mTimer)
+                if (keyframeTime < mTimer)
                 {
                     Play(frame);
                     mFramesEnd.Add(frame);
@@ -417,13 +417,13 @@ public class BattlePlayer
             mIsFirstCreat = false;
         }
 
-        // Layout: template (2 chars), instance id (2), side (1), level (1), then the building id
+        // Layout: template (2 chars), instance id (2), side (1), row (1), then the column
         // in the remaining characters.
         int templateId = Coding.To10Coding(keyframe.Substring(4, 2));
         int instanceId = Coding.To10Coding(keyframe.Substring(6, 2));
         BattleUnitSide ownership = (BattleUnitSide)Coding.To10Coding(keyframe.Substring(8, 1));
-        int level = Coding.To10Coding(keyframe.Substring(9, 1));
-        int buildingId = Coding.To10Coding(keyframe.Substring(10, keyframe.Length - 10));
+        int row = Coding.To10Coding(keyframe.Substring(9, 1));
+        int col = Coding.To10Coding(keyframe.Substring(10, keyframe.Length - 10));
 
         // Heroes take MonsterPosz both before and after creation, so the next unit gets a
         // different depth value.
@@ -432,7 +432,7 @@ public class BattlePlayer
             CommonSettings.MonsterPosz++;
         }
 
-        Monster monster = Monster.Create(templateId, ownership, CommonSettings.MonsterPosz, level, buildingId, 0, null, false);
+        Monster monster = Monster.Create(templateId, ownership, CommonSettings.MonsterPosz, row, col, 0, null, false);
 
         if (MonsterTemplate.GetTemplate(templateId).IsItHero == true)
         {
@@ -562,12 +562,12 @@ public class BattlePlayer
         // The coordinates are two 4-character values in hundredths. For example, a decoded 1250
         // gives 12.5.
         Vector2 coordinate = new Vector2(Coding.To10Coding(keyframe.Substring(6, 4)) / 100f, Coding.To10Coding(keyframe.Substring(10, 4)) / 100f);
-        int range = Coding.To10Coding(keyframe.Substring(14, 1));
+        int type = Coding.To10Coding(keyframe.Substring(14, 1));
 
         MagicTemplate magicTemplate = MagicTemplate.GetTemplate(templateId);
         if (magicTemplate != null)
         {
-            GameApp.BattleSystem.CreatMagic(coordinate, magicTemplate, range, true);
+            GameApp.BattleSystem.CreatMagic(coordinate, magicTemplate, type, true);
         }
     }
 
@@ -649,13 +649,13 @@ public class BattlePlayer
     private void Play_StartMove(string keyframe)
     {
         int instanceId = Coding.To10Coding(keyframe.Substring(4, 2));
-        int direction = Coding.To10Coding(keyframe.Substring(6, 1));
-        int range = Coding.To10Coding(keyframe.Substring(7, keyframe.Length - 7));
+        int row = Coding.To10Coding(keyframe.Substring(6, 1));
+        int col = Coding.To10Coding(keyframe.Substring(7, keyframe.Length - 7));
 
         MovementAgent agent = SelectActor<MovementAgent>(instanceId);
         if (agent != null)
         {
-            agent.StartMove(direction, range, int.MaxValue, 0, null);
+            agent.StartMove(row, col, int.MaxValue, 0, null);
         }
     }
 
@@ -665,13 +665,13 @@ public class BattlePlayer
     private void Play_StartMoveTo(string keyframe)
     {
         int instanceId = Coding.To10Coding(keyframe.Substring(4, 2));
-        int direction = Coding.To10Coding(keyframe.Substring(6, 1));
-        int range = Coding.To10Coding(keyframe.Substring(7, keyframe.Length - 7));
+        int row = Coding.To10Coding(keyframe.Substring(6, 1));
+        int col = Coding.To10Coding(keyframe.Substring(7, keyframe.Length - 7));
 
         MovementAgent agent = SelectActor<MovementAgent>(instanceId);
         if (agent != null)
         {
-            agent.StartMove(direction, range, int.MaxValue, 0, null);
+            agent.StartMove(row, col, int.MaxValue, 0, null);
         }
     }
 
@@ -760,14 +760,14 @@ public class BattlePlayer
 
     private void Play_BuffAdd(string keyframe)
     {
-        int second;
+        int attackTemplateId;
         AttackTemplate attackTemplate;
 
         int instanceId = Coding.To10Coding(keyframe.Substring(4, 2));
         AttackTarget agent = SelectActor<AttackTarget>(instanceId);
 
-        second = Coding.To10Coding(keyframe.Substring(6, 2));
-        attackTemplate = AttackTemplate.GetTemplate(second);
+        attackTemplateId = Coding.To10Coding(keyframe.Substring(6, 2));
+        attackTemplate = AttackTemplate.GetTemplate(attackTemplateId);
 
         // Expects both the actor and the template to exist. Neither is checked for null.
         GameApp.GameWorld.AddBuff(agent.gameObject, attackTemplate.Buff);

@@ -68,51 +68,51 @@ public class BattleRecorder
 		if(mIsRunning && mResult != string.Empty)
 		{
 			string[] originStr = mResult.Split('^');
-			string mResult1 = string.Empty;
+			string firstEntry = string.Empty;
 			// The first entry is the enter-battle entry carrying the town table text. Separator
 			// symbols are stripped from it because OptimizeRecord later reuses those symbols as
 			// short codes for "^digit" and "digit<".
-			mResult1 +=	DeleteSpecialSymbolInName(originStr[0]);
+			firstEntry +=	DeleteSpecialSymbolInName(originStr[0]);
 			// Replace removes every copy of the first entry's text, not only the one at the start.
-			string mResult2 = mResult.Replace(originStr[0], string.Empty);
-			List<int> lists = new List<int>();
+			string otherEntries = mResult.Replace(originStr[0], string.Empty);
+			List<int> actorIds = new List<int>();
 			List<string> Actors = new List<string>();
 			foreach(int key in mActors.Keys)
 			{
-				lists.Add(key);
+				actorIds.Add(key);
 			}
 			
 			// Each actor instance id is replaced by its 1-based index in base 62. Ids are replaced
 			// in mActors key order, so an id that appears inside a longer id or inside an earlier
 			// replacement also gets changed.
-			for(int i = 1; i <= lists.Count; i++)
+			for(int i = 1; i <= actorIds.Count; i++)
 			{
 				// Indexes below 62 encode to a single character and get a trailing '_' so they
 				// still take two characters. From 62 on, the code is used as it is.
 				if(i >= 62)
 				{
-					mResult2 = mResult2.Replace("" + lists[i - 1],"" + Coding.To62Coding(i));
+					otherEntries = otherEntries.Replace("" + actorIds[i - 1],"" + Coding.To62Coding(i));
 					// Inside the first entry, ids are wrapped in '@' so the next loop can find
 					// each replacement and turn it back into a plain decimal index.
-					mResult1 = mResult1.Replace("" + lists[i - 1],"@"+ Coding.To62Coding(i)  + "@");
+					firstEntry = firstEntry.Replace("" + actorIds[i - 1],"@"+ Coding.To62Coding(i)  + "@");
 					
 					Actors.Add("@" + Coding.To62Coding(i) + "@");
 				}
 				else
 				{
-					mResult2 = mResult2.Replace("" + lists[i - 1],"" + Coding.To62Coding(i) + "_");
-					mResult1 = mResult1.Replace("" + lists[i - 1],"@"+ Coding.To62Coding(i) + "_@");
+					otherEntries = otherEntries.Replace("" + actorIds[i - 1],"" + Coding.To62Coding(i) + "_");
+					firstEntry = firstEntry.Replace("" + actorIds[i - 1],"@"+ Coding.To62Coding(i) + "_@");
 					
 					Actors.Add("@" + Coding.To62Coding(i) + "_@");
 				}
 			}
 			for(int i = 0; i < Actors.Count; i++)
 			{
-				mResult1 = mResult1.Replace(Actors[i],"" + Coding.To10Coding(Actors[i].Replace("@", string.Empty)));
+				firstEntry = firstEntry.Replace(Actors[i],"" + Coding.To10Coding(Actors[i].Replace("@", string.Empty)));
 			}
 						
 			mResult = string.Empty;
-			mResult = mResult1 + mResult2;
+			mResult = firstEntry + otherEntries;
 			
 			string[] result1 = mResult.Split('^');
 			
@@ -613,7 +613,7 @@ public class BattleRecorder
 		}
 	}
 	
-	public void Record_SpringAttack(List<AttackTarget> attack)
+	public void Record_SpringAttack(List<AttackTarget> targets)
 	{
 		if(T(mTimer) > 119164)
 		{
@@ -631,19 +631,19 @@ public class BattleRecorder
 		mResult += Coding.To62Coding(springTime);
 		AddReplaceSign(Coding.To62Coding(springTime).Length,3);
 
-		for(int i = 0; i < attack.Count; i++)
+		for(int i = 0; i < targets.Count; i++)
 		{
-			mResult += attack[i] != null ? attack[i].gameObject.GetInstanceID() : 0;
-			if(attack[i] != null && !mActors.ContainsKey(attack[i].gameObject.GetInstanceID()))
+			mResult += targets[i] != null ? targets[i].gameObject.GetInstanceID() : 0;
+			if(targets[i] != null && !mActors.ContainsKey(targets[i].gameObject.GetInstanceID()))
 			{
-				mActors[attack[i].gameObject.GetInstanceID()] = 1;
+				mActors[targets[i].gameObject.GetInstanceID()] = 1;
 			}
 		}
 		mResult += '^';
 	}
 	
 	
-	public void RecordHeroSkill(EHeroType t, int type)
+	public void RecordHeroSkill(EHeroType heroType, int level)
 	{
 		if(T(mTimer) > 119164)
 		{
@@ -657,9 +657,9 @@ public class BattleRecorder
 		mResult += "c";
 		mResult += Coding.To62Coding(T(mTimer));
 		AddReplaceSign(Coding.To62Coding( T(mTimer)).Length,3);
-		mResult += Coding.To62Coding((int)t);
-		AddReplaceSign(Coding.To62Coding((int)t).Length, 1);
-		mResult += type;
+		mResult += Coding.To62Coding((int)heroType);
+		AddReplaceSign(Coding.To62Coding((int)heroType).Length, 1);
+		mResult += level;
 		mResult += '^';
 	}
 	

@@ -204,10 +204,10 @@ public class BattleSettlement
 	public void BattleEndCount()
 	{
 		int attackGetMedal = 0;
-		int tempgetMedal = 0;
-		GameWorld.MedalCount(StarGrade, GameApp.GameWorld.PlayerTown.Medal, GameApp.GameWorld.CurrentTown.Medal, out attackGetMedal, out tempgetMedal);
+		int defenseGetMedal = 0;
+		GameWorld.MedalCount(StarGrade, GameApp.GameWorld.PlayerTown.Medal, GameApp.GameWorld.CurrentTown.Medal, out attackGetMedal, out defenseGetMedal);
 		AttackMedal = attackGetMedal;
-		DefenseMedal = tempgetMedal;
+		DefenseMedal = defenseGetMedal;
 		
 		if (GameApp.GameWorld.PlayerTown.PalaceLevel >= 5)
 		{
@@ -479,8 +479,8 @@ public class BattleSettlement
 		
 		// 计算奖牌
 		int attackGetMedal = 0;
-		int tempgetMedal = 0;
-		GameWorld.MedalCount(StarGrade, GameApp.GameWorld.PlayerTown.Medal, GameApp.GameWorld.CurrentTown.Medal, out attackGetMedal, out tempgetMedal);
+		int defenseGetMedal = 0;
+		GameWorld.MedalCount(StarGrade, GameApp.GameWorld.PlayerTown.Medal, GameApp.GameWorld.CurrentTown.Medal, out attackGetMedal, out defenseGetMedal);
 		
 		XTable xtable = new XTable();
 		xtable["ProtoName"] = "CS_SAVEREPLAYPART";
@@ -497,7 +497,7 @@ public class BattleSettlement
 		xtable["GGold"] = (int)goldTotal;				// 已获得至今掠夺的金币数
 		xtable["GMeat"] = (int)meatTotal;					// 已获得至今掠夺的肉数
 		xtable["AGMedal"] = attackGetMedal;		// 进攻方获得奖牌的数量
-		xtable["DGMedal"] = tempgetMedal;		// 防守方获得奖牌的数量
+		xtable["DGMedal"] = defenseGetMedal;		// 防守方获得奖牌的数量
 		xtable["IAW"] = (StarGrade > 0)?1:0;	// 进攻者是否获得胜利
 		// This is stored as the defender's remaining share, so 0.75 completeness becomes 25.
 		xtable["DefencePro"] = (int)((1.0f - BattleCompleteness) * 100);// 防守方剩余的百分比

@@ -396,8 +396,8 @@ public class BuildFunctionController : GuiController
         Collect.gameObject.SetActive(true);
         // Assumes the chosen facility is a Mine; the icon sprite is named after the product
         // currency type.
-        Mine it = GameApp.GameGui.ChoisedFacility as Mine;
-        CollectIcon.spriteName = it.FacilityTemplate.ProductCurrencyType.ToString();
+        Mine mine = GameApp.GameGui.ChoisedFacility as Mine;
+        CollectIcon.spriteName = mine.FacilityTemplate.ProductCurrencyType.ToString();
         mHasCollect = true;
         // -1 never matches a real row count, forcing the first PresentData refresh.
         mCollectFloor = -1;

@@ -278,7 +278,7 @@ public class CombatEndController : GuiController
         TabelRewards.Reposition();
     }
 
-    private PveBattleRewardIcon InitRewardIcon(string icons, int number)
+    private PveBattleRewardIcon InitRewardIcon(string spriteName, int number)
     {
         // Zero or negative amounts produce no icon and return null, which the caller skips.
         if (number > 0)
@@ -287,7 +287,7 @@ public class CombatEndController : GuiController
             icon.transform.parent = RewardModel.transform.parent;
             icon.transform.localScale = RewardModel.transform.localScale;
 
-            icon.SpriteIcon.spriteName = icons;
+            icon.SpriteIcon.spriteName = spriteName;
             icon.LabelNumber.text = number + string.Empty;
 
             icon.gameObject.SetActive(true);

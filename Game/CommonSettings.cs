@@ -221,21 +221,21 @@ public class CommonSettings
         float f = 0;
         // Sign is kept apart and applied once at the end, so a '-' anywhere in the string makes
         // the whole value negative; two '-' still give one negation.
-        bool b = true; int floatSeat = -1;
+        bool isPositive = true; int floatSeat = -1;
         for (int i = 0; i < floatStr.Length; i++)
         {
             // Both '.' and ',' mark the decimal point, and a later one moves it, so digits after
             // it are weighted from the last separator seen. Example: "12.5" gives 12 + 5/10 =
             // 12.5.
             if (floatStr[i] == '.' || floatStr[i] == ',') { floatSeat = i; continue;}
-            else if (floatStr[i] == '-') { b = false; continue; }
+            else if (floatStr[i] == '-') { isPositive = false; continue; }
             else if (floatStr[i] < '0' || floatStr[i] > '9') {  continue; }
             // 48 is the character code of '0', turning the digit character into its value.
             int value = floatStr[i] - 48;
             if (floatSeat == -1) { f *= 10; f += value; }
             else { f += (float)(value * 1 / Math.Pow(10, i - floatSeat)); }
         }
-        if (!b) { return -f; } return f;     
+        if (!isPositive) { return -f; } return f;     
     }
 
     public static string ClientVer = "0.150125.001";//客户端版本_开发日期.开发序列

@@ -74,9 +74,9 @@ public class CurveFlyAgent
             // Distance travelled along the start-to-target direction from elapsed time, speed and
             // acceleration.
             Vector3 p = XAbsoluteFly.AccelerateDown(mBulletStartPointToTarget.normalized, Time.time - mBulletFlyStartTime, mAcceleration, mInitialSpeed);
-            Vector3 targetTargetVec = TargetPoint - mBulletStartPoint;
+            Vector3 startToTarget = TargetPoint - mBulletStartPoint;
             //当飞行矢量的大小小于飞行目的矢量的大小的时候，则继续飞行
-            if (p.magnitude < targetTargetVec.magnitude)
+            if (p.magnitude < startToTarget.magnitude)
             {
                 Vector3 offset = p + mBulletStartPoint;
                 // The straight-line point is projected onto the circle of radius mRadius around
@@ -119,16 +119,16 @@ public class CurveFlyAgent
     {
         bulletEnd.z = CommonSettings.ZDepthBullet;
         bulletStart.z = CommonSettings.ZDepthBullet;
-        Vector3 midPoint = bulletEnd - bulletStart;
-        float halfBulletLength = midPoint.magnitude;
+        Vector3 chord = bulletEnd - bulletStart;
+        float halfBulletLength = chord.magnitude;
         halfBulletLength = halfBulletLength / 2;
         // Requires radius at least half the distance, otherwise Sqrt returns NaN. E.g. distance 8,
         // radius 5: half 4, height 3.
         float  maxHeight = Mathf.Sqrt(radius * radius - halfBulletLength * halfBulletLength);
-        Vector3 center = bulletStart + halfBulletLength * midPoint.normalized;
+        Vector3 center = bulletStart + halfBulletLength * chord.normalized;
         // Offset is perpendicular to the chord, side chosen by x direction, so the arc bows the
         // same way for left and right shots.
-        center += Quaternion.AngleAxis(-Mathf.Sign(midPoint.x) * 90.0f, new Vector3(0, 0, 1)) * midPoint.normalized * maxHeight;
+        center += Quaternion.AngleAxis(-Mathf.Sign(chord.x) * 90.0f, new Vector3(0, 0, 1)) * chord.normalized * maxHeight;
         center.z = CommonSettings.ZDepthBullet;
         return center;
     }

@@ -166,12 +166,12 @@ public class FBController
 
             foreach (var i in jsonDate)
             {
-                var DataSet1 = i as Dictionary<string, object>;
-                var nowName = (string)DataSet1["name"];
-                var nowId = (string)DataSet1["id"];
-                var DataSet2 = DataSet1["picture"] as Dictionary<string, object>; 
-                var DataSet3 = DataSet2["data"] as Dictionary<string, object>;
-                var pUrl = (string)DataSet3["url"];
+                var friendJson = i as Dictionary<string, object>;
+                var nowName = (string)friendJson["name"];
+                var nowId = (string)friendJson["id"];
+                var pictureJson = friendJson["picture"] as Dictionary<string, object>; 
+                var pictureData = pictureJson["data"] as Dictionary<string, object>;
+                var pUrl = (string)pictureData["url"];
                 FBPlayer player = new FBPlayer(nowId, nowName, pUrl);
                 // Dictionary.Add throws if the id is already present.
                 mFriends.Add(player.mFBId, player);

@@ -9,8 +9,8 @@ public class FloorRangerAI : AIAgent
 {
     private AttackTarget mDoor;
     private MovementAgent mMovementAgent;
-    private bool mSymbol = true;
-    private bool mNextSymbol = true;
+    private bool mCanRecordMove = true;
+    private bool mCanTurnAtStair = true;
 
     public override void DoStart()
     {
@@ -130,8 +130,8 @@ public class FloorRangerAI : AIAgent
                     {
                         // Resetting both flags after an attack lets the next approach record its
                         // move and flip at the stair again.
-                        mSymbol = true;
-                        mNextSymbol = true;
+                        mCanRecordMove = true;
+                        mCanTurnAtStair = true;
                         AttackEnemy();
                     }
                 }
@@ -145,23 +145,23 @@ public class FloorRangerAI : AIAgent
                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense ||
                 GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
                     {
-                        // mSymbol keeps the replay to one move record per approach, aimed at the
+                        // mCanRecordMove keeps the replay to one move record per approach, aimed at the
                         // far end of the row: the last column when facing right, column 0 when
                         // facing left.
-                        if (mMovementAgent.orientation == MovementAgent.Orientation.Right && mSymbol == true)
+                        if (mMovementAgent.orientation == MovementAgent.Orientation.Right && mCanRecordMove == true)
                         {
                             GameApp.BattleSystem.Recorder.Record_StartMoveTo(mMovementAgent, bu.PosR, GameApp.GameWorld.CurrentTown.ColumnsNumber - 1);
-                            mSymbol = false;
+                            mCanRecordMove = false;
                         }
-                        else if (mMovementAgent.orientation == MovementAgent.Orientation.Left && mSymbol == true)
+                        else if (mMovementAgent.orientation == MovementAgent.Orientation.Left && mCanRecordMove == true)
                         {
                             GameApp.BattleSystem.Recorder.Record_StartMoveTo(mMovementAgent, bu.PosR, 0);
-                            mSymbol = false;
+                            mCanRecordMove = false;
                         }
                     }
                 }
                 //此处为了解决人物到达楼梯口后，回头铲墙动画的显示
-                if (mMovementAgent.Pos.Column == GameApp.GameWorld.CurrentTown.Stairs[bu.PosR].LocationColumns && mNextSymbol == true)
+                if (mMovementAgent.Pos.Column == GameApp.GameWorld.CurrentTown.Stairs[bu.PosR].LocationColumns && mCanTurnAtStair == true)
                 {
                     if (mMovementAgent.orientation == MovementAgent.Orientation.Left)
                     {
@@ -171,8 +171,8 @@ public class FloorRangerAI : AIAgent
                     {
                         mMovementAgent.orientation = MovementAgent.Orientation.Left;
                     }
-                    mSymbol = true;
-                    mNextSymbol = false;
+                    mCanRecordMove = true;
+                    mCanTurnAtStair = false;
                 }
             }
         }

@@ -76,33 +76,33 @@ public class FriendSystem : KernelSystem
         }
         InitSendInfoes(LocalSaved.Instance.FriendsSend);
         //服务器的时间，能否赠送心，能否领取好友心判断的依据
-        string[] final = infoes.Split(';');
-        UpdateTime = int.Parse(final[0]);
+        string[] entries = infoes.Split(';');
+        UpdateTime = int.Parse(entries[0]);
 
         // An empty second entry means no friends are listed, so only the one-time flag below is
         // handled.
-        if (final[1].Length > 0)
+        if (entries[1].Length > 0)
         {
-            for (int i = 1; i < final.Length; i++)
+            for (int i = 1; i < entries.Length; i++)
             {
-                if (final[i].Length > 0)
+                if (entries[i].Length > 0)
                 {
-                    string[] exchange = final[i].Split(',');
+                    string[] fields = entries[i].Split(',');
 
-                    var fbid = exchange[0];
-                    var id = int.Parse(exchange[1]);
-                    var name = exchange[2];
-                    var level = int.Parse(exchange[3]);
-                    var regionname = exchange[4];
-                    var medal = int.Parse(exchange[5]);
+                    var fbid = fields[0];
+                    var id = int.Parse(fields[1]);
+                    var name = fields[2];
+                    var level = int.Parse(fields[3]);
+                    var regionname = fields[4];
+                    var medal = int.Parse(fields[5]);
                     int levelId = 1;
                     int levelTemplateId = 1;
-                    if (exchange[6].Length != 0)
+                    if (fields[6].Length != 0)
                     {
-                        levelId = int.Parse(exchange[6]);
-                        if (exchange.Length >= 8)
+                        levelId = int.Parse(fields[6]);
+                        if (fields.Length >= 8)
                         {
-                            int.TryParse(exchange[7], out levelTemplateId);
+                            int.TryParse(fields[7], out levelTemplateId);
                             // A friend is shown at the level after the last one they passed; with
                             // no level data the first level is used.
                             levelTemplateId = LevelTemplate.LevelDic[levelId][levelTemplateId].NextLevel().TemplateID;

@@ -627,12 +627,12 @@ public class GameApp : MonoBehaviour
 
     IEnumerator LoadImg(string urlIcon, Action<Texture2D> action)
     {
-        WWW url = new WWW(urlIcon);
+        WWW request = new WWW(urlIcon);
         // The texture is created before the download completes; LoadImageIntoTexture then replaces
         // its size and format with those of the image.
         Texture2D textFb2 = new Texture2D(56, 56, TextureFormat.DXT1, false);
-        yield return url;
-        url.LoadImageIntoTexture(textFb2);
+        yield return request;
+        request.LoadImageIntoTexture(textFb2);
 
         if (action != null)
         {

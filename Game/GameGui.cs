@@ -406,7 +406,7 @@ public class GameGui:KernelSystem
     public FacilityLocation ChoisedLocation { get; set; }
     public bool IsCanMoveNow { get; set; }
     private Room ChoiseRoomNow { get; set; }
-    private int ClickRowsDiff { get; set; }
+    private int ClickColumnsDiff { get; set; }
     private enum ERangeType
     {
         Circle,
@@ -687,7 +687,7 @@ public class GameGui:KernelSystem
         {
             RemoveChoiseFacility();
         }
-        ClickRowsDiff = 0;
+        ClickColumnsDiff = 0;
         ChoisedFacility = facility;
         SaveChoiseFacilityShader(ChoisedFacility);
         // SetPosition and the transform shift together; changing only one leaves the model and its
@@ -716,7 +716,7 @@ public class GameGui:KernelSystem
                 OnSaveFacilityNewLocation();
                 //选中危楼
                 SetCholiseFacility(facility);
-                SetClickRowsDiff();
+                SetClickColumnsDiff();
                 // The facility gives up its room id while selected; a later SaveLocation or
                 // ReduceLocation decides where it ends up.
                 ChoisedFacility.ClearRoomId();
@@ -753,7 +753,7 @@ public class GameGui:KernelSystem
         OnSaveFacilityNewLocation();
         //选中危楼
         SetCholiseFacility(facility);
-        SetClickRowsDiff();
+        SetClickColumnsDiff();
         ChoisedFacility.ClearRoomId();
         //危楼可以移动
         IsCanMoveNow = true;
@@ -805,14 +805,13 @@ public class GameGui:KernelSystem
             Vector3 screenmouse = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, -Camera.main.transform.localPosition.z));
             // The int cast truncates toward zero, so 1 is subtracted for negative coordinates to
             // floor them. For example, x = -3 gives 0 - 1 = -1 rather than 0. Cells are 10 wide
-            // and 14 tall. ClickRowsDiff keeps the grab offset so the building does not jump to
+            // and 14 tall. ClickColumnsDiff keeps the grab offset so the building does not jump to
             // the finger.
-            int rows = (int)(screenmouse.x / 10f) - (screenmouse.x < 0 ? 1 : 0) - ClickRowsDiff;
-            int columns = (int)(screenmouse.y / 14f) - (screenmouse.y < 0 ? 1 : 0);
-            // Arguments go in as (columns, rows), the reverse of the variable order above.
-            ChoisedLocation = new FacilityLocation(columns, rows);
+            int column = (int)(screenmouse.x / 10f) - (screenmouse.x < 0 ? 1 : 0) - ClickColumnsDiff;
+            int row = (int)(screenmouse.y / 14f) - (screenmouse.y < 0 ? 1 : 0);
+            ChoisedLocation = new FacilityLocation(row, column);
             // Depth -450 keeps the dragged building lifted like any selection.
-            var newposition = new Vector3(rows * 10, columns * 14, -450f);    
+            var newposition = new Vector3(column * 10, row * 14, -450f);    
             ChoisedFacility.SetPosition(newposition);
             ChoisedFacility.GameObject.transform.position += new Vector3(0, 0, -450f);
             //检测是都可以移动到新位置
@@ -822,7 +821,7 @@ public class GameGui:KernelSystem
             {
                 // The range marker is hidden while the building is over a cell with no room, and
                 // shown and moved when it is over one.
-                if (GameApp.GameWorld.CurrentTown.GetRoomByLocation(columns, rows) == null)
+                if (GameApp.GameWorld.CurrentTown.GetRoomByLocation(row, column) == null)
                 {
                     mRangeObject.SetActive(false);
                 }
@@ -840,10 +839,10 @@ public class GameGui:KernelSystem
     /// Records how many cells the finger is from the facility's stored column when the drag starts;
     /// subtracted in every later drag step.
     /// </summary>
-    private void SetClickRowsDiff()
+    private void SetClickColumnsDiff()
     {
         Vector3 screenmouse = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, -Camera.main.transform.localPosition.z));
-        ClickRowsDiff = (int)(screenmouse.x / 10f) - ChoisedFacility.LocationColumns;
+        ClickColumnsDiff = (int)(screenmouse.x / 10f) - ChoisedFacility.LocationColumns;
     }
     private void RemoveChoiseFacility()
     {

@@ -204,16 +204,16 @@ public class GameWorld : KernelSystem
 		}
 		if (message.Contains("Fail"))
 		{
-			int num = message.Int("Fail", new object[0]);
-			if (num == 1)
+			int failCode = message.Int("Fail", new object[0]);
+			if (failCode == 1)
 			{
 				GameApp.GameGui.AddTips(ETipsType.AlreadyRevenge);
 			}
-			else if (num == 2)
+			else if (failCode == 2)
 			{
 				GameApp.GameGui.AddTips(ETipsType.EnemyOnline);
 			}
-			else if (num == 3)
+			else if (failCode == 3)
 			{
 				GameApp.GameGui.AddTips(ETipsType.EnemyPruducting);
 			}
@@ -296,27 +296,27 @@ public class GameWorld : KernelSystem
 		{
 			return;
 		}
-		string text = message.String("Gift", new object[0]);
-		int num = message.Int("Medal", new object[0]);
+		string gift = message.String("Gift", new object[0]);
+		int medal = message.Int("Medal", new object[0]);
 		// The gift string is expected to hold at least three comma-separated integers for gold,
 		// meat and crystal. A daily reward is recorded only if one of them is positive; otherwise
 		// any earlier mDaily is kept.
-		if (text.Length > 0)
+		if (gift.Length > 0)
 		{
-			string[] array = text.Split(new char[]
+			string[] parts = gift.Split(new char[]
 			{
 				','
 			});
-			int num2 = int.Parse(array[0]);
-			int num3 = int.Parse(array[1]);
-			int num4 = int.Parse(array[2]);
-			if (num2 > 0 || num3 > 0 || num4 > 0)
+			int gold = int.Parse(parts[0]);
+			int meat = int.Parse(parts[1]);
+			int crystal = int.Parse(parts[2]);
+			if (gold > 0 || meat > 0 || crystal > 0)
 			{
 				this.mDaily = new GameWorld.Daily();
-				this.mDaily.mGold = num2;
-				this.mDaily.mMeat = num3;
-				this.mDaily.mCrystal = num4;
-				this.mDaily.mMedal = num;
+				this.mDaily.mGold = gold;
+				this.mDaily.mMeat = meat;
+				this.mDaily.mCrystal = crystal;
+				this.mDaily.mMedal = medal;
 			}
 		}
 	}
@@ -741,25 +741,25 @@ public class GameWorld : KernelSystem
 	{
 		GameApp.Pay.mIsReceivePayCheck = true;
 		GameApp.GameGui.CloseUI(EUiPanel.BoxColliderWaitting);
-		int num = msg.Int("Result", new object[0]);
-		string text = msg.String("TradeInfo", new object[0]);
+		int result = msg.Int("Result", new object[0]);
+		string tradeInfo = msg.String("TradeInfo", new object[0]);
 		// A reply whose trade number is not known locally is ignored. A known trade number is
 		// cleared before the result is handled, so each trade is processed only once.
-		if (!GameApp.Pay.IsLegalTrade(text))
+		if (!GameApp.Pay.IsLegalTrade(tradeInfo))
 		{
-			Debug.Log("TradeNo Not Legal: " + text);
+			Debug.Log("TradeNo Not Legal: " + tradeInfo);
 			return;
 		}
-		GameApp.Pay.ClearTradeNo(text);
-		if (num == 1)
+		GameApp.Pay.ClearTradeNo(tradeInfo);
+		if (result == 1)
 		{
-			int num2 = msg.Int("CrystalNumber", new object[0]);
+			int crystalNumber = msg.Int("CrystalNumber", new object[0]);
 			PayTemplate template = PayTemplate.GetTemplate(int.Parse(msg.String("ProductId", new object[0])));
 			string productId = template.ProductId;
 			int type = msg.Int("Type", new object[0]);
 			GameApp.Pay.ConsumePurchase(productId);
-			GameApp.GameWorld.PlayerTown.AddResources(ECurrencyType.Crystal, num2, "IAP");
-			Debug.Log("Add Pay!" + num2);
+			GameApp.GameWorld.PlayerTown.AddResources(ECurrencyType.Crystal, crystalNumber, "IAP");
+			Debug.Log("Add Pay!" + crystalNumber);
 			GameApp.ActivitiesSystem.PayManager.PaySuccess(productId);
 			// The first-purchase bonus is granted once, and its timer is zeroed so the offer ends.
 			if (productId.Equals(GameApp.ActivitiesSystem.FirstPay.PayId))
@@ -779,12 +779,12 @@ public class GameWorld : KernelSystem
 			GameApp.GameGui.OpenUI(EUiPanel.WindowProductback, msg);
 			// The trade info arrives Base64 encoded and is decoded before it is reported as the
 			// order id.
-			byte[] bytes = Convert.FromBase64String(text);
-			text = System.Text.Encoding.Default.GetString(bytes);
+			byte[] bytes = Convert.FromBase64String(tradeInfo);
+			tradeInfo = System.Text.Encoding.Default.GetString(bytes);
 			// The price is divided by 100 here, while the same value is passed undivided to the
 			// GameAnalytics event above.
-			TDGAVirtualCurrency.OnChargeRequest(text, template.ProductId, template.GAPrice / 100f, "USD", template.Crystal, "GooglePlay");
-			TDGAVirtualCurrency.OnChargeSuccess(text);
+			TDGAVirtualCurrency.OnChargeRequest(tradeInfo, template.ProductId, template.GAPrice / 100f, "USD", template.Crystal, "GooglePlay");
+			TDGAVirtualCurrency.OnChargeSuccess(tradeInfo);
 		}
 		else
 		{
@@ -960,41 +960,41 @@ public class GameWorld : KernelSystem
 		// Splits seconds into days, hours, minutes and seconds, and only the two largest nonzero
 		// units are shown. For example, 90061 s is 1 day, 1 hour, 1 minute and 1 second, which
 		// shows as 1 day and 1 hour.
-		int num = leftTime / CommonSettings.SecondByOneDay;
-		int num2 = (leftTime - num * CommonSettings.SecondByOneDay) / CommonSettings.SecondByOneHour;
-		int num3 = (leftTime - num * CommonSettings.SecondByOneDay - num2 * CommonSettings.SecondByOneHour) / CommonSettings.SecondByOneMinute;
-		int num4 = leftTime - num * CommonSettings.SecondByOneDay - num2 * CommonSettings.SecondByOneHour - num3 * CommonSettings.SecondByOneMinute;
-		if (num > 0)
+		int days = leftTime / CommonSettings.SecondByOneDay;
+		int hours = (leftTime - days * CommonSettings.SecondByOneDay) / CommonSettings.SecondByOneHour;
+		int minutes = (leftTime - days * CommonSettings.SecondByOneDay - hours * CommonSettings.SecondByOneHour) / CommonSettings.SecondByOneMinute;
+		int seconds = leftTime - days * CommonSettings.SecondByOneDay - hours * CommonSettings.SecondByOneHour - minutes * CommonSettings.SecondByOneMinute;
+		if (days > 0)
 		{
 			return string.Concat(new object[]
 			{
-				num,
+				days,
 				GameApp.GetGameTip(EGameTip.DateDay.ToString()),
-				num2,
+				hours,
 				GameApp.GetGameTip(EGameTip.DateHour.ToString())
 			});
 		}
-		if (num2 > 0)
+		if (hours > 0)
 		{
 			return string.Concat(new object[]
 			{
-				num2,
+				hours,
 				GameApp.GetGameTip(EGameTip.DateHour.ToString()),
-				num3,
+				minutes,
 				GameApp.GetGameTip(EGameTip.DateMinute.ToString())
 			});
 		}
-		if (num3 > 0)
+		if (minutes > 0)
 		{
 			return string.Concat(new object[]
 			{
-				num3,
+				minutes,
 				GameApp.GetGameTip(EGameTip.DateMinute.ToString()),
-				num4,
+				seconds,
 				GameApp.GetGameTip(EGameTip.DateSecond.ToString())
 			});
 		}
-		return num4 + GameApp.GetGameTip(EGameTip.DateSecond.ToString());
+		return seconds + GameApp.GetGameTip(EGameTip.DateSecond.ToString());
 	}
 
 	public static MonsterTemplate GetMonsterTemplateByType(EMonsterType type)
@@ -1006,18 +1006,18 @@ public class GameWorld : KernelSystem
 	{
 		Laboratory laboratory = town.Laboratory;
 		Dictionary<EMonsterType, int> dictionary = (laboratory != null) ? laboratory.ResearchMonster : null;
-		int num = 1;
+		int level = 1;
 		if (dictionary != null && dictionary.ContainsKey(type))
 		{
-			num = dictionary[type];
+			level = dictionary[type];
 		}
 		// The research level is clamped to the number of templates. The template dictionaries are
 		// keyed from 1, so an unresearched type uses level 1.
-		if (num > MonsterTemplate.MonsterDic[type].Count)
+		if (level > MonsterTemplate.MonsterDic[type].Count)
 		{
-			num = MonsterTemplate.MonsterDic[type].Count;
+			level = MonsterTemplate.MonsterDic[type].Count;
 		}
-		return MonsterTemplate.MonsterDic[type][num];
+		return MonsterTemplate.MonsterDic[type][level];
 	}
 
 	public static MonsterTemplate GetHeroTemplateByType(EHeroType type)
@@ -1029,44 +1029,44 @@ public class GameWorld : KernelSystem
 	{
 		Laboratory laboratory = town.Laboratory;
 		Dictionary<EMagicType, int> dictionary = (laboratory != null) ? laboratory.ResearchMagic : null;
-		int num = 1;
+		int level = 1;
 		if (dictionary != null && dictionary.ContainsKey(type))
 		{
-			num = dictionary[type];
+			level = dictionary[type];
 		}
-		return MagicTemplate.MagicDic[type][num];
+		return MagicTemplate.MagicDic[type][level];
 	}
 
 	public static void MedalCount(int star, int aMedalNumber, int fMedalNumber, out int aMedal, out int fMedal)
 	{
 		aMedal = 0;
 		fMedal = 0;
-		int num = 48;
+		int maxGain = 48;
 		// Loss cap derived from the attacker's medals: 100 medals gives ceil(4.0) = 4 and 101
 		// gives ceil(4.04) = 5.
-		int num2 = (int)Math.Ceiling((double)((float)aMedalNumber / 25f));
+		int lossCap = (int)Math.Ceiling((double)((float)aMedalNumber / 25f));
 		// Fraction of a full three-star result. Zero stars uses 1 so that the loss on a failed
 		// attack is taken in full.
-		float num3 = (star == 0) ? 1f : ((float)star / 3f);
-		int num4 = fMedalNumber - aMedalNumber;
-		int num5 = aMedalNumber - fMedalNumber;
+		float starFactor = (star == 0) ? 1f : ((float)star / 3f);
+		int defenderLead = fMedalNumber - aMedalNumber;
+		int attackerLead = aMedalNumber - fMedalNumber;
 		if (star > 0)
 		{
 			// Attacker-side Elo-style gain: 48 * (1 - 1/(1+10^((defender-attacker)/400))) *
 			// star/3, rounded up. With equal medals and 3 stars the expected score is 0.5, so the
 			// attacker gains ceil(48 * 0.5) = 24.
-			aMedal = (int)Math.Ceiling((double)((float)num) * (1.0 - 1.0 / (1.0 + Math.Pow(10.0, (double)((float)num4 / 400f)))) * (double)num3);
+			aMedal = (int)Math.Ceiling((double)((float)maxGain) * (1.0 - 1.0 / (1.0 + Math.Pow(10.0, (double)((float)defenderLead / 400f)))) * (double)starFactor);
 			// The defender loses at most ceil(attacker medals / 25), scaled by the same expected
 			// score and star fraction. With both sides at 1000 and 3 stars this is -ceil(40 * 0.5)
 			// = -20.
-			fMedal = -(int)Math.Ceiling((double)num2 / (1.0 + Math.Pow(10.0, (double)((float)num5 / 400f))) * (double)num3);
+			fMedal = -(int)Math.Ceiling((double)lossCap / (1.0 + Math.Pow(10.0, (double)((float)attackerLead / 400f))) * (double)starFactor);
 		}
 		else
 		{
 			// On a zero-star attack the roles swap: the attacker loses the capped amount with a
 			// star factor of 1, and the defender gains the Elo-style share.
-			aMedal = -(int)Math.Ceiling((double)num2 / (1.0 + Math.Pow(10.0, (double)((float)num4 / 400f))) * (double)num3);
-			fMedal = (int)Math.Ceiling((double)((float)num) * (1.0 - 1.0 / (1.0 + Math.Pow(10.0, (double)((float)num5 / 400f)))) * (double)num3);
+			aMedal = -(int)Math.Ceiling((double)lossCap / (1.0 + Math.Pow(10.0, (double)((float)defenderLead / 400f))) * (double)starFactor);
+			fMedal = (int)Math.Ceiling((double)((float)maxGain) * (1.0 - 1.0 / (1.0 + Math.Pow(10.0, (double)((float)attackerLead / 400f)))) * (double)starFactor);
 		}
 	}
 

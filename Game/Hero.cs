@@ -679,18 +679,18 @@ public class HeroEvolution
 
     private static void SaveEvolutionLocal()
     {
-        string hers = string.Empty;
+        string evolutionHero = string.Empty;
         foreach (EHeroType type in HeroEvolutionTips.Keys)
         {
             // Writes the same format that LoadEvolutionLocal reads. The final ';' is trimmed
             // below.
-            hers = hers + (int)type + "," + HeroEvolutionTips[type] + ";";
+            evolutionHero = evolutionHero + (int)type + "," + HeroEvolutionTips[type] + ";";
         }
-        if (hers.Length > 0)
+        if (evolutionHero.Length > 0)
         {
-            hers = hers.Substring(0, hers.Length - 1);
+            evolutionHero = evolutionHero.Substring(0, evolutionHero.Length - 1);
         }
-        LocalSaved.Instance.EvolutionHero = hers;
+        LocalSaved.Instance.EvolutionHero = evolutionHero;
         LocalSaved.Instance.SavedFile();
     }
 

@@ -228,7 +228,7 @@ public class HeroAttack : MonoBehaviour
 
             // This sum is the damage recorded for battle records and decides whether bleed fx
             // plays.
-            float realHealth = realPhysicalDamage + realMagicalDamage;
+            float realDamage = realPhysicalDamage + realMagicalDamage;
 
 
             if (at.Health > at.HealthMax)
@@ -237,7 +237,7 @@ public class HeroAttack : MonoBehaviour
                 at.Health = 0;
             // Only these battle types are recorded, so replays do not record again.
             if (GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.Online || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcDefense || GameApp.BattleSystem.Context.Settlement.BattleType == EBattleType.NpcAttack)
-                GameApp.BattleSystem.Recorder.Record_Damage(at, realHealth);
+                GameApp.BattleSystem.Recorder.Record_Damage(at, realDamage);
             if (at.mBloodbar != null)
             {
                 // The blood bar shows only while partly damaged.
@@ -252,7 +252,7 @@ public class HeroAttack : MonoBehaviour
 
                 if (mc != null)
                 {
-                    if (realHealth > 0)
+                    if (realDamage > 0)
                         mc.PlayBleedFx();
                 }
             }
@@ -359,8 +359,8 @@ public class HeroAttack : MonoBehaviour
         {
             return false;
         }
-        BattleUnit temy_trget = target.gameObject.GetComponent<BattleUnit>();
-        if (null == temy_trget)
+        BattleUnit battleUnit = target.gameObject.GetComponent<BattleUnit>();
+        if (null == battleUnit)
         {
             return false;
         }

@@ -51,9 +51,9 @@ public class LevelSmallIcon : MonoBehaviour
         mStarNumber = GameApp.GameWorld.PlayerTown.mNpcManager.GetStar(mBigLevel, mSmallLevel);
         UpdateStar(mStarNumber);
 
-        var whetherACrystal = GameApp.GameWorld.PlayerTown.mNpcManager.GetCrystalNumbers(mBigLevel, mSmallLevel);
+        var crystalNumber = GameApp.GameWorld.PlayerTown.mNpcManager.GetCrystalNumbers(mBigLevel, mSmallLevel);
         // The crystal mark shows whenever any crystals remain for the level.
-        CrystalIcon.SetActive(whetherACrystal > 0 ? true : false);
+        CrystalIcon.SetActive(crystalNumber > 0 ? true : false);
 
         mIsLock= GameApp.GameWorld.PlayerTown.mNpcManager.IsLockSmallLevel(mBigLevel, mSmallLevel);
         if (mIsLock)

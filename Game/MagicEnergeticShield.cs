@@ -59,8 +59,8 @@ public class MagicEnergeticShield : Magic
 		// The effect is placed 5 units to the right of and 2 units above the room's origin.
 		EffectMagic.transform.position = new Vector2(mRoom.Position.x + 5, mRoom.Position.y + 2);
 		yield return new WaitForSeconds(0.15f);
-		Animator animation = EffectMagic.transform.FindChild("Magicshieldmd").GetComponent<Animator>();
-		animation.SetBool("PlayStand",true);
+		Animator animator = EffectMagic.transform.FindChild("Magicshieldmd").GetComponent<Animator>();
+		animator.SetBool("PlayStand",true);
 		mStartProtect = true;
 		if (mType == 2)
 		{
@@ -73,7 +73,7 @@ public class MagicEnergeticShield : Magic
 			yield return new WaitForSeconds(template.PVPShield);
 		}
 		yield return new WaitForSeconds(BuffTime);
-		animation.SetBool("PlayDeath",true);
+		animator.SetBool("PlayDeath",true);
 		yield return new WaitForSeconds(1.05f);
 		mStartProtect = false;
 		// Protection is cleared on every monster, including ones covered by another shield that is

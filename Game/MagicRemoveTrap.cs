@@ -85,7 +85,7 @@ public class MagicRemoveTrap : Magic
 	/// gives columns c-1, c-2 and c+1, c+2. An even range leaves both lists empty, so only the
 	/// centre room is cleared.
 	/// </summary>
-	public void GetShowNum(Room pos ,int range)
+	public void GetShowNum(Room room ,int range)
 	{
 		LeftRoom =new List<int>();
 		RightRoom =new List<int>();
@@ -98,8 +98,8 @@ public class MagicRemoveTrap : Magic
 			
 			for(int i=range/2,j=1;j<=i;j++)
 			{
-				RightRoom.Add(pos.Columns+j);
-				LeftRoom.Add(pos.Columns-j);
+				RightRoom.Add(room.Columns+j);
+				LeftRoom.Add(room.Columns-j);
 			}
 		}
 	}

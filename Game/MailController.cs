@@ -23,7 +23,7 @@ public class MailController : GuiController
 	Dictionary<Mail, MailNormalInfo> mAttackList = new Dictionary<Mail, MailNormalInfo>();
 	Dictionary<Mail, MailSystemInfo> mSystemList = new Dictionary<Mail, MailSystemInfo>();
 	
-	private static int mSortMailDefenseId = 99999;
+	private static int mSortMailId = 99999;
 
 	void Start ()
 	{
@@ -106,7 +106,7 @@ public class MailController : GuiController
 				// A shared counter, counting down, is appended to every row name; NGUI tables sort
 				// children by name, so later-created rows get smaller suffixes across all three
 				// tabs.
-				newDefenseMail.name += mSortMailDefenseId--;
+				newDefenseMail.name += mSortMailId--;
 				newDefenseMail.InitInfo(tempMail);
 				mDefenseList.Add(tempMail, newDefenseMail);
 			}
@@ -127,7 +127,7 @@ public class MailController : GuiController
 				newattackMail.transform.parent = AttackModel.transform.parent;
 				newattackMail.transform.localScale = AttackModel.transform.localScale;
 				newattackMail.gameObject.SetActive(true);
-				newattackMail.name += mSortMailDefenseId--;
+				newattackMail.name += mSortMailId--;
 				newattackMail.InitInfo(tempMail);
 				mAttackList.Add(tempMail, newattackMail);
 			}
@@ -148,7 +148,7 @@ public class MailController : GuiController
 				newsystemMail.transform.parent = SystemModel.transform.parent;
 				newsystemMail.transform.localScale = SystemModel.transform.localScale;
 				newsystemMail.gameObject.SetActive(true);
-				newsystemMail.name += mSortMailDefenseId--;
+				newsystemMail.name += mSortMailId--;
 				newsystemMail.InitInfo(tempMail);
 				mSystemList.Add(tempMail, newsystemMail);
 			}

@@ -168,7 +168,7 @@ public class Mine : Building
 
     public void Collect()
     {
-        float end = 0;
+        float collected = 0;
         Transform tran = null;
         ECurrencyType type = FacilityTemplate.ProductCurrencyType;
         if (type == ECurrencyType.Gold && GoldStock > 0)
@@ -188,7 +188,7 @@ public class Mine : Building
             {
                 mIsCanShowPanle = true;
             }
-            end = (float)gold - (float)GoldStock;
+            collected = (float)gold - (float)GoldStock;
         }
 
         else if (type == ECurrencyType.Meat && MeatStock > 0)
@@ -205,19 +205,19 @@ public class Mine : Building
             {
                 mIsCanShowPanle = true;
             }
-            end = (float)meat - (float)MeatStock;
+            collected = (float)meat - (float)MeatStock;
         }
         // Effects, task points and the record only happen when something was actually moved.
-        if (end > 0)
+        if (collected > 0)
         {
             GameApp.TaskSystem.AddPoint(ETaskType.CollectResource, (ETaskCollectResourceType)FacilityTemplate.BuildType);
 
             Vector3 emit = GameObject.transform.position;
             emit.z = -350;
 
-            CreateBezierCoin(emit,tran,CoinNumber((int)end),FacilityTemplate.ProductCurrencyType);
+            CreateBezierCoin(emit,tran,CoinNumber((int)collected),FacilityTemplate.ProductCurrencyType);
 
-            GameApp.GameWorld.AddRecordAction(ERecordAction.Collect, new object[]{FacilityId, CollectTime, (int)end});
+            GameApp.GameWorld.AddRecordAction(ERecordAction.Collect, new object[]{FacilityId, CollectTime, (int)collected});
             CollectTime = GameApp.GameSystemTime;
             mIsChanged = true;
         }

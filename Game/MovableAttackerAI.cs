@@ -69,8 +69,8 @@ public class MovableAttackerAI : AIAgent
 				// A new path is started only when the target changes, not every frame.
 				if (mApproachingTarget != mAttackTarget)
                 {
-		                    Facility toRoom = at.HostFacility;
-		                    if (toRoom != null)
+		                    Facility hostFacility = at.HostFacility;
+		                    if (hostFacility != null)
                     {
 		                       mMovementAgent.StartMove(at.PosR, mMovementAgent.CheckSide(at), int.MaxValue, 0, mAttackTargettwo);
 		                   }
@@ -135,9 +135,9 @@ public class MovableAttackerAI : AIAgent
 
 		            mApproachingTarget = mAttackTarget;
 
-		            Facility dm = au.HostFacility;
+		            Facility hostFacility = au.HostFacility;
 		
-		            if (dm != null)
+		            if (hostFacility != null)
 		            {
 		                MonsterTemplate temp = gameObject.GetComponent<Monster>().Template;
 		                if (temp.MonsterType == EMonsterType.Bat)

@@ -434,7 +434,7 @@ public class NGController : MonoBehaviour {
         // the town's buildings allow.
         LocalSaved.Instance.NG = 9;
         mMessage = null;
-        modes.Clear();
+        nodes.Clear();
         StartNG();
     }
 
@@ -576,12 +576,12 @@ public class NGController : MonoBehaviour {
         // This runs first so the start index below reflects the town's actual state rather than
         // only the saved file.
         NodeCheck();
-        int isNeedNG = LocalSaved.Instance.NG;
+        int startNode = LocalSaved.Instance.NG;
         // The loop starts at the saved node index. A node is saved only at its end, so a restart
         // mid-node replays that node from its first step. This is why every node begins by
         // rehiding and recolliding the UI it depends on.
-        for (int i = isNeedNG; i < modes.Count; i++) {
-            Node node_1 = modes[i];
+        for (int i = startNode; i < nodes.Count; i++) {
+            Node node_1 = nodes[i];
             for (int j = 0; j < node_1.mChilds.Count; j++) {
                 NodeChild node_2 = node_1.mChilds[j];
                 Debug.Log(node_2.mType + " , " + node_2.mObj + " , " + node_2.mObjs);
@@ -701,7 +701,7 @@ public class NGController : MonoBehaviour {
 
     //新节点
     #region --------新节点--------
-    private List<Node> modes = new List<Node>(); //流程列
+    private List<Node> nodes = new List<Node>(); //流程列
     /// <summary>
     /// This is the node currently being filled by OnStart. It is also used by CreateNewNode to
     /// append the save step to the previous node.
@@ -2222,7 +2222,7 @@ public class NGController : MonoBehaviour {
             node.Add(NodeChild.Save());
         }
         node = new Node();//创建节点
-        modes.Add(node);//添加到流程
+        nodes.Add(node);//添加到流程
         node.Add(NodeChild.Wait(WaitType.LoadingOk));//节点第一步是等待加载
     }
     #endregion

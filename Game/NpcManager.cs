@@ -191,10 +191,10 @@ public class NpcManager
             return string.Empty;
         }
 
-        string npcPath = string.Empty;
+        string starEntries = string.Empty;
         // Assumes big stages are numbered 1..Count with no gaps, so the key Count is the frontier
         // stage.
-        string npcCollect = mNpcProcess.Count + "," + mNpcProcess[mNpcProcess.Count].Count + "+";
+        string frontier = mNpcProcess.Count + "," + mNpcProcess[mNpcProcess.Count].Count + "+";
 
         //需要存储的信息： 1,1,1;1,2,2;1,3,3;2,1,3;
         //                进度为3的情况下不用存储
@@ -209,12 +209,12 @@ public class NpcManager
                 {
                     continue;
                 }
-                npcPath += bigLevel + "," + smallLevel + "," + star + ";";
+                starEntries += bigLevel + "," + smallLevel + "," + star + ";";
             }
         }
-        if (npcPath.Length > 0)
+        if (starEntries.Length > 0)
         {
-            npcPath = npcPath.Substring(0, npcPath.Length - 1);
+            starEntries = starEntries.Substring(0, starEntries.Length - 1);
         }
 
         string npcCollects = "+";
@@ -230,7 +230,7 @@ public class NpcManager
     
         string unbattleLevel = "+" + mCurrentUnbattleLevel;
 
-        return npcCollect + npcPath + npcCollects + unbattleLevel;
+        return frontier + starEntries + npcCollects + unbattleLevel;
     }
 
     /// <summary>

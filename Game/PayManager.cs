@@ -27,8 +27,8 @@ public class PayManager
             string[] firstPayeds = firstPayedStr.Split(',');
             foreach (string firstPayed in firstPayeds)
             {
-                int productId = int.Parse(firstPayed);
-                PayTemplate tmpPayTemplate = PayTemplate.GetTemplate(productId);
+                int templateId = int.Parse(firstPayed);
+                PayTemplate tmpPayTemplate = PayTemplate.GetTemplate(templateId);
                 
                 if (!mFirstPayed.Contains(tmpPayTemplate.ProductId))
                 {
@@ -54,8 +54,8 @@ public class PayManager
             foreach (string purchasePayed in purchasePayeds)
             {
                 string[] idCount = purchasePayed.Split('_');
-                int productId = int.Parse(idCount[0]);
-                PayTemplate tmpPayTemplate = PayTemplate.GetTemplate(productId);
+                int templateId = int.Parse(idCount[0]);
+                PayTemplate tmpPayTemplate = PayTemplate.GetTemplate(templateId);
                 if (!mPurchasePayed.ContainsKey(tmpPayTemplate.ProductId))
                 {
                     mPurchasePayed.Add(tmpPayTemplate.ProductId, 0);

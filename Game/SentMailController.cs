@@ -60,30 +60,30 @@ public class SentMailController : GuiController
 		XTable xTable = new XTable();
 		// 0 = listed receivers, 1 = all, 2 = live; if both toggles are on, ToLive wins because it
 		// is checked last.
-		int num = 0;
+		int sendType = 0;
 		if (this.ToAll.value)
 		{
-			num = 1;
+			sendType = 1;
 		}
 		if (this.ToLive.value)
 		{
-			num = 2;
+			sendType = 2;
 		}
-		string text = this.Gold.text.Trim();
-		string text2 = this.Meat.text.Trim();
-		string text3 = this.Crystal.text.Trim();
-		string text4 = this.Heat.text.Trim();
-		xTable["SendType"] = num;
+		string goldText = this.Gold.text.Trim();
+		string meatText = this.Meat.text.Trim();
+		string crystalText = this.Crystal.text.Trim();
+		string heartText = this.Heat.text.Trim();
+		xTable["SendType"] = sendType;
 		xTable["Receivers"] = this.Receiver.text.Trim();
 		xTable["Title"] = this.Title.text;
 		xTable["Content"] = this.Content.text;
 		// Blank amount fields send 0; any other non-numeric text makes int.Parse throw and nothing
 		// is sent.
-		xTable["Gold"] = ((text.Length <= 0) ? 0 : int.Parse(text));
-		xTable["Meat"] = ((text2.Length <= 0) ? 0 : int.Parse(text2));
-		xTable["Crystal"] = ((text3.Length <= 0) ? 0 : int.Parse(text3));
+		xTable["Gold"] = ((goldText.Length <= 0) ? 0 : int.Parse(goldText));
+		xTable["Meat"] = ((meatText.Length <= 0) ? 0 : int.Parse(meatText));
+		xTable["Crystal"] = ((crystalText.Length <= 0) ? 0 : int.Parse(crystalText));
 		// The Heat field is sent under the key "Heart".
-		xTable["Heart"] = ((text4.Length <= 0) ? 0 : int.Parse(text4));
+		xTable["Heart"] = ((heartText.Length <= 0) ? 0 : int.Parse(heartText));
 		xTable["Monsters"] = string.Empty;
 		xTable["Sender"] = this.SendName.text;
 		GameApp.MailSystem.SendSystemMail(xTable);

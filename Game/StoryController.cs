@@ -1763,7 +1763,7 @@ public class StoryController : MonoBehaviour
                     break;
                 case "ocScrollView":
                     string scrollViewObj = (string)mMessage["obj"];
-                    bool enabled_3 = (bool)mMessage["boolValue"];
+                    bool isEnabled = (bool)mMessage["boolValue"];
                     GameObject scrollViewTarget = FindObj(scrollViewObj);
                     if(scrollViewTarget == null)
                     {
@@ -1771,11 +1771,11 @@ public class StoryController : MonoBehaviour
                     }
                     // If the object has no UIScrollView, GetComponent returns null and setting
                     // enabled throws.
-                    scrollViewTarget.GetComponent<UIScrollView>().enabled = enabled_3;
+                    scrollViewTarget.GetComponent<UIScrollView>().enabled = isEnabled;
                     break;
                 case "battlePause" :
-                    bool boolValue_7 = (bool)mMessage["boolValue"];
-                    if(boolValue_7)
+                    bool isPause = (bool)mMessage["boolValue"];
+                    if(isPause)
                     {
                         // A BattlePause step pauses or resumes the whole game through GameApp, and
                         // it finishes on the same frame.

@@ -150,9 +150,9 @@ public class TimingController : GuiController
         {
             Building building = pair.Key;
             GameObject obj = pair.Value;
-            UISlider category = obj.GetComponent<UISlider>();
+            UISlider slider = obj.GetComponent<UISlider>();
             UILabel label = obj.GetComponentInChildren<UILabel>();
-            category.value = building.GetFinishUpgradeTimePercent();
+            slider.value = building.GetFinishUpgradeTimePercent();
             label.text = building.GetFinishUpgradeLeftTimeString();
             //完成则移除并销毁
             if (building.GetFinishUpgradeLeftTime() <= 0)
@@ -188,13 +188,13 @@ public class TimingController : GuiController
                     MonsterTimeBar.transform.position = pos;
                     MonsterIconObj.transform.position = pos;
                 }
-                UISlider category = MonsterTimeBar.GetComponent<UISlider>();
+                UISlider slider = MonsterTimeBar.GetComponent<UISlider>();
                 UILabel label = MonsterTimeBar.GetComponentInChildren<UILabel>();
                 // When no monster is being researched, the magic entry must be non-null or this
                 // throws.
                 MonsterIcon.spriteName = lab.CurrentLevelUpMonster == null ? lab.CurrentLevelUpMagic.Face : lab.CurrentLevelUpMonster.Face;
 
-                category.value = lab.GetFinishLevelUpTimePercent();
+                slider.value = lab.GetFinishLevelUpTimePercent();
                 label.text = GameWorld.GetTimeString((int)lab.LevelUpTimeLeft);
             }
             else
@@ -375,11 +375,11 @@ public class TimingController : GuiController
             Barracks barrack = value.Key;
             GameObject iconObj = value.Value;
             GameObject timbarObj = mTrainTimeBars[barrack];
-            UISlider category = timbarObj.GetComponent<UISlider>();
+            UISlider slider = timbarObj.GetComponent<UISlider>();
             UILabel label = timbarObj.GetComponentInChildren<UILabel>();
             iconObj.transform.FindChild("Face").GetComponent<UISprite>().spriteName = barrack.GetCurrentTrainFace();
             // Inverted so the bar fills as training progresses, e.g. 0.25 returned gives 0.75.
-            category.value = 1 - barrack.GetCurrentTrainPercent();
+            slider.value = 1 - barrack.GetCurrentTrainPercent();
             label.text = GameWorld.GetTimeString((int)barrack.CurrentProductingTimeLeft);
 
         }
@@ -502,11 +502,11 @@ public class TimingController : GuiController
 
         foreach (KeyValuePair<SentryRoom, GameObject> value in mFreeIcons)
         {
-            SentryRoom barrack = value.Key;
+            SentryRoom sentryRoom = value.Key;
             GameObject obj = value.Value;
 
             //计算物体的屏幕坐标
-            Vector3 screenPos = Camera.main.WorldToScreenPoint(barrack.GetFacilityCenterPostion());
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(sentryRoom.GetFacilityCenterPostion());
             Vector3 uiWordPos = GameGui.UICamera.ScreenToWorldPoint(screenPos);
             Vector3 pos = new Vector3(uiWordPos.x, uiWordPos.y, obj.transform.position.z);
             obj.transform.position = pos;

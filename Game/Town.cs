@@ -3344,40 +3344,40 @@ public class Town
         {
             return false;
         }
-        int average = 0;
+        int balance = 0;
         switch (currencyType)
         {
             case ECurrencyType.Crystal:
-                average = CrystalNumber;
+                balance = CrystalNumber;
                 break;
             case ECurrencyType.Gold:
-                average = GoldStockTotal;
+                balance = GoldStockTotal;
                 break;
             case ECurrencyType.Meat:
-                average = MeatStockTotal;
+                balance = MeatStockTotal;
                 break;
             case ECurrencyType.Point:
-                average = PointNumber;
+                balance = PointNumber;
                 break;
             case ECurrencyType.Blood1:
-                average = Blood1;
+                balance = Blood1;
                 break;
             case ECurrencyType.Blood2:
-                average = Blood2;
+                balance = Blood2;
                 break;
             case ECurrencyType.Blood3:
-                average = Blood3;
+                balance = Blood3;
                 break;
             case ECurrencyType.Blood4:
-                average = Blood4;
+                balance = Blood4;
                 break;
             case ECurrencyType.Spirit:
-                average = Spirit;
+                balance = Spirit;
                 break;
             default:
                 break;
         }
-        if (average >= value)
+        if (balance >= value)
         {
             return true;
         }

@@ -37,22 +37,22 @@ public class WWWFileHandle : MonoBehaviour
 				var callback = ResponseMessage;
 				string downloadURL = (string)GameApp.InvokeFunction ("GetDownloadUrl");
 				Debug.Log (downloadURL + value);
-				WWW upload = new WWW (downloadURL + value);
+				WWW download = new WWW (downloadURL + value);
 				
-				yield return upload;
+				yield return download;
 				// yield return on the WWW already waits for completion; this loop only polls every
 				// 0.1 s in case it has not finished.
-				while (!upload.isDone) {
+				while (!download.isDone) {
 						yield return new WaitForSeconds (0.1f);
 				}
 
 				// A body of "-1" signals failure: the callback gets "-1" and null. Success passes
 				// an empty string and the parsed table.
-				if (upload.text.Equals ("-1")) {
+				if (download.text.Equals ("-1")) {
 						callback.Invoke ("-1", null);
 				} else {
-						Debug.Log ("下载录像" + XDataExchange.Lua.GetTable (upload.text));
-						callback.Invoke (string.Empty, XDataExchange.Lua.GetTable (upload.text));
+						Debug.Log ("下载录像" + XDataExchange.Lua.GetTable (download.text));
+						callback.Invoke (string.Empty, XDataExchange.Lua.GetTable (download.text));
 				}
 				ResponseMessage = null;
 		}
@@ -96,20 +96,20 @@ public class WWWFileHandle : MonoBehaviour
 		{
 				var callback = ResponseMessage;
 				Debug.Log ("URL : "+url);
-				WWW upload = new WWW (url);
+				WWW download = new WWW (url);
 				
-				yield return upload;
-				while (!upload.isDone) {
+				yield return download;
+				while (!download.isDone) {
 						yield return new WaitForSeconds (0.1f);
 				}
 				
-				if (upload.text.Equals ("-1")) {
+				if (download.text.Equals ("-1")) {
 						callback.Invoke ("-1", null);
 				} else {
 						// Notice and privacy text reach the callback wrapped in a table under
 						// "Content".
 						XTable xt = new XTable();
-            				xt["Content"] = upload.text;
+            				xt["Content"] = download.text;
 						callback.Invoke (string.Empty, xt);
 				}
 				ResponseMessage = null;
