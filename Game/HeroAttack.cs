@@ -114,8 +114,8 @@ public class HeroAttack : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops dead targets; when none remain it retries with range growing by SelectNum (20, 40,
-    /// 60...), but the retry result is discarded, so the caller still receives the empty list.
+    /// Drops dead targets; when none remain the caller receives the empty list, and SelectNum
+    /// counts the casts in a row that found none.
     /// </summary>
     public List<AttackTarget> SelectMissileTargets(float Range = 20)
     {
@@ -128,11 +128,10 @@ public class HeroAttack : MonoBehaviour
             }
             return false;
         });
-        // The recursion only ends once some live target exists; SelectNum resets to 1 on success.
+        // SelectNum resets to 1 on success.
         if (selectedTargets.Count <= 0)//解决导弹在没有攻击目标时候不攻击
         {
             SelectNum++;
-            SelectMissileTargets(SelectNum * Range);
         }
         else
         {
