@@ -56,4 +56,20 @@ public class BattleTests
 		Assert.Equal(new[] { 12.5f, 7.25f }, new[] { spells.Single().x, spells.Single().y });
 		Assert.Empty(PlayerLoop.Errors);
 	}
+
+	[Fact]
+	public void AHeroMissileCastWithNoEnemyStandingFiresNoneAndTheHeroFightsOn()
+	{
+		BattleJobTests.Login(1000).mNpcManager.InitBattle(3);
+		BattleJobTests.Curtain(NextScene.BattleNpc, "TemplateId", 3);
+		TestGame.RunUntil(() => !GameApp.GameGui.IsOpenUi(EUiPanel.Curtain));
+		// The town's own Teddy strikes only attackers, and none has been sent.
+		Monster teddy = Monster.Create(2061, BattleUnitSide.SideA, 0f);
+		GameApp.BattleSystem.CheckSkillTypeAndAddSkill(teddy, 0);
+		Assert.False(teddy.GetComponent<AIAgent>().enabled);
+		TestGame.RunUntil(() => teddy.GetComponent<AIAgent>().enabled);
+		Assert.True(teddy.GetComponent<AIAgent>().enabled);
+		Assert.Empty(teddy.GetComponent<HeroAttackMissile>().targets);
+		Assert.Empty(PlayerLoop.Errors);
+	}
 }
