@@ -111,7 +111,6 @@ public class BattleRecorder
 				firstEntry = firstEntry.Replace(Actors[i],"" + Coding.To10Coding(Actors[i].Replace("@", string.Empty)));
 			}
 						
-			mResult = string.Empty;
 			mResult = firstEntry + otherEntries;
 			
 			string[] result1 = mResult.Split('^');
