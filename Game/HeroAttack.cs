@@ -39,8 +39,6 @@ public class HeroAttack : MonoBehaviour
     {
     }
 
-    public int SelectNum = 1;
-
     /// <summary>
     /// Keeps enemies standing on the given room: monsters must match row and column exactly,
     /// buildings match the row and any column from PosC to PosC plus the tile width inclusive.
@@ -114,10 +112,9 @@ public class HeroAttack : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops dead targets; when none remain the caller receives the empty list, and SelectNum
-    /// counts the casts in a row that found none.
+    /// Drops dead targets; when none remain the caller receives the empty list.
     /// </summary>
-    public List<AttackTarget> SelectMissileTargets(float Range = 20)
+    public List<AttackTarget> SelectMissileTargets()
     {
         List<AttackTarget> selectedTargets = SelectAllTargets();
         selectedTargets.RemoveAll((AttackTarget target) =>
@@ -128,15 +125,6 @@ public class HeroAttack : MonoBehaviour
             }
             return false;
         });
-        // SelectNum resets to 1 on success.
-        if (selectedTargets.Count <= 0)//解决导弹在没有攻击目标时候不攻击
-        {
-            SelectNum++;
-        }
-        else
-        {
-            SelectNum = 1;
-        }
         return selectedTargets;
     }
 

@@ -71,7 +71,7 @@ public class HeroAttackMissile : HeroAttack
         yield return new WaitForSeconds(2.15f);
         // Random picks in a live battle are recorded, and a replay reads them back, so both runs
         // hit the same targets.
-        List<AttackTarget> targetList = SelectMissileTargets(20);
+        List<AttackTarget> targetList = SelectMissileTargets();
         List<AttackTarget> tempList = new List<AttackTarget>();
         Vector3 startPoint = GetComponent<BattleUnit>().AttackPoint.transform.position;
 
