@@ -125,9 +125,7 @@ public class Monster : MonoBehaviour
             target.MagicalDefense = target.MagicalDefense + target.MagicalDefense * levleTemplate.MagicDefense;
             target.PhysicalDefense = target.PhysicalDefense + target.PhysicalDefense * levleTemplate.PhysicalDefense;
             caster.PhysicalDamage = caster.PhysicalDamage + caster.PhysicalDamage * levleTemplate.PhysicalDamage;
-            // MagicalDamage is scaled by levleTemplate.MagicDefense here, not by a magic damage
-            // field.
-            caster.MagicalDamage = caster.MagicalDamage + caster.MagicalDamage * levleTemplate.MagicDefense;
+            caster.MagicalDamage = caster.MagicalDamage + caster.MagicalDamage * levleTemplate.MagicDamage;
         }
 
         // 玩家方AI是不可以指定的，默认都是FloorRangerAI
