@@ -81,10 +81,10 @@ public class BattleRecorder
 			{
 				actorIds.Add(key);
 			}
+			// Longer ids go first, so that no id is replaced inside a longer one that holds its digits.
+			actorIds.Sort((a, b) => b.ToString().Length - a.ToString().Length);
 			
-			// Each actor instance id is replaced by its 1-based index in base 62. Ids are replaced
-			// in mActors key order, so an id that appears inside a longer id or inside an earlier
-			// replacement also gets changed.
+			// Each actor instance id is replaced by its 1-based index, in that order, in base 62.
 			for(int i = 1; i <= actorIds.Count; i++)
 			{
 				// Indexes below 62 encode to a single character and get a trailing '_' so they
