@@ -252,14 +252,19 @@ public class ResLoader : MonoBehaviour
                 var updateWWW = new WWW(kv.Value.ServerURI);
                 yield return updateWWW;
 
-                if (updateWWW.error != null)
+                // A download whose CRC is not the listed one is neither kept nor loaded.
+                Crc32 downloadCrc32 = new Crc32();
+                downloadCrc32.AddData(updateWWW.bytes);
+                bool bDownloadValid = downloadCrc32.Crc32Value == kv.Value.CrcValue;
+
+                if (updateWWW.error != null || !bDownloadValid)
                 {
                 }
                 else
                 {
                     XFile.CreateStreamingAssetsTempFile(kv.Key, updateWWW.bytes, kv.Value.AssetType);
                 }
-                fileData = updateWWW.bytes;
+                fileData = bDownloadValid ? updateWWW.bytes : new byte[0];
             }
 
             if (kv.Value.Compressed)

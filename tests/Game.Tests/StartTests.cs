@@ -41,7 +41,22 @@ public class StartTests
 	public void TheShippedDataFillsEveryTemplateAndConfigAnswers()
 	{
 		TestGame.Start(loadData: false);
+		// Two sheets the version check lists for download with the same bytes: only the one whose listed
+		// CRC is theirs is kept and loaded.
+		string served = Path.Combine(Application.persistentDataPath, "served");
+		Directory.CreateDirectory(served);
+		byte[] sheet = CLZF2.Compress(System.Text.Encoding.UTF8.GetBytes("Extra"));
+		File.WriteAllBytes(Path.Combine(served, "Good.dat"), sheet);
+		File.WriteAllBytes(Path.Combine(served, "Bad.dat"), sheet);
+		Crc32 crc = new Crc32();
+		crc.AddData(sheet);
+		GameApp.ResLoader.SetServerConfigInfo(TestGame.Message("SC_VERDESC", "ReturnCode", 0, "DConfig", crc.Crc32Value + ",Good.dat;" + (crc.Crc32Value + 1) + ",Bad.dat",
+			"LConfig", "", "BasicAddress", served + Path.DirectorySeparatorChar));
 		TestGame.LoadData();
+		Assert.Equal("Extra", GameApp.ResLoader.GetDataSheetFile("Good.dat"));
+		Assert.True(File.Exists(XFile.GetStreamingAssetsTempAssetURI("Good.dat", EStreamingAssetType.Datasheet)));
+		Assert.Equal(string.Empty, GameApp.ResLoader.GetDataSheetFile("Bad.dat"));
+		Assert.False(File.Exists(XFile.GetStreamingAssetsTempAssetURI("Bad.dat", EStreamingAssetType.Datasheet)));
 
 		Assert.NotEmpty(UserTemplate.msTemplates);
 		Assert.NotEmpty(SkillTemplate.msTemplates);
