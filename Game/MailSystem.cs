@@ -45,15 +45,15 @@ using System;
      public override string ToString()
      {
          // The field order here must match the 30-field branch of LoadOfString, index for index;
-         // EnemyLevel and ReceiveHeart come last, after Monsters. A '^' inside any string field
-         // shifts every later field when the text is read back.
+         // EnemyLevel and ReceiveHeart come last, after Monsters. The server's free text is written
+         // through EscapeSeparators, so a '^' or ';' in it splits neither the fields nor the mails.
          string info = string.Empty;
          info += (int)Type + "^";
          info += Id + "^";
-         info += Sender + "^";
+         info += EscapeSeparators(Sender) + "^";
          info += CreateTime + "^";
-         info += Title + "^";
-         info += Content + "^";
+         info += EscapeSeparators(Title) + "^";
+         info += EscapeSeparators(Content) + "^";
          info += ReceiveGold + "^";
          info += ReceiveMeat + "^";
          info += ReceiveCrystal + "^";
@@ -65,7 +65,7 @@ using System;
          info += ReceiveMonsters + "^";
          info += BattleTime + "^";
          info += EnemyId + "^";
-         info += EnemyName + "^";
+         info += EscapeSeparators(EnemyName) + "^";
          info += EnemyMedal + "^";
          info += Result + "^";
          info += DestroyPartion + "^";
@@ -81,6 +81,18 @@ using System;
          return info;
      }
 
+     // '%', '^' and ';' are written as %25, %5E and %3B; saved text that holds none of these codes
+     // reads back as it was.
+     private static string EscapeSeparators(string text)
+     {
+         return (text ?? string.Empty).Replace("%", "%25").Replace("^", "%5E").Replace(";", "%3B");
+     }
+
+     private static string UnescapeSeparators(string text)
+     {
+         return text.Replace("%5E", "^").Replace("%3B", ";").Replace("%25", "%");
+     }
+
      public void LoadOfString(string info)
      {
          // Two layouts are accepted: 25 fields without the four blood counts and the spirit count,
@@ -94,10 +106,10 @@ using System;
              int typeN = int.Parse(kids[0]);
              Type = (EMailType)typeN;
              Id = int.Parse(kids[1]);
-             Sender = kids[2];
+             Sender = UnescapeSeparators(kids[2]);
              CreateTime = int.Parse(kids[3]);
-             Title = kids[4];
-             Content = kids[5];
+             Title = UnescapeSeparators(kids[4]);
+             Content = UnescapeSeparators(kids[5]);
 
              ReceiveGold = int.Parse(kids[6]);
              ReceiveMeat = int.Parse(kids[7]);
@@ -105,7 +117,7 @@ using System;
              ReceiveMonsters = kids[9];
              BattleTime = int.Parse(kids[10]);
              EnemyId = int.Parse(kids[11]);
-             EnemyName = kids[12];
+             EnemyName = UnescapeSeparators(kids[12]);
              EnemyMedal = int.Parse(kids[13]);
              Result = int.Parse(kids[14]);
              DestroyPartion = int.Parse(kids[15]);
@@ -124,10 +136,10 @@ using System;
              int typeN = int.Parse(kids[0]);
              Type = (EMailType)typeN;
              Id = int.Parse(kids[1]);
-             Sender = kids[2];
+             Sender = UnescapeSeparators(kids[2]);
              CreateTime = int.Parse(kids[3]);
-             Title = kids[4];
-             Content = kids[5];
+             Title = UnescapeSeparators(kids[4]);
+             Content = UnescapeSeparators(kids[5]);
 
              ReceiveGold = int.Parse(kids[6]);
              ReceiveMeat = int.Parse(kids[7]);
@@ -140,7 +152,7 @@ using System;
              ReceiveMonsters = kids[14];
              BattleTime = int.Parse(kids[15]);
              EnemyId = int.Parse(kids[16]);
-             EnemyName = kids[17];
+             EnemyName = UnescapeSeparators(kids[17]);
              EnemyMedal = int.Parse(kids[18]);
              Result = int.Parse(kids[19]);
              DestroyPartion = int.Parse(kids[20]);

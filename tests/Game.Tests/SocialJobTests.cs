@@ -82,7 +82,7 @@ public class SocialJobTests
 	{
 		Town town = Login();
 		TestGame.Receive(TestGame.Message("SC_MAIL", "IdNumber", 1, "Sender", "GM", "Title", "gift", "Gold", 200, "Crystal", 5, "CreateTime", 10));
-		TestGame.Receive(TestGame.Message("SC_MAIL", "IdNumber", 2, "Title", "news"));
+		TestGame.Receive(TestGame.Message("SC_MAIL", "IdNumber", 2, "Title", "news; 5^2 at 100%"));
 		TestGame.Receive(TestGame.Message("SC_DEFENSEMAIL", "IdNumber", 3, "EnemyName", "foe", "DefenseResult", 1, "Gold", 50, "RId", "r3", "Revenge", 1, "Monsters", "1-1001-3"));
 		TestGame.Receive(TestGame.Message("SC_ATTACKMAIL", "IdNumber", 4, "EnemyName", "foe", "AttackResult", 1, "Star", 2, "RId", "r4"));
 		// A mail the server sends again is neither counted nor kept twice.
@@ -98,6 +98,7 @@ public class SocialJobTests
 		Assert.Equal(new[] { 3 }, kept.mDefenseMails);
 		Assert.Equal(new[] { 4 }, kept.mAttackMails);
 		Assert.Equal(200, kept.mMails[1].ReceiveGold);
+		Assert.Equal("news; 5^2 at 100%", kept.mMails[2].Title);
 		Assert.Equal("r3", kept.mMails[3].ReplayId);
 		Assert.Equal(1, kept.mMails[3].Revenge);
 		Assert.Equal(2, kept.mMails[4].Star);
