@@ -19,11 +19,15 @@ public class BattleTests
 		BattleSystem battle = GameApp.BattleSystem;
 		TestGame.RunUntil(() => !GameApp.GameGui.IsOpenUi(EUiPanel.Curtain));
 		BattleJobTests.SendOrc();
+		string orcId = Monster.Instances.Last().gameObject.GetInstanceID().ToString();
 		// A lightning storm cast between whole units, as a tap on the field casts it, and over.
 		Assert.Equal(0, player.BattleSettlement.StartMagic(MagicTemplate.GetTemplate(11), new Vector3(12.5f, 7.25f, 0f)));
 		PlayerLoop.Run(10);
 		TestGame.RunUntil(() => Magic.Instances.Count == 0);
+		// The next unit's id begins with all the first one's digits, as 1944 and 19440 do.
+		while (new Object().GetInstanceID() < int.Parse(orcId + "0") - 1) { }
 		Assert.True(player.BattleSettlement.SendAUnit(ECombatUnitType.Monster, MonsterTemplate.GetTemplate(1041), 1f));
+		Assert.StartsWith(orcId, Monster.Instances.Last().gameObject.GetInstanceID().ToString());
 		battle.ExitBattle();
 		TestGame.RunUntil(() => battle.CurrentStage.Name == BattleStageNames.Finish);
 		string record = battle.Recorder.Result;
@@ -71,5 +75,27 @@ public class BattleTests
 		Assert.True(teddy.GetComponent<AIAgent>().enabled);
 		Assert.Empty(teddy.GetComponent<HeroAttackMissile>().targets);
 		Assert.Empty(PlayerLoop.Errors);
+	}
+
+	[Fact]
+	public void ALevelsBonusesRaiseItsUnitsDamageAndDefenceEachByItsOwnField()
+	{
+		BattleJobTests.Login(1000).mNpcManager.InitBattle(3);
+		BattleJobTests.Curtain(NextScene.BattleNpc, "TemplateId", 3);
+		TestGame.RunUntil(() => !GameApp.GameGui.IsOpenUi(EUiPanel.Curtain));
+		// The orc with 10 magic damage and 4 magic defence, and a level adding a half to magic damage and
+		// a quarter to magic defence.
+		string[] rows = GameApp.ResLoader.GetDataSheetFile("MonsterTemplate.dat").Replace("\r", "").Split('\n');
+		int orcRow = System.Array.FindIndex(rows, row => row.StartsWith("1001\t"));
+		string[] orc = rows[orcRow].Split('\t');
+		orc[44] = "10";
+		orc[46] = "4";
+		rows[orcRow] = string.Join("\t", orc);
+		MonsterTemplate.msInstance.LoadDataSheet(string.Join("\n", rows));
+		LevelTemplate.msInstance.LoadDataSheet(GameApp.ResLoader.GetDataSheetFile("LevelTemplate.dat").TrimEnd() + "\n99\t9\t9\t1\t\t\t\t\t\t\t\t\t0\t0\t0.5\t0.25\t0");
+
+		Monster unit = Monster.Create(MonsterTemplate.GetTemplate(1001), BattleUnitSide.sideB, 0f, 0, -1, 0, LevelTemplate.GetTemplate(99));
+		Assert.Equal(15f, unit.AttackCasterComp.MagicalDamage);
+		Assert.Equal(5f, unit.AttackTargetComp.MagicalDefense);
 	}
 }
